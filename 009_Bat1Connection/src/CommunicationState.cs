@@ -1,0 +1,10 @@
+namespace Bat1.Connection
+{
+    public enum CommunicationState
+    {
+        Ok,
+        NotConnect,
+        IncorrectData,
+        Error
+    }
+}

@@ -1,0 +1,11 @@
+namespace Syvilin.Bat1.Library.Device.Models.Weighing
+{
+    /// <summary>
+    /// Values follow declaration order from 0, so inserting a member shifts all later ones.
+    /// </summary>
+    public enum RecordSource
+    {
+        SAVE,
+        IMPORT
+    }
+}

@@ -1,0 +1,12 @@
+namespace Syvilin.Bat1.Library.Device.Models.Weighing
+{
+    /// <summary>
+    /// Values follow declaration order from 0, so inserting a member shifts all later ones.
+    /// </summary>
+    public enum ResultType
+    {
+        NEW_SCALE,
+        OLD_SCALE,
+        MANUAL
+    }
+}
