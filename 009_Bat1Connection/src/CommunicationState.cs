@@ -5,6 +5,10 @@ namespace Bat1.Connection
         Ok,
         NotConnect,
         IncorrectData,
-        Error
+        Error,
+        Timeout,
+        Success = Ok,
+        NotConnected = NotConnect,
+        InvalidPacket = IncorrectData
     }
 }

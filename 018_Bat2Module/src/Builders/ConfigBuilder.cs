@@ -128,6 +128,7 @@ namespace Bat2.Module.Builders
             configSection.Config.Gsm.SendMidnight = sendMidnight ? (byte)1 : (byte)0;
             configSection.Config.Gsm.PeriodMidnight1 = period1;
             configSection.Config.Gsm.DayMidnight1 = period1ToDay;
+            configSection.Config.Gsm.PeriodMidnight2 = period2;
             configSection.Config.Gsm.MidnightSendHour = (byte)time.Hour;
             configSection.Config.Gsm.MidnightSendMin = (byte)time.Minute;
         }
@@ -150,9 +151,9 @@ namespace Bat2.Module.Builders
         {
             var numbers = gsmNumbers?
                 .Select(s => s?.Trim())
-                .Where(w => !string.IsNullOrEmpty(w)) ?? new string[5];
+                .Where(w => !string.IsNullOrEmpty(w)) ?? new string[0];
 
-            if (numbers.Count() < 5)
+            if (numbers.Count() <= Gsm.GsmNumberCount)
             {
                 configSection.Config.Gsm.Numbers = numbers.ToArray();
                 configSection.Config.Gsm.NumberCount = (byte)numbers.Count();

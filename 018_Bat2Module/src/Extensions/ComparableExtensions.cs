@@ -13,5 +13,9 @@ namespace Bat2.Module.Extensions
             return Comparer<T>.Default.Compare(item, start) >= 0
                    && Comparer<T>.Default.Compare(item, end) <= 0;
         }
+
+        public static bool IsBetween(this byte item, int start, int end) => ((int)item).IsBetween(start, end);
+
+        public static bool IsBetween(this ushort item, int start, int end) => ((int)item).IsBetween(start, end);
     }
 }

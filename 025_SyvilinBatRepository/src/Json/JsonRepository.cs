@@ -50,8 +50,9 @@ namespace Syvilin.Bat.Repository.Json
             SynchroOp<bool>(() =>
             {
                 ClearItems();
-                // StringEnumConverter writes enum values as their names rather than numbers.
-                string text = JsonConvert.SerializeObject(data, new StringEnumConverter());
+                // StringEnumConverter writes enum values as their names rather than numbers;
+                // VersionConverter writes a Version as "2.1.0", the form Load reads back.
+                string text = JsonConvert.SerializeObject(data, new StringEnumConverter(), new VersionConverter());
                 // The cache is refilled before the file is written, so it holds the new data even
                 // if the write then fails.
                 InsertData(data);
