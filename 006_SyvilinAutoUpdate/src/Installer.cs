@@ -61,7 +61,7 @@ namespace Syvilin.AutoUpdate
             this.updateNameWithoutExtension = Path.GetFileNameWithoutExtension(updateFileName);
         }
 
-        private static string WindowsFolder => Environment.GetFolderPath(Environment.SpecialFolder.Windows);
+        private static string WindowsFolder => Environment.GetEnvironmentVariable("windir") ?? Environment.GetFolderPath(Environment.SpecialFolder.Windows);
 
         private static string SharedFolder => Path.Combine(WindowsFolder, "ServiceProfiles\\LocalService\\AppData\\Local");
 
@@ -71,7 +71,7 @@ namespace Syvilin.AutoUpdate
 
         private string SfxOfflineFile => Path.Combine(TempFolder, this.updateOfflineSetupFileName);
 
-        public static string OnlineStore => @"https://store.example/download/";
+        public static string OnlineStore => Environment.GetEnvironmentVariable("SYVILIN_ONLINE_STORE") ?? @"https://store.example/download/";
 
         public string UpdateFolder(string eTag)
         {

@@ -43,7 +43,11 @@ namespace Syvilin.AutoUpdate
                         });
 
                         client.DownloadFileAsync(uri, filePath);
-                        this.semaphore.Wait(timeout);
+                        if (!this.semaphore.Wait(timeout))
+                        {
+                            client.CancelAsync();
+                            throw new TimeoutException("Download of '" + address + "' did not finish in " + timeout + " ms.");
+                        }
 
                         var statusCode = GetStatusCode(client);
 

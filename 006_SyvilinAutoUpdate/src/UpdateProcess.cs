@@ -88,13 +88,10 @@ namespace Syvilin.AutoUpdate
 
         private void Install(string file, string updateFileVersion)
         {
-            if (this.AutoUpdateInProgress)
-            {
-                this.autoUpdateRegistry.SetUpdateState(UpdateState.BeforeInstall);
+            this.autoUpdateRegistry.SetUpdateState(UpdateState.BeforeInstall);
 
-                logger.Debug("Install new version of application : " + updateFileVersion);
-                ProcessUtility.InstallMsi(file, appInfo?.InstallLocation);
-            }
+            logger.Debug("Install new version of application : " + updateFileVersion);
+            ProcessUtility.InstallMsi(file, appInfo?.InstallLocation);
         }
 
         public bool ApplicationIsLatestVersion(string newVersion)
@@ -136,7 +133,7 @@ namespace Syvilin.AutoUpdate
             }
             try
             {
-                WindowsInstaller.Installer installer = Activator.CreateInstance(Type.GetTypeFromProgID("WindowsInstaller.Installer")) as WindowsInstaller.Installer;
+                WindowsInstaller.Installer installer = Activator.CreateInstance(Environment.OSVersion.Platform == PlatformID.Win32NT ? Type.GetTypeFromProgID("WindowsInstaller.Installer") : typeof(InstallerStandIn)) as WindowsInstaller.Installer;
                 var database = installer.OpenDatabase(msiFile, 0);
                 View view = database.OpenView("SELECT Value FROM Property WHERE Property='ProductVersion'");
                 view.Execute(null);
@@ -148,8 +145,11 @@ namespace Syvilin.AutoUpdate
                 }
 
                 view.Close();
-                System.Runtime.InteropServices.Marshal.FinalReleaseComObject(database);
-                System.Runtime.InteropServices.Marshal.FinalReleaseComObject(installer);
+                if (System.Runtime.InteropServices.Marshal.IsComObject(installer))
+                {
+                    System.Runtime.InteropServices.Marshal.FinalReleaseComObject(database);
+                    System.Runtime.InteropServices.Marshal.FinalReleaseComObject(installer);
+                }
                 return version;
             }
             catch (Exception ex)

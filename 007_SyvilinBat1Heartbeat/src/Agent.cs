@@ -102,7 +102,7 @@ namespace Syvilin.Bat1.Heartbeat
 
                 var provider = new Provider();
                 this.logger.Debug(message: $"Try send heartbeat on address: '{this.heartbeatUri}'");
-                var settings = await provider.SendAsync(address: this.heartbeatUri, data: this.GetInfo()).ConfigureAwait(continueOnCapturedContext: false);
+                var settings = await provider.SendAsync(heartbeatUrl: this.heartbeatUri, userInfo: this.GetInfo()).ConfigureAwait(continueOnCapturedContext: false);
                 if (settings == null)
                 {
                     return;
@@ -254,7 +254,7 @@ namespace Syvilin.Bat1.Heartbeat
             var provider = new Provider();
             var fileInfo = await provider.FetchUpdateAsync(
                 address: this.Settings.Heartbeat.UpdateInfo.Address,
-                updateFilePath: this.GetUpdateFilePath(updateAddress: this.Settings.Heartbeat.UpdateInfo.Address)).ConfigureAwait(continueOnCapturedContext: false);
+                fileName: this.GetUpdateFilePath(updateAddress: this.Settings.Heartbeat.UpdateInfo.Address)).ConfigureAwait(continueOnCapturedContext: false);
 
             if (fileInfo != null && fileInfo.Exists)
             {
@@ -293,6 +293,8 @@ namespace Syvilin.Bat1.Heartbeat
             {
                 return;
             }
+
+            localEndpoint.Address = endpoint.Address;
         }
 
         private void SetHeartbeat()

@@ -1,20 +1,6 @@
 using Bat1.Config;
 using Syvilin.Bat.Common.Units;
 
-namespace Syvilin.Bat1.Library
-{
-    /// <summary>
-    /// Settings for one histogram: Range is a percentage band around the average used in FixedRange
-    /// mode, Step is used directly otherwise.
-    /// </summary>
-    public struct HistogramConfig
-    {
-        public HistogramMode Mode { get; set; }
-        public int Range { get; set; }
-        public double Step { get; set; }
-    }
-}
-
 namespace Syvilin.Bat1.Library.Statistics
 {
     public class Histogram

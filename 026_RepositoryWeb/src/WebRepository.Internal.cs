@@ -5,6 +5,7 @@ using Repository.Web.Model;
 using Syvilin.Bat.Common;
 using Syvilin.Bat.Common.Sample.Statistics;
 using Syvilin.HardwareId;
+using DeviceStatusInfo = Syvilin.Bat.Common.DeviceStatusInfo;
 
 namespace Repository.Web
 {

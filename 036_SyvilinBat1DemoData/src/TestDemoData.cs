@@ -27,7 +27,13 @@ namespace Syvilin.Bat1.DemoData
         LightOkHeavy,
         MaleFemale,
         Categorization,
-        FleshingScore
+        FleshingScore,
+
+        // The names 008 uses.
+        LH = LightHeavy,
+        LoH = LightOkHeavy,
+        Sex = MaleFemale,
+        Categories = Categorization
     }
 
     /// <summary>

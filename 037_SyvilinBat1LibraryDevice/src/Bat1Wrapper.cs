@@ -39,7 +39,7 @@ namespace Syvilin.Bat1.Library.Device
         
         private IBat1V7 InitDevice()
         {
-            Bat1Device? device = null;
+            global::Bat1.Bat1? device = null;
             try
             {
                 // The raw device is disposed on any failure below so the USB connection is not

@@ -7,7 +7,6 @@ using Syvilin.Bat1.Library.Device.Extensions;
 using Syvilin.Bat1.Library.Device.Models;
 using Syvilin.Bat1.Library.Device.Models.Files;
 using Syvilin.Bat1.Library.Device.Models.Language;
-using Syvilin.Bat1.Library.Device.Models.Sounds;
 using Syvilin.Bat1.Library.Device.Models.Weighing;
 using Syvilin.Bat1.Library.Device.V7;
 using Syvilin.Bat1.Models;

@@ -30,6 +30,8 @@ namespace Syvilin.AutoUpdate.Process
 
         public int DwXSize { get; set; }
 
+        public int DwYSize { get; set; }
+
         public int DwXCountChars { get; set; }
 
         public int DwYCountChars { get; set; }

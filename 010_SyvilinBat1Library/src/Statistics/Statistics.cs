@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Bat1.Config;
 using Syvilin.Bat.Common.Units;
+using Syvilin.Bat1.Models;
 
 namespace Syvilin.Bat1.Library.Statistics
 {
@@ -254,14 +255,14 @@ namespace Syvilin.Bat1.Library.Statistics
         }
 
         /// <summary>
-        /// Any unit other than kilograms is scaled by 1000 before normalizing and back after;
-        /// kilogram steps are normalized without scaling.
+        /// Any unit other than grams is scaled by 1000 into the gram table and back after; gram
+        /// steps are normalized as they are.
         /// </summary>
         private float NormalizeStep(float step, WeightUnits units)
         {
-            var stepInGrams = units != WeightUnits.Kilograms ? 1000 * step : step;
+            var stepInGrams = units != WeightUnits.Grams ? 1000 * step : step;
             stepInGrams = NormalizedStepInGrams(stepInGrams);
-            step = units != WeightUnits.Kilograms ? stepInGrams / 1000 : stepInGrams;
+            step = units != WeightUnits.Grams ? stepInGrams / 1000 : stepInGrams;
             return step;
         }
 #endregion

@@ -182,6 +182,8 @@ namespace Syvilin.Bat1.Models.Statistics
 			return histogram;
 		}
 
+		// Left out of the build with this folder's StatisticResult, which it returns.
+#if BAT1_MODELS_STATISTIC_RESULT
 		public StatisticResult Calculate(FilterFlag flag, IEnumerable<WeighingSample> samples, int uniformityRange, HistogramConfig histogramConfig)
 		{
 			var result = new StatisticResult {Flag = flag};
@@ -258,6 +260,7 @@ namespace Syvilin.Bat1.Models.Statistics
 
 			return filter == flag;
 		}
+#endif
 
 		private static void FillInHistogram(ICollection<double> values, double average, double step, int slotsCount)
 		{

@@ -3,6 +3,8 @@ using System.Runtime.Serialization;
 
 namespace Syvilin.Bat1.Models.Statistics
 {
+	// Left out of the build: the programs use 037's StatisticResult (Syvilin.Bat1.Library.Device.Models).
+#if BAT1_MODELS_STATISTIC_RESULT
 	[DataContract]
 	public class StatisticResult
 	{
@@ -39,6 +41,7 @@ namespace Syvilin.Bat1.Models.Statistics
 		[DataMember(Name = "weighingStarted", EmitDefaultValue = false)]
 		public DateTime WeighingStarted { get; set; }
 	}
+#endif
 
 	/// <summary>
 	/// Values 64-79 and 128-143 are ranges for numbered fleshing scores and categories; group
@@ -62,6 +65,36 @@ namespace Syvilin.Bat1.Models.Statistics
 		[EnumMember(Value = "groupLimit")] GroupLimit = 145,
 		[EnumMember(Value = "groupCategorization")] GroupCategorization = 146,
 		[EnumMember(Value = "groupFleshingScore")] GroupFleshingScore = 147,
-		[EnumMember(Value = "groupAll")] GroupAll = 148
+		[EnumMember(Value = "groupAll")] GroupAll = 148,
+
+		// Other names 037 and 038 give these values.
+		Selected1 = Light,
+		Selected3 = Heavy,
+		Plus = Light,
+		Hold = Heavy,
+		Minus = Male,
+		MinusMinus = Female,
+		Filter6 = FleshingScore1,
+		Filter14 = FleshingScoreLast,
+		FleshingScore0 = FleshingScore1,
+		FleshingScore15 = FleshingScoreLast,
+		Filter7 = Category1,
+		Filter15 = CategoryLast,
+		Category0 = Category1,
+		Category15 = CategoryLast,
+		SEX = GroupSex,
+		Negative = GroupSex,
+		LIMIT = GroupLimit,
+		Positive = GroupLimit,
+		CATEGORY = GroupCategorization,
+		CATEGORY_FLAGGED = GroupCategorization,
+		Category = GroupCategorization,
+		FLESHING_SCORE = GroupFleshingScore,
+		FleshingScore = GroupFleshingScore,
+		ALL = GroupAll,
+		All = GroupAll,
+		AllPositive = GroupAll,
+		WEIGHING_MODE_ALL = GroupAll,
+		OnlineWeighingStarted = GroupAll
 	}
 }

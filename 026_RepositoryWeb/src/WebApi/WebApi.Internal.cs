@@ -24,6 +24,7 @@ using Syvilin.Bat.Common;
 using Syvilin.Bat.Common.Sample.Statistics;
 using Syvilin.Cognito.Service;
 using Syvilin.HardwareId;
+using DeviceType = Bat.Api.Models.Enums.DeviceType;
 
 namespace Repository.Web.WebApi
 {

@@ -49,7 +49,7 @@ namespace Syvilin.Bat1.Library.Device.Extensions
         /// Only moves the decimal point by 1000. 1500 g becomes 1.5 in either kilograms or pounds.
         /// Kilograms to pounds returns the value unchanged.
         /// </summary>
-        public static float MoveDecimalPoint(float weight, WeightUnits oldUnits, WeightUnits newUnits)
+        public static float MoveDecimalPoint(this float weight, WeightUnits oldUnits, WeightUnits newUnits)
         {
             if (oldUnits == WeightUnits.Gram)
             {
@@ -68,13 +68,13 @@ namespace Syvilin.Bat1.Library.Device.Extensions
             return weight;
         }
 
-        public static double IntToWeight(int value, WeightUnits units)
+        public static double IntToWeight(this int value, WeightUnits units)
         {
             // The int holds grams, or thousandths of other units: 1234 becomes 1.234.
             return units == WeightUnits.Gram ? value : value * ConvertRatioFromGrams;
         }
 
-        public static int WeightToInt(double weight, WeightUnits units)
+        public static int WeightToInt(this double weight, WeightUnits units)
         {
             if (units != WeightUnits.Gram)
             {

@@ -2,7 +2,6 @@ namespace Syvilin.Bat1.Library.Device.Models
 {
     using Extensions;
     using Flag;
-    using Statistics;
     using Syvilin.Bat.Common.Units;
     using Syvilin.Bat.Common.Units.Conversion;
     using Syvilin.Bat1.Library.Device.Helpers;

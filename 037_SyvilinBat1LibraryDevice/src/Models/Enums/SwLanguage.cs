@@ -20,5 +20,21 @@ namespace Syvilin.Bat1.Library.Device.Models.Enums
 		ITALIAN = 12,
 		CHINESE = 13,
 		_COUNT = 14,
+
+		// The names 008, 035 and 038 use.
+		Unknown = UNDEFINED,
+		English = ENGLISH,
+		Czech = CZECH,
+		Portuguese = PORTUGUESE,
+		Spanish = SPANISH,
+		German = GERMAN,
+		French = FRENCH,
+		Finnish = FINNISH,
+		Russian = RUSSIAN,
+		Turkish = TURKISH,
+		Japanese = JAPANESE,
+		Polish = POLISH,
+		Italian = ITALIAN,
+		Chinese = CHINESE,
 	}
 }

@@ -3,7 +3,6 @@ using Syvilin.Bat1.Library.Device.Helpers;
 using System.Collections.Generic;
 using System.Linq;
 using Syvilin.Bat1.Models;
-using Syvilin.Bat1.Models.Tools;
 
 namespace Syvilin.Bat1.Library.Device.Models.Files
 {

@@ -6,6 +6,11 @@ namespace Syvilin.Bat1.Library.Device.Models.Weighing
     public enum RecordSource
     {
         SAVE,
-        IMPORT
+        IMPORT,
+
+        // The names 035, 036 and 038 use.
+        Device = SAVE,
+        Database = SAVE,
+        Unknown = SAVE
     }
 }

@@ -7,6 +7,12 @@ namespace Syvilin.Bat1.Library.Device.Models.Weighing
     {
         NEW_SCALE,
         OLD_SCALE,
-        MANUAL
+        MANUAL,
+
+        // The names 035, 036 and 038 use; a weighing of results only, without samples, is MANUAL.
+        Complete = NEW_SCALE,
+        ManualWeighing = MANUAL,
+        ManualResults = MANUAL,
+        OnlineWeighing = MANUAL
     }
 }

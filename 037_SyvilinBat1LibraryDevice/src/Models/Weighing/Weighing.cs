@@ -4,7 +4,6 @@ using Syvilin.Bat.Common.Units;
 using Syvilin.Bat1.Library.Device.Models.Files;
 using Syvilin.Bat1.Library.Device.Models.Flag;
 using Syvilin.Bat1.Library.Device.Models.Flock;
-using Syvilin.Bat1.Library.Device.Models.Scale;
 using Syvilin.Bat1.Models;
 
 namespace Syvilin.Bat1.Library.Device.Models.Weighing

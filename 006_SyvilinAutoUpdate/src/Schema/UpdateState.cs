@@ -1,0 +1,9 @@
+namespace Syvilin.AutoUpdate.Schema
+{
+    public enum UpdateState
+    {
+        None,
+        BeforeUninstall,
+        BeforeInstall
+    }
+}

@@ -1,0 +1,34 @@
+using System.Collections.Generic;
+
+namespace Sensors.Api.Client
+{
+    /// <summary>
+    /// An HTTP answer of the sensors API: status, headers and the body read as <typeparamref name="T"/>.
+    /// </summary>
+    public class ApiResponse<T>
+    {
+        public ApiResponse(int statusCode, string statusMessage, IDictionary<string, string> headers, T data)
+        {
+            StatusCode = statusCode;
+            StatusMessage = statusMessage;
+            Headers = headers;
+            Data = data;
+        }
+
+        public int StatusCode { get; }
+
+        public string StatusMessage { get; }
+
+        public IDictionary<string, string> Headers { get; }
+
+        public T Data { get; }
+    }
+
+    public class Configuration
+    {
+        /// <summary>
+        /// Request timeout in milliseconds.
+        /// </summary>
+        public int Timeout { get; set; } = 100000;
+    }
+}

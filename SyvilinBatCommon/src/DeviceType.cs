@@ -1,0 +1,7 @@
+namespace Syvilin.Bat.Common
+{
+    public enum DeviceType
+    {
+        Scale
+    }
+}
