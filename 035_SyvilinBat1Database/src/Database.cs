@@ -153,6 +153,12 @@ namespace Syvilin.Bat1.Database
 					return (result == "ok");
 				}
 			}
+			catch (DbException)
+			{
+				// SQLite reads the file only at the first statement, so a file that is not a
+				// database at all, or whose schema is unreadable, fails here.
+				return false;
+			}
 			finally
 			{
 				Factory.CloseConnection();
@@ -224,13 +230,16 @@ namespace Syvilin.Bat1.Database
 			Factory.OpenConnection();
 			try
 			{
+				// LoadVersion reads the DatabaseVersion column, which databases older than 7.0.1
+				// lack, so the Setup table is brought up first. It only adds missing columns, so a
+				// newer database is not changed by it.
+				SetupTable.Update();
 				databaseVersion = SetupTable.LoadVersion();
 
 				// A database written by newer software is left untouched and false is returned.
 				if (PreviousVersionChecker.IsDatabaseNewerThanSoftware(databaseVersion))
 					return false;
 
-				SetupTable.Update();
 				FilesTable.Update();
 				WeighingsTable.Update();
 				ScaleConfigsTable.Update();
@@ -410,7 +419,10 @@ namespace Syvilin.Bat1.Database
 					long scaleConfigId;
 
 					if (!WeighingsTable.ReadIds(weighingId, out fileId, out scaleConfigId))
+					{
+						Factory.RollbackTransaction();
 						return false;
+					}
 
 					SamplesTable.Delete(weighingId);
 					ManualResultsTable.Delete(weighingId);
@@ -492,7 +504,10 @@ namespace Syvilin.Bat1.Database
 			{
 				long fileId = WeighingsTable.ReadFileId(weighingId);
 				if (fileId < 0)
+				{
+					Factory.RollbackTransaction();
 					return;
+				}
 
 				// FILES ///////////////
 				FilesTable.Update(fileId, fileName, fileNote);

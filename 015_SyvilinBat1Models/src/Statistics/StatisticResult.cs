@@ -67,17 +67,25 @@ namespace Syvilin.Bat1.Models.Statistics
 		[EnumMember(Value = "groupFleshingScore")] GroupFleshingScore = 147,
 		[EnumMember(Value = "groupAll")] GroupAll = 148,
 
-		// Other names 037 and 038 give these values.
+		// Other names 035, 036, 037 and 038 give these values.
 		Selected1 = Light,
 		Selected3 = Heavy,
 		Plus = Light,
 		Hold = Heavy,
+		TooLight = Light,
+		Normal = Ok,
+		Weight = Ok,
+		TooHeavy = Heavy,
 		Minus = Male,
 		MinusMinus = Female,
+		OverweightHigh = Male,
+		UnderweightLow = Female,
 		Filter6 = FleshingScore1,
 		Filter14 = FleshingScoreLast,
 		FleshingScore0 = FleshingScore1,
 		FleshingScore15 = FleshingScoreLast,
+		Class0 = FleshingScore1,
+		Class15 = FleshingScoreLast,
 		Filter7 = Category1,
 		Filter15 = CategoryLast,
 		Category0 = Category1,
@@ -95,6 +103,7 @@ namespace Syvilin.Bat1.Models.Statistics
 		All = GroupAll,
 		AllPositive = GroupAll,
 		WEIGHING_MODE_ALL = GroupAll,
-		OnlineWeighingStarted = GroupAll
+		OnlineWeighingStarted = GroupAll,
+		ExtremesLow = GroupAll
 	}
 }

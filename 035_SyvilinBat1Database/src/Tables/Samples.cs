@@ -114,7 +114,7 @@ namespace Syvilin.Bat1.Database.Tables
             {
                 // Fleshing score flags start at index 64, so flag 66 picks the third name in the
                 // list.
-                int index = flag.Index - 64;
+                int index = (int)flag.Index - 64;
 
                 if (index < fleshingScores.Count)
                     flag.Name = fleshingScores.ElementAt(index);

@@ -166,7 +166,7 @@ namespace Syvilin.Bat1.Database.Tables
                         setup.Language = (SwLanguage)(short)reader["Language"];
                         // Guards against values written by another language list, e.g. a stored 20
                         // with LanguageCount 14 falls back to English.
-                        if (setup.Language < SwLanguage.English || (int)setup.Language >= LanguageCount)
+                        if (setup.Language < SwLanguage.Unknown || (int)setup.Language >= LanguageCount)
                         {
                             setup.Language = SwLanguage.English;
                         }
@@ -198,12 +198,13 @@ namespace Syvilin.Bat1.Database.Tables
                     }
                     reader.Read();
                     // Values are read as Int16 because the columns are created as small ints and
-                    // written as short.
+                    // written as short. DatabaseVersion is NULL in a database just brought up from
+                    // before 7.0.1 and counts as 0.
                     return new DatabaseVersion
                     {
                         Major = (Int16)reader["MajorVersion"],
                         Minor = (Int16)reader["MinorVersion"],
-                        SubMinor = (Int16)reader["DatabaseVersion"],
+                        SubMinor = reader["DatabaseVersion"] == DBNull.Value ? (Int16)0 : (Int16)reader["DatabaseVersion"],
                         Build = (Int16)reader["BuildVersion"],
                     };
                 }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data.Common;
 using Syvilin.Bat1.Library.Device.Models;
+using Weighing = Syvilin.Bat1.Library.Device.Models.Weighing;
 
 namespace Syvilin.Bat1.Database.Tables
 {
