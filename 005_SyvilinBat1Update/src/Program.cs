@@ -1,4 +1,4 @@
-using NDesk.Options;
+using Mono.Options;
 using NLog;
 using System;
 using System.Configuration;
@@ -91,7 +91,7 @@ namespace Syvilin.Bat1.Update {
 		private static void RunUpdate(Agent agent) {
 			try {
 				InstallApplicationProperties properties = ProcessUtility.GetInstallApplicationProperties(ApplicationName);
-				UpdateProcess updateProcess = new UpdateProcess(new UpdateRegistry(Path.Combine("Software", Company, "Syvilin.Bat1.Update.exe")), properties, GuiProcessName);
+				UpdateProcess updateProcess = new UpdateProcess(new UpdateRegistry(Path.Combine("Software", "Syvilin", "Syvilin.Bat1.Update.exe")), properties, GuiProcessName);
 				logger.Debug($"Run update file: '{agent.Settings.UpdateFullName}'");
 				updateProcess.RunUpdate(agent.Settings.UpdateFullName);
 				agent.ClearUpdateCache();

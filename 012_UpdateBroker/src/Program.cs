@@ -7,7 +7,7 @@ namespace Update.Broker
         static void Main()
         {
             Scheduler scheduler = new Scheduler(
-                 "Fabrikam.Bat1.Update.exe",
+                 "Syvilin.Bat1.Update.exe",
                  "This task keeps your Fabrikam applications up to date with the latest enhancements and security fixes"
                 );
             // Passes -f to the scheduled task run, which the launcher uses to force an immediate
