@@ -15,8 +15,6 @@ using Desktop.WinForms;
 using NLog;
 using Syvilin.Bat1.Library.Device.Models;
 using Syvilin.Bat1.Library.Device.Models.Version;
-using Windows;
-using Syvilin.Bat1.Library.ThreadSafe;
 using Syvilin.Bat1.Ui.Forms;
 using Syvilin.Logging;
 using Syvilin.Bat1.Ui.Properties;
@@ -40,6 +38,7 @@ namespace Syvilin.Bat1.Ui
 
         private static Heartbeat.Agent heartbeatAgent;
         private static FormMain mainForm;
+        private static SynchronizationContext uiContext;
 
         public static string DataFolder { get; private set; }
         public static string CommonDataFolder { get; private set; }
@@ -260,12 +259,15 @@ namespace Syvilin.Bat1.Ui
             try
             {
                 logger.Info("User invoke update of Bat1 application.");
-                heartbeatAgent.InstallUpdate();
+                if (!heartbeatAgent.InstallUpdate())
+                {
+                    throw new InvalidOperationException("The update is not ready.");
+                }
 
                 NewUpdateIsAvailable = false;
                 mainForm.NoUpdateAvailable();
             }
-            catch (InvalidOperationException ex)
+            catch (Exception ex) when (ex is InvalidOperationException || ex is FileNotFoundException)
             {
                 logger.Error(ex, "Application update failed.");
                 MessageBox.Show(Resources.UpdateCrash, ApplicationName, MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -295,6 +297,7 @@ namespace Syvilin.Bat1.Ui
         {
             // Runs on a pool thread so startup does not wait on the network. Failures are only
             // logged, and heartbeatAgent stays null until it succeeds.
+            uiContext = new WindowsFormsSynchronizationContext();
             ThreadPool.QueueUserWorkItem(o =>
             {
                 try
@@ -314,14 +317,18 @@ namespace Syvilin.Bat1.Ui
         }
 
         /// <summary>
-        /// Called from the agent, not necessarily on the UI thread. It calls into mainForm
-        /// directly.
+        /// Called from the agent, not necessarily on the UI thread, so mainForm is updated through
+        /// the UI thread's context.
         /// </summary>
         private static void HeartbeatAgent_NewVersion(object sender, EventArgs e)
         {
-            logger.Info("New version: '" + heartbeatAgent.Settings.Heartbeat.UpdateInfo.Version + "' is available.");
-            mainForm.NewUpdateIsAvailable(heartbeatAgent.Settings.Heartbeat.UpdateInfo.Version);
-            NewUpdateIsAvailable = true;
+            string version = heartbeatAgent.Settings.Heartbeat.UpdateInfo.Version;
+            logger.Info("New version: '" + version + "' is available.");
+            uiContext.Post(state =>
+            {
+                mainForm.NewUpdateIsAvailable(version);
+                NewUpdateIsAvailable = true;
+            }, null);
         }
 
         private static void SetLanguage()

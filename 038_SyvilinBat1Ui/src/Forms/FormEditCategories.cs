@@ -13,6 +13,7 @@ using Syvilin.Bat1.Ui.Extensions;
 using Syvilin.Bat1.Ui.Fonts;
 using Syvilin.Bat1.Ui.Helpers;
 using Syvilin.Bat1.Ui.Properties;
+using Keys = System.Windows.Forms.Keys;
 
 namespace Syvilin.Bat1.Ui.Forms
 {

@@ -13,6 +13,7 @@ namespace Syvilin.Bat1.Ui.Forms.UserControls
   using Library.Device.Models;
   using Library.Device.Models.Files;
   using Models;
+  using Base;
 
   using Utilities.Extensions;
 
