@@ -102,7 +102,7 @@ namespace Syvilin.Bat1.Diag
             string fileName;
             // Parsing happens before any connection. A parse error is shown with its text and the
             // scale is not touched.
-            if (!GetFileNameFromDialog(out fileName, @"*.csv|")) return;
+            if (!GetFileNameFromDialog(out fileName, @"*.csv|*.csv")) return;
 
             Refresh();
             // The combobox is bound to enum values, so the text of SelectedValue parses back to

@@ -22,7 +22,7 @@ namespace Syvilin.Bat1.Diag
         {
             var errorMessage = Ui.Properties.Resources.SCALE_NOT_CONNECTED;
 
-            if (!Ui.Forms.FormScaleWait.WaitTillFinishWork(this, delegate
+            if (Ui.Forms.FormScaleWait.WaitTillFinishWork(this, delegate
             {
                 try
                 {

@@ -480,31 +480,31 @@ namespace Syvilin.Bat1.DemoData
         }
 
         /// <summary>
-        /// Category1 to Category5 follow the bands of CreateCategories from lightest up. A weight
-        /// exactly on a boundary goes to the lighter band.
+        /// Categories 1 to 5 (FlagIndex.FirstCategory + n) follow the bands of CreateCategories from
+        /// lightest up. A weight exactly on a boundary goes to the lighter band.
         /// </summary>
         private FlagItem GetFlagFromTypeCategories(float weight, float averageWeight)
         {
             double difference = GetCategoryDifference(averageWeight);
             if (weight <= averageWeight - difference * 3)
             {
-                return new FlagItem(FilterFlag.Category1);
+                return new FlagItem(FlagIndex.FirstCategory + 1);
             }
             else if (weight > averageWeight - difference * 3 && weight <= averageWeight - difference)
             {
-                return new FlagItem(FilterFlag.Category2);
+                return new FlagItem(FlagIndex.FirstCategory + 2);
             }
             else if (weight > averageWeight - difference && weight <= averageWeight + difference)
             {
-                return new FlagItem(FilterFlag.Category3);
+                return new FlagItem(FlagIndex.FirstCategory + 3);
             }
             else if (weight > averageWeight + difference && weight <= averageWeight + difference * 3)
             {
-                return new FlagItem(FilterFlag.Category4);
+                return new FlagItem(FlagIndex.FirstCategory + 4);
             }
             else if (weight > averageWeight + difference * 3)
             {
-                return new FlagItem(FilterFlag.Category5);
+                return new FlagItem(FlagIndex.FirstCategory + 5);
             }
             else
             {
