@@ -1,6 +1,23 @@
 using Bat1.Config;
 using Syvilin.Bat.Common.Units;
 
+// Left out of the build: 015's HistogramConfig class is the one callers use.
+#if BAT1_LIBRARY_HISTOGRAM_CONFIG
+namespace Syvilin.Bat1.Library
+{
+    /// <summary>
+    /// Settings for one histogram: Range is a percentage band around the average used in FixedRange
+    /// mode, Step is used directly otherwise.
+    /// </summary>
+    public struct HistogramConfig
+    {
+        public HistogramMode Mode { get; set; }
+        public int Range { get; set; }
+        public double Step { get; set; }
+    }
+}
+#endif
+
 namespace Syvilin.Bat1.Library.Statistics
 {
     public class Histogram
