@@ -104,6 +104,9 @@ namespace Syvilin.Bat1.Models.Statistics
 		AllPositive = GroupAll,
 		WEIGHING_MODE_ALL = GroupAll,
 		OnlineWeighingStarted = GroupAll,
-		ExtremesLow = GroupAll
+
+		// Results 035 leaves out of a manual weighing: a value of its own, so the total (All)
+		// is kept.
+		ExtremesLow = 255
 	}
 }

@@ -18,7 +18,9 @@ namespace Syvilin.Bat1.Ui.Export
 {
     /// <summary>
     /// Writes weighings or the statistics table to a CSV file the user picks, with the delimiter,
-    /// decimal separator and encoding of the program's CSV settings (Setup.CsvConfig).
+    /// decimal separator and encoding of the program's CSV settings (Setup.CsvConfig). Weighings
+    /// can also go to a BAT1 file (FileExtension.EXPORT_BAT1): a database of the program's own
+    /// format holding just those weighings, which the weighings page imports again.
     /// </summary>
     public class Export
     {
@@ -84,7 +86,7 @@ namespace Syvilin.Bat1.Ui.Export
 
         public void ExportWeighingList(List<Weighing> weighings, FlagItem flag, bool withSamples)
         {
-            Write(weighings.Count == 1 ? weighings[0].WeighingData.File.Name : Resources.TOTAL, lines =>
+            Write(weighings.Count == 1 ? weighings[0].WeighingData.File.Name : Resources.TOTAL, weighings, lines =>
             {
                 lines.Add(Line(Resources.FILE, Resources.Scale, Resources.FROM, Resources.COUNT, Resources.AVERAGE,
                     Resources.ST_DEVIATION, Resources.CV, Resources.UNIFORMITY, Resources.Note));
@@ -123,7 +125,7 @@ namespace Syvilin.Bat1.Ui.Export
         /// </summary>
         public void ExportStatisticsTable(WeighingList weighingList, FlagItem flag, bool isFlock)
         {
-            Write(Resources.Statistics, lines =>
+            Write(Resources.Statistics, null, lines =>
             {
                 var header = new List<string> { Resources.DateTime, isFlock ? Resources.FLOCK : Resources.FILE };
                 if (isFlock)
@@ -193,13 +195,22 @@ namespace Syvilin.Bat1.Ui.Export
             }));
         }
 
-        private void Write(string defaultName, Action<List<string>> fill)
+        /// <summary>
+        /// Weighings given here may also be saved as a BAT1 file; the table is CSV only.
+        /// </summary>
+        private void Write(string defaultName, List<Weighing> weighings, Action<List<string>> fill)
         {
+            string filter = Resources.CsvFiles + " (*." + FileExtension.EXPORT_CSV + ")|*." + FileExtension.EXPORT_CSV;
+            if (weighings != null)
+            {
+                filter += "|" + Program.ApplicationName + " (*." + FileExtension.EXPORT_BAT1 + ")|*." + FileExtension.EXPORT_BAT1;
+            }
+
             using (var dialog = new SaveFileDialog
             {
                 DefaultExt = FileExtension.EXPORT_CSV,
                 FileName = defaultName,
-                Filter = Resources.CsvFiles + " (*." + FileExtension.EXPORT_CSV + ")|*." + FileExtension.EXPORT_CSV
+                Filter = filter
             })
             {
                 if (dialog.ShowDialog(owner) != DialogResult.OK)
@@ -207,9 +218,26 @@ namespace Syvilin.Bat1.Ui.Export
                     return;
                 }
 
+                if (weighings != null && FileExtension.GetFileType(dialog.FileName) == Filetype.ExportBat1)
+                {
+                    WriteBat1(dialog.FileName, weighings);
+                    return;
+                }
+
                 var lines = new List<string>();
                 fill(lines);
                 File.WriteAllLines(dialog.FileName, lines, Encoding);
+            }
+        }
+
+        private static void WriteBat1(string fileName, List<Weighing> weighings)
+        {
+            var database = new Database.Database(fileName);
+            database.CreateDatabase();
+            database.CreateTables();
+            foreach (Weighing weighing in weighings)
+            {
+                database.SaveWeighing(weighing);
             }
         }
     }

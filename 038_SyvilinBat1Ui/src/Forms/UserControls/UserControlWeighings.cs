@@ -11,8 +11,8 @@ using WeighingCategory = Syvilin.Bat1.Models.WeighingCategory;
 namespace Syvilin.Bat1.Ui.Forms.UserControls
 {
     /// <summary>
-    /// The weighings page: the saved weighings, with editing, deleting and entering manual
-    /// results. A read-only page only lists them.
+    /// The weighings page: the saved weighings, with editing, deleting, importing a BAT1 export
+    /// file and entering manual results. A read-only page only lists them.
     /// </summary>
     public class UserControlWeighings : UserControl
     {
@@ -24,6 +24,7 @@ namespace Syvilin.Bat1.Ui.Forms.UserControls
         private Button buttonEdit;
         private Button buttonDelete;
         private Button buttonManualResults;
+        private Button buttonImport;
 
         public UserControlWeighings(bool readOnly)
         {
@@ -103,6 +104,42 @@ namespace Syvilin.Bat1.Ui.Forms.UserControls
             ReloadWeighingList();
         }
 
+        /// <summary>
+        /// Offers the weighings of a BAT1 export file (see Export) and saves those picked, each
+        /// with its own scale settings.
+        /// </summary>
+        private void ButtonImport_Click(object sender, EventArgs e)
+        {
+            using (var dialog = new OpenFileDialog
+            {
+                Filter = Program.ApplicationName + " (*." + FileExtension.EXPORT_BAT1 + ")|*." + FileExtension.EXPORT_BAT1
+            })
+            {
+                if (dialog.ShowDialog(this) != DialogResult.OK)
+                {
+                    return;
+                }
+
+                var file = new Database.Database(dialog.FileName);
+                List<Weighing> weighings = file.ReadWeighingSearchInfo().Select(info => file.LoadWeighing(info.id)).ToList();
+                using (var form = new FormImportWeighings(weighings))
+                {
+                    if (form.ShowDialog(this) != DialogResult.OK)
+                    {
+                        return;
+                    }
+
+                    foreach (Weighing weighing in form.SelectedWeighingList)
+                    {
+                        weighing.WeighingData.RecordSource = RecordSource.IMPORT;
+                        Program.Database.SaveWeighing(weighing);
+                    }
+                }
+            }
+
+            ReloadWeighingList();
+        }
+
         protected override void Dispose(bool disposing)
         {
             if (disposing && components != null)
@@ -120,6 +157,7 @@ namespace Syvilin.Bat1.Ui.Forms.UserControls
             buttonEdit = new Button();
             buttonDelete = new Button();
             buttonManualResults = new Button();
+            buttonImport = new Button();
             flowLayoutPanelButtons.SuspendLayout();
             SuspendLayout();
 
@@ -130,6 +168,7 @@ namespace Syvilin.Bat1.Ui.Forms.UserControls
             flowLayoutPanelButtons.Controls.Add(buttonEdit);
             flowLayoutPanelButtons.Controls.Add(buttonDelete);
             flowLayoutPanelButtons.Controls.Add(buttonManualResults);
+            flowLayoutPanelButtons.Controls.Add(buttonImport);
             flowLayoutPanelButtons.Dock = DockStyle.Bottom;
             flowLayoutPanelButtons.Name = "flowLayoutPanelButtons";
 
@@ -150,6 +189,12 @@ namespace Syvilin.Bat1.Ui.Forms.UserControls
             buttonManualResults.Text = Resources.ManualResults;
             buttonManualResults.UseVisualStyleBackColor = true;
             buttonManualResults.Click += ButtonManualResults_Click;
+
+            buttonImport.AutoSize = true;
+            buttonImport.Name = "buttonImport";
+            buttonImport.Text = Resources.OpenFile;
+            buttonImport.UseVisualStyleBackColor = true;
+            buttonImport.Click += ButtonImport_Click;
 
             AutoScaleMode = AutoScaleMode.Font;
             Controls.Add(userControlWeighingSelection);
