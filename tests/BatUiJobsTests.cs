@@ -176,6 +176,56 @@ namespace Syvilin.Tests
             Assert.Equal("1.100 kg, 1.500 kg", runner.ShowGramAndKilogramWeighingsInKilograms());
         }
 
+        [Fact]
+        public void FleshingScoresRenamedAndAddedInTheScaleSettingsAreWrittenToTheScale()
+        {
+            Assert.Equal(new[] { "NameIsNotUnique", "FLESHING_SCORE: LEAN, FAT" }, runner.EditFleshingScoresAndWriteConfig());
+        }
+
+        [Fact]
+        public void GrowthCurveIsSavedWithItsPointsReloadedAndABadWeightIsRefused()
+        {
+            Assert.Equal(new[] { "InvalidNumber", "CURVE A: 1 50, 7 180", "shown: 1 50, 7 180" }, runner.NewCurveWithPoints());
+        }
+
+        [Fact]
+        public void CheckedFlockIsDeletedAfterAsking()
+        {
+            Assert.Equal(new[] { "asked", "listed: 0", "stored: 0" }, runner.DeleteFlock());
+        }
+
+        [Fact]
+        public void DisplaySettingsAreWrittenToTheScaleAndReadBack()
+        {
+            Assert.Equal("backlight AlwaysOn, intensity 4, display 1", runner.WriteDisplaySettingsAndReadBack());
+        }
+
+        [Fact]
+        public void CategoryLowLimitRefusesABadNumberAndRaisesTheHighLimitAboveIt()
+        {
+            Assert.Equal(new[] { "InvalidNumber", "A: 2000 - 2001" }, runner.EditCategoryLimits());
+        }
+
+        [Fact]
+        public void TotalRowAveragesTheSamplesOfAllSelectedWeighings()
+        {
+            runner.StoreWeighing("HOUSE 1", 1000, 1200);
+            runner.StoreWeighing("HOUSE 2", 1400, 1600, 1800);
+
+            Assert.Equal("5 x 1,400", runner.StatisticsTotal());
+        }
+
+        /// <summary>
+        /// Needs an installed printer (CUPS): the print dialog's "print to file" writes PostScript.
+        /// </summary>
+        [Fact]
+        public void TableAndSelectedWeighingArePrintedToAFile()
+        {
+            runner.StoreWeighing("HOUSE 1", 1000, 1200);
+
+            Assert.Equal(new[] { "table: %!PS", "weighing: %!PS" }, runner.PrintTableAndWeighingToFiles());
+        }
+
         /// <summary>
         /// Runs in the program's application domain.
         /// </summary>
@@ -187,6 +237,7 @@ namespace Syvilin.Tests
             private readonly Queue<KeyValuePair<Func<Form, bool>, Action<Form>>> answers = new Queue<KeyValuePair<Func<Form, bool>, Action<Form>>>();
             private readonly List<string> messages = new List<string>();
             private string folder;
+            private Action restoreDefaults;
 
             public void Start(string dataHome)
             {
@@ -210,10 +261,26 @@ namespace Syvilin.Tests
                 Program.Database.DeleteWeighings(Program.Database.ReadWeighingSearchInfo().Select(info => info.id).ToList());
                 Environment.SetEnvironmentVariable(ScaleVariable, Path.Combine(folder, Guid.NewGuid().ToString("N") + ".json"));
                 SaveStatus.Saved = true;
+                // The scale page edits the shared default settings in place; each test starts from them as they were.
+                var defaults = Bat1Wrapper.DefaultConfig;
+                var sorting = defaults.WeighingConfig.WeightSorting;
+                var categories = sorting.Categories.ToList();
+                var scores = sorting.FleshingScores.ToList();
+                var mode = sorting.Mode;
+                var display = defaults.Display;
+                restoreDefaults = () =>
+                {
+                    sorting.Categories.Clear();
+                    categories.ForEach(sorting.Categories.Add);
+                    sorting.FleshingScores = scores.ToList();
+                    sorting.Mode = mode;
+                    defaults.Display = display;
+                };
             }
 
             public void NoScale()
             {
+                restoreDefaults?.Invoke();
                 Environment.SetEnvironmentVariable(ScaleVariable, null);
             }
 
@@ -628,6 +695,217 @@ namespace Syvilin.Tests
                 });
                 Weighing edited = Program.Database.LoadWeighing(Program.Database.ReadWeighingSearchInfo().Single().id);
                 return edited.WeighingData.File.Name + " / " + edited.WeighingData.Note;
+            }
+
+            public string[] EditFleshingScoresAndWriteConfig()
+            {
+                WithMainWindow(form =>
+                {
+                    Control page = Page(form, "UserControlScale");
+                    Choose((ComboBox) page.Controls.Find("comboBoxSortingMode", true).Single(), (int) global::Bat1.Config.SortingMode.FleshingScore);
+                    Answer<FormEditFleshingScore>(scores =>
+                    {
+                        var grid = (DataGridView) scores.Controls.Find("dataGridView", true).Single();
+                        TypeInCell(grid, 0, 0, "LEAN");
+                        Click(scores, "buttonAddFleshingScore");
+                        int added = grid.Rows.Count - 1;
+                        AnswerMessage("OK");
+                        TypeInCell(grid, added, 0, "LEAN");
+                        TypeInCell(grid, added, 0, "FAT");
+                        Click(scores, "buttonSaveDialog");
+                    });
+                    Click(page, "buttonEditFleshingScore");
+                    Click(page, "buttonWriteConfig");
+                });
+                using (var bat1 = new Bat1Wrapper())
+                {
+                    bat1.LoadConfig();
+                    var sorting = bat1.ReadGlobalConfig().WeighingConfig.WeightSorting;
+                    return new[]
+                    {
+                        messages.Single() == Resource("NameIsNotUnique") ? "NameIsNotUnique" : messages.Single(),
+                        sorting.Mode + ": " + sorting.FleshingScores.First() + ", " + sorting.FleshingScores.Last()
+                    };
+                }
+            }
+
+            public string[] NewCurveWithPoints()
+            {
+                var result = new List<string>();
+                foreach (var curve in Program.Database.LoadCurveList().List)
+                {
+                    Program.Database.DeleteCurve(curve.Id);
+                }
+
+                // Curves are made in the units last chosen (another job may leave kilograms).
+                Program.Setup.CurveUnits = Syvilin.Bat.Common.Units.WeightUnits.G;
+                WithMainWindow(form =>
+                {
+                    ClickTool(form, "toolStripButtonFlocks");
+                    Control page = Page(form, "UserControlFlocks");
+                    ((TabControl) page.Controls.Find("tabControl", true).Single()).SelectedIndex = 1;
+                    Answer<FormName>(name => EnterName(name, "CURVE A"));
+                    Click(page, "buttonNewCurve");
+                    var grid = (DataGridView) AllControls(page).OfType<Syvilin.Bat1.Ui.Forms.UserControls.UserControlCurve>().Single().Controls.Find("dataGridView", true).Single();
+                    TypeInCell(grid, 0, 0, "1");
+                    TypeInCell(grid, 0, 1, "50");
+                    TypeInCell(grid, 1, 0, "7");
+                    TypeInCell(grid, 1, 1, "180");
+                    Click(page, "buttonSaveCurve");
+                    TypeInCell(grid, 2, 0, "14");
+                    TypeInCell(grid, 2, 1, "x");
+                    AnswerMessage("OK");
+                    Click(page, "buttonSaveCurve");
+                    result.Add(string.Join("; ", messages.Select(message => message == Resource("InvalidNumber") ? "InvalidNumber" : message)));
+                });
+                var stored = Program.Database.LoadCurveList().List.Single();
+                result.Add(stored.Name + ": " + string.Join(", ", stored.PointList.Select(point => point.Day + " " + point.Weight)));
+                WithMainWindow(form =>
+                {
+                    ClickTool(form, "toolStripButtonFlocks");
+                    Control page = Page(form, "UserControlFlocks");
+                    ((TabControl) page.Controls.Find("tabControl", true).Single()).SelectedIndex = 1;
+                    ((ListBox) page.Controls.Find("listBoxCurves", true).Single()).SelectedIndex = 0;
+                    var grid = (DataGridView) AllControls(page).OfType<Syvilin.Bat1.Ui.Forms.UserControls.UserControlCurve>().Single().Controls.Find("dataGridView", true).Single();
+                    result.Add("shown: " + string.Join(", ", grid.Rows.Cast<DataGridViewRow>().Where(row => row.Cells[0].Value != null)
+                        .Select(row => row.Cells[0].Value + " " + row.Cells[1].Value)));
+                });
+                Program.Database.DeleteCurve(stored.Id);
+                return result.ToArray();
+            }
+
+            public string[] DeleteFlock()
+            {
+                var result = new List<string>();
+                var flock = new Syvilin.Bat1.Library.Device.Models.Flock.FlockDefinition("FLOCK D");
+                flock.Add("HOUSE 1", FirstSample.Date, DateTime.MaxValue);
+                Program.Database.SaveFlock(ref flock);
+                WithMainWindow(form =>
+                {
+                    ClickTool(form, "toolStripButtonFlocks");
+                    Control page = Page(form, "UserControlFlocks");
+                    var flocks = (CheckedListBox) page.Controls.Find("checkedListBoxFlocks", true).Single();
+                    flocks.SetItemChecked(flocks.Items.IndexOf("FLOCK D"), true);
+                    AnswerMessage("Yes");
+                    Click(page, "buttonDeleteFlock");
+                    result.Add(messages.Single() == string.Format(Resource("DeleteFlocks"), 1) ? "asked" : messages.Single());
+                    result.Add("listed: " + flocks.Items.Count);
+                });
+                result.Add("stored: " + Program.Database.LoadFlockList().List.Count);
+                return result.ToArray();
+            }
+
+            public string WriteDisplaySettingsAndReadBack()
+            {
+                WithMainWindow(form =>
+                {
+                    Control display = Page(form, "UserControlScale").Controls.Find("UserControlScaleConfigDisplay", true).Single();
+                    Choose((ComboBox) display.Controls.Find("comboBoxBacklightMode", true).Single(), 2);
+                    ((NumericUpDown) display.Controls.Find("numericUpDownBacklightIntensity", true).Single()).Value = 4;
+                    Choose((ComboBox) display.Controls.Find("comboBoxDisplayMode", true).Single(), 1);
+                    Click(form, "buttonWriteConfig");
+                });
+                using (var bat1 = new Bat1Wrapper())
+                {
+                    bat1.LoadConfig();
+                    var display = bat1.ReadGlobalConfig().Display;
+                    return "backlight " + display.Backlight.Mode + ", intensity " + display.Backlight.Intensity + ", display " + display.Mode;
+                }
+            }
+
+            public string[] EditCategoryLimits()
+            {
+                WithMainWindow(form =>
+                {
+                    Control page = Page(form, "UserControlScale");
+                    Choose((ComboBox) page.Controls.Find("comboBoxSortingMode", true).Single(), (int) global::Bat1.Config.SortingMode.Categories);
+                    Answer<FormEditCategories>(categories =>
+                    {
+                        var grid = (DataGridView) categories.Controls.Find("dataGridView", true).Single();
+                        Click(categories, "buttonAddCategory");
+                        int low = grid.Columns["ColumnLowLimit"].Index;
+                        AnswerMessage("OK");
+                        TypeInCell(grid, 1, low, "x");
+                        TypeInCell(grid, 1, low, "2000");
+                        Click(categories, "buttonSaveDialog");
+                    });
+                    Click(page, "buttonEditCategories");
+                    Click(page, "buttonWriteConfig");
+                });
+                using (var bat1 = new Bat1Wrapper())
+                {
+                    bat1.LoadConfig();
+                    var category = bat1.ReadGlobalConfig().WeighingConfig.WeightSorting.Categories.Last();
+                    return new[]
+                    {
+                        messages.Single() == Resource("InvalidNumber") ? "InvalidNumber" : messages.Single(),
+                        category.Name + ": " + category.LowLimit + " - " + category.HighLimit
+                    };
+                }
+            }
+
+            public string StatisticsTotal()
+            {
+                string total = null;
+                WithMainWindow(form =>
+                {
+                    ClickTool(form, "toolStripButtonStatistics");
+                    Control page = Page(form, "UserControlStatisticsTabs");
+                    AllControls(page).OfType<DataGridView>().First(grid => grid.Name == "dataGridViewWeighings").SelectAll();
+                    Click(page, "buttonShowSelected");
+                    DataGridViewRow row = AllControls(page).OfType<DataGridView>().Single(grid => grid.Name == "dataGridWeighings").Rows.Cast<DataGridViewRow>().Last();
+                    total = row.Cells["ColumnCount"].FormattedValue + " x " + row.Cells["ColumnAverage"].FormattedValue;
+                });
+                return total;
+            }
+
+            public string[] PrintTableAndWeighingToFiles()
+            {
+                var result = new List<string>();
+                WithMainWindow(form =>
+                {
+                    ClickTool(form, "toolStripButtonStatistics");
+                    Control page = Page(form, "UserControlStatisticsTabs");
+                    AllControls(page).OfType<DataGridView>().First(grid => grid.Name == "dataGridViewWeighings").SelectAll();
+                    Click(page, "buttonShowSelected");
+                    DataGridView table = AllControls(page).OfType<DataGridView>().Single(grid => grid.Name == "dataGridWeighings");
+                    table.ClearSelection();
+                    table.Rows[0].Selected = true;
+                    foreach (string button in new[] { "buttonPrintTable", "buttonPrintSelectedWeighing" })
+                    {
+                        string file = Path.Combine(folder, Guid.NewGuid().ToString("N") + ".ps");
+                        AnswerPrintToFile(file);
+                        Click(page, button);
+                        result.Add((button == "buttonPrintTable" ? "table: " : "weighing: ") + (File.Exists(file) ? File.ReadAllText(file).Substring(0, 4) : "no file"));
+                    }
+                });
+                return result.ToArray();
+            }
+
+            /// <summary>
+            /// Ticks "print to file" in the next print dialog, prints and names the file.
+            /// </summary>
+            private void AnswerPrintToFile(string fileName)
+            {
+                answers.Enqueue(new KeyValuePair<Func<Form, bool>, Action<Form>>(dialog => AllControls(dialog).OfType<CheckBox>().Any(), dialog =>
+                {
+                    List<Control> controls = AllControls(dialog).ToList();
+                    controls.OfType<CheckBox>().First(box => box.Text.Replace("&", "") == "Print to file").Checked = true;
+                    AnswerFile(fileName);
+                    controls.OfType<Button>().First(b => b.Text.Replace("&", "") == "OK" || b.Text.Replace("&", "") == "Print").PerformClick();
+                }));
+            }
+
+            /// <summary>
+            /// Types the text into the cell as a user does: the edit ends through the grid's checks.
+            /// </summary>
+            private static void TypeInCell(DataGridView grid, int row, int column, string text)
+            {
+                grid.CurrentCell = grid.Rows[row].Cells[column];
+                grid.BeginEdit(true);
+                grid.EditingControl.Text = text;
+                grid.EndEdit();
+                Application.DoEvents();
             }
 
             /// <summary>

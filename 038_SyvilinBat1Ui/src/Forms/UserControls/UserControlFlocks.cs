@@ -194,8 +194,14 @@ namespace Syvilin.Bat1.Ui.Forms.UserControls
         private void ButtonSaveCurve_Click(object sender, EventArgs e)
         {
             Curve curve = SelectedCurve;
-            if (curve == null || !userControlCurve.Save(ref curve))
+            if (curve == null)
             {
+                return;
+            }
+
+            if (!userControlCurve.Save(ref curve))
+            {
+                MessageBox.Show(Resources.InvalidNumber, Program.ApplicationName);
                 return;
             }
 
