@@ -42,13 +42,7 @@ namespace Syvilin.Tests
 
         private static JobRunner StartProgram()
         {
-            string folder = AppDomain.CurrentDomain.BaseDirectory;
-            var domain = AppDomain.CreateDomain("Syvilin.Bat1.Ui.Jobs", null, new AppDomainSetup
-            {
-                ApplicationBase = folder,
-                ConfigurationFile = Path.Combine(folder, "Syvilin.Bat1.Ui.exe.config")
-            });
-            var jobRunner = (JobRunner) domain.CreateInstanceAndUnwrap(typeof(JobRunner).Assembly.FullName, typeof(JobRunner).FullName);
+            var jobRunner = BatUiStartTests.CreateInProgramDomain<JobRunner>("Syvilin.Bat1.Ui.exe.config");
             jobRunner.Start(Path.Combine(Path.GetTempPath(), "bat1jobs-" + Guid.NewGuid().ToString("N")));
             return jobRunner;
         }
@@ -945,7 +939,7 @@ namespace Syvilin.Tests
             /// </summary>
             private void WithMainWindow(Action<FormMain> job)
             {
-                RunOnStaThread(() =>
+                BatUiStartTests.ProgramRunner.RunOnStaThread(() =>
                 {
                     messages.Clear();
                     answers.Clear();
@@ -1053,29 +1047,6 @@ namespace Syvilin.Tests
             {
                 ((Button) parent.Controls.Find(name, true).Single()).PerformClick();
                 Application.DoEvents();
-            }
-
-            private static void RunOnStaThread(Action action)
-            {
-                Exception error = null;
-                var thread = new Thread(() =>
-                {
-                    try
-                    {
-                        action();
-                    }
-                    catch (Exception ex)
-                    {
-                        error = ex;
-                    }
-                });
-                thread.SetApartmentState(ApartmentState.STA);
-                thread.Start();
-                thread.Join();
-                if (error != null)
-                {
-                    throw new InvalidOperationException("Failed on the UI thread: " + error);
-                }
             }
         }
     }

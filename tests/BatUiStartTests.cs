@@ -20,15 +20,23 @@ namespace Syvilin.Tests
     {
         private static readonly Lazy<ProgramRunner> Runner = new Lazy<ProgramRunner>(StartProgram);
 
-        private static ProgramRunner StartProgram()
+        /// <summary>
+        /// A program reads its appSettings from its own .exe.config, so it runs in an app domain of its own.
+        /// </summary>
+        internal static T CreateInProgramDomain<T>(string configurationFile) where T : MarshalByRefObject
         {
             string folder = AppDomain.CurrentDomain.BaseDirectory;
-            var domain = AppDomain.CreateDomain("Syvilin.Bat1.Ui", null, new AppDomainSetup
+            var domain = AppDomain.CreateDomain(typeof(T).Name, null, new AppDomainSetup
             {
                 ApplicationBase = folder,
-                ConfigurationFile = Path.Combine(folder, "Syvilin.Bat1.Ui.exe.config")
+                ConfigurationFile = Path.Combine(folder, configurationFile)
             });
-            var runner = (ProgramRunner) domain.CreateInstanceAndUnwrap(typeof(ProgramRunner).Assembly.FullName, typeof(ProgramRunner).FullName);
+            return (T) domain.CreateInstanceAndUnwrap(typeof(T).Assembly.FullName, typeof(T).FullName);
+        }
+
+        private static ProgramRunner StartProgram()
+        {
+            var runner = CreateInProgramDomain<ProgramRunner>("Syvilin.Bat1.Ui.exe.config");
             runner.Start(Path.Combine(Path.GetTempPath(), "bat1ui-" + Guid.NewGuid().ToString("N")));
             return runner;
         }
@@ -146,7 +154,7 @@ namespace Syvilin.Tests
                 return shown;
             }
 
-            private static void RunOnStaThread(Action action)
+            internal static void RunOnStaThread(Action action)
             {
                 Exception error = null;
                 var thread = new Thread(() =>

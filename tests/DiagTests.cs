@@ -38,15 +38,7 @@ namespace Syvilin.Tests
         private const string ScaleVariable = "BAT1_SIMULATED_SCALE";
 
         private static readonly Lazy<DiagRunner> Runner = new Lazy<DiagRunner>(() =>
-        {
-            string folder = AppDomain.CurrentDomain.BaseDirectory;
-            var domain = AppDomain.CreateDomain("Syvilin.Bat1.Diag", null, new AppDomainSetup
-            {
-                ApplicationBase = folder,
-                ConfigurationFile = Path.Combine(folder, "Syvilin.Bat1.Diag.exe.config")
-            });
-            return (DiagRunner) domain.CreateInstanceAndUnwrap(typeof(DiagRunner).Assembly.FullName, typeof(DiagRunner).FullName);
-        });
+            BatUiStartTests.CreateInProgramDomain<DiagRunner>("Syvilin.Bat1.Diag.exe.config"));
 
         private readonly string folder;
         private readonly string memoryFile;
