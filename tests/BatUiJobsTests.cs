@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -82,7 +83,7 @@ namespace Syvilin.Tests
 
             string[] result = runner.StatisticsExportAndImport();
 
-            Assert.Equal(new[] { "rows: HOUSE 1 2, HOUSE 2 3,  5", "csv lines: 10", "imported: HOUSE 1, HOUSE 1, HOUSE 2, HOUSE 2" }, result);
+            Assert.Equal(new[] { "rows: HOUSE 1 2, HOUSE 2 3,  5", "samples shown: 3", "csv lines: 10", "imported: HOUSE 1, HOUSE 1, HOUSE 2, HOUSE 2" }, result);
         }
 
         [Fact]
@@ -122,9 +123,9 @@ namespace Syvilin.Tests
         }
 
         [Fact]
-        public void CategoryAddedInTheScaleSettingsIsWrittenToTheScale()
+        public void SettingsReadFromTheScaleAreWrittenBackWithTheAddedCategory()
         {
-            Assert.Equal("CLASSES: DEFAULT, A", runner.AddCategoryAndWriteConfig());
+            Assert.Equal("CLASSES: A; minimum 250, limits 1300-1301", runner.AddCategoryAndWriteConfig());
         }
 
         [Fact]
@@ -381,6 +382,11 @@ namespace Syvilin.Tests
                     DataGridView table = AllControls(page).OfType<DataGridView>().Single(grid => grid.Name == "dataGridWeighings");
                     result.Add("rows: " + string.Join(", ", table.Rows.Cast<DataGridViewRow>()
                         .Select(row => row.Cells["ColumnFile"].FormattedValue + " " + row.Cells["ColumnCount"].FormattedValue)));
+                    ((TabControl)AllControls(page).Single(control => control.Name == "tabControlBottom")).SelectedIndex = 1;
+                    Rectangle cell = table.GetCellDisplayRectangle(0, 1, false);
+                    var click = new MouseEventArgs(MouseButtons.Left, 1, cell.X + cell.Width / 2, cell.Y + cell.Height / 2, 0);
+                    typeof(DataGridView).GetMethod("OnMouseDown", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(table, new object[] { click });
+                    result.Add("samples shown: " + AllControls(page).OfType<DataGridView>().Single(grid => grid.Name == "dataGridViewSamples").Rows.Count);
 
                     AnswerFile(csv);
                     Click(page, "buttonExportAllWeighings");
@@ -523,9 +529,20 @@ namespace Syvilin.Tests
 
             public string AddCategoryAndWriteConfig()
             {
+                using (var bat1 = new Bat1Wrapper())
+                {
+                    bat1.LoadConfig();
+                    var config = bat1.ReadGlobalConfig();
+                    config.WeighingConfig.Saving.MinimumWeight = 250;
+                    config.WeighingConfig.WeightSorting.LowLimit = 1300;
+                    config.WeighingConfig.WeightSorting.HighLimit = 1301;
+                    bat1.WriteConfig(config);
+                    bat1.SaveDevice();
+                }
                 WithMainWindow(form =>
                 {
                     Control page = Page(form, "UserControlScale");
+                    Click(page, "buttonRead");
                     Choose((ComboBox) page.Controls.Find("comboBoxSortingMode", true).Single(), (int) global::Bat1.Config.SortingMode.Categories);
                     Answer<FormEditCategories>(categories =>
                     {
@@ -539,7 +556,8 @@ namespace Syvilin.Tests
                 {
                     bat1.LoadConfig();
                     var sorting = bat1.ReadGlobalConfig().WeighingConfig.WeightSorting;
-                    return sorting.Mode + ": " + string.Join(", ", sorting.Categories.Select(category => category.Name));
+                    return sorting.Mode + ": " + string.Join(", ", sorting.Categories.Select(category => category.Name))
+                        + "; minimum " + bat1.ReadGlobalConfig().WeighingConfig.Saving.MinimumWeight + ", limits " + sorting.LowLimit + "-" + sorting.HighLimit;
                 }
             }
 

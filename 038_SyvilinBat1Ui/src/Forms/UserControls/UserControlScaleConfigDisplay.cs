@@ -37,8 +37,8 @@ namespace Syvilin.Bat1.Ui.Forms.UserControls
         // The combo items are taken to be in the same order as the BacklightMode values, so the
         // index and the enum convert directly in both directions.
         comboBoxBacklightMode.SelectedIndex = (int)ScaleConfig.Display.Backlight.Mode;
-        numericUpDownBacklightDuration.Text = ScaleConfig.Display.Backlight.Duration.ToString( System.Globalization.CultureInfo.CurrentCulture );
-        numericUpDownBacklightIntensity.Text = ScaleConfig.Display.Backlight.Intensity.ToString( System.Globalization.CultureInfo.CurrentCulture );
+        numericUpDownBacklightDuration.Value = decimal.Parse(ScaleConfig.Display.Backlight.Duration.ToString( System.Globalization.CultureInfo.CurrentCulture ), System.Globalization.CultureInfo.CurrentCulture);
+        numericUpDownBacklightIntensity.Value = decimal.Parse(ScaleConfig.Display.Backlight.Intensity.ToString( System.Globalization.CultureInfo.CurrentCulture ), System.Globalization.CultureInfo.CurrentCulture);
 
         comboBoxDisplayMode.SelectedIndex = (int)ScaleConfig.Display.Mode;
 

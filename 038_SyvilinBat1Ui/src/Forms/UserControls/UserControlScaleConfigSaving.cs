@@ -139,16 +139,16 @@ namespace Syvilin.Bat1.Ui.Forms.UserControls
         // Modes past the five combo items map to no selection, because an out-of-range
         // SelectedIndex would throw.
         this.comboBoxSortingMode.SelectedIndex = sortingMode > this.comboBoxSortingMode.Items.Count - 1 ? -1 : sortingMode;
-        this.numericUpDownSavingFilter.Text = weighingConfig.Saving.Filter.ToString(CultureInfo.CurrentCulture);
-        this.numericUpDownSavingMinimumWeight.Text = DisplayFormat.RoundWeight(weighingConfig.Saving.MinimumWeight, this.ScaleConfig.Units.Units);
-        this.numericUpDownSavingStabilizationTime.Text = weighingConfig.Saving.StabilisationTime.ToString(CultureInfo.CurrentCulture);
+        this.numericUpDownSavingFilter.Value = decimal.Parse(weighingConfig.Saving.Filter.ToString(CultureInfo.CurrentCulture), CultureInfo.CurrentCulture);
+        this.numericUpDownSavingMinimumWeight.Value = decimal.Parse(DisplayFormat.RoundWeight(weighingConfig.Saving.MinimumWeight, this.ScaleConfig.Units.Units), CultureInfo.CurrentCulture);
+        this.numericUpDownSavingStabilizationTime.Value = decimal.Parse(weighingConfig.Saving.StabilisationTime.ToString(CultureInfo.CurrentCulture), CultureInfo.CurrentCulture);
         // One decimal place, matching the spinner's DecimalPlaces. For example, 0.5 shows as "0.5"
         // or "0,5" depending on the current culture.
-        this.numericUpDownSavingStabilizationRange.Text = weighingConfig.Saving.StabilisationRange.ToString("N1", CultureInfo.CurrentCulture);
+        this.numericUpDownSavingStabilizationRange.Value = decimal.Parse(weighingConfig.Saving.StabilisationRange.ToString("N1", CultureInfo.CurrentCulture), CultureInfo.CurrentCulture);
         this.checkBoxEnableMoreBirds.Checked = weighingConfig.Saving.EnableMoreBirds;
-        this.numericUpDownNumberOfBirds.Text = weighingConfig.Saving.NumberOfBirds.ToString(CultureInfo.CurrentCulture);
-        this.numericUpDownSortingLowLimit.Text = DisplayFormat.RoundWeight(weighingConfig.WeightSorting.LowLimit, this.ScaleConfig.Units.Units);
-        this.numericUpDownSortingHighLimit.Text = DisplayFormat.RoundWeight(weighingConfig.WeightSorting.HighLimit, this.ScaleConfig.Units.Units);
+        this.numericUpDownNumberOfBirds.Value = decimal.Parse(weighingConfig.Saving.NumberOfBirds.ToString(CultureInfo.CurrentCulture), CultureInfo.CurrentCulture);
+        this.numericUpDownSortingLowLimit.Value = decimal.Parse(DisplayFormat.RoundWeight(weighingConfig.WeightSorting.LowLimit, this.ScaleConfig.Units.Units), CultureInfo.CurrentCulture);
+        this.numericUpDownSortingHighLimit.Value = decimal.Parse(DisplayFormat.RoundWeight(weighingConfig.WeightSorting.HighLimit, this.ScaleConfig.Units.Units), CultureInfo.CurrentCulture);
         this.checkBoxEnableFileSettings.Checked = this.ScaleConfig.EnableFileParameters;
         this.RedrawUnits();
         this.SetMoreBirds();

@@ -207,7 +207,7 @@ namespace Syvilin.Bat1.Ui.Forms.UserControls
 
             // Rows are rebuilt below, so the selection is restored by index. A selected row must
             // exist when this is called.
-            var selectedIndex = dataGridWeighings.SelectedRows[0].Index;
+            var selectedIndex = dataGridWeighings.SelectedCells[0].RowIndex;
             DisplayWeighingList(FlockList != null);
             dataGridWeighings.Rows[selectedIndex].Selected = true;
 
@@ -464,7 +464,7 @@ namespace Syvilin.Bat1.Ui.Forms.UserControls
             if (dataGridWeighings.SelectedCells.Count == 0)
                 return;
 
-            var selectedIndex = dataGridWeighings.SelectedRows[0].Index;
+            var selectedIndex = dataGridWeighings.SelectedCells[0].RowIndex;
 
             WeighingResults weighingResults;
             WeighingData weighingData;
@@ -788,7 +788,7 @@ namespace Syvilin.Bat1.Ui.Forms.UserControls
 
         private void PrintWeighing()
         {
-            var selectedIndex = dataGridWeighings.SelectedRows[0].Index;
+            var selectedIndex = dataGridWeighings.SelectedCells[0].RowIndex;
 
             StatisticResult statisticResult;
             Weighing weighing = null;
@@ -906,7 +906,7 @@ namespace Syvilin.Bat1.Ui.Forms.UserControls
             if (dataGridWeighings.SelectedCells.Count == 0)
                 return;
 
-            var selectedIndex = dataGridWeighings.SelectedRows[0].Index;
+            var selectedIndex = dataGridWeighings.SelectedCells[0].RowIndex;
 
 
             // The total row has no single weighing to export.
