@@ -65,7 +65,7 @@ namespace Bat.Api.Models
         /// Gets or sets the collection of curve points.
         /// </summary>
         [DataMember(Name = "curvePoints", EmitDefaultValue = false)]
-        public System.Collections.Generic.IEnumerable<Api.Common.Models.CurvePoint> CurvePoints { get; set; }
+        public System.Collections.Generic.IEnumerable<global::Api.Common.Models.CurvePoint> CurvePoints { get; set; }
 
         /// <see cref="Object.ToString()"/>
         public override string ToString()

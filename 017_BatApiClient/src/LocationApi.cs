@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using Bat.Api.Client.Definitions;
 using Bat.Api.Models;
 using Api.Common;
-using Api.Common.Cache;
 using Api.Common.Properties;
 using RestSharp;
 using Newtonsoft.Json;

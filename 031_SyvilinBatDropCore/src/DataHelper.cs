@@ -20,7 +20,11 @@ public static class DataHelper
         {
             Directory.CreateDirectory(directory);
 
-            GrantAccess(directory);
+            // Folder ACLs exist only on Windows; elsewhere the folder keeps the file system's rights.
+            if (Environment.OSVersion.Platform == PlatformID.Win32NT)
+            {
+                GrantAccess(directory);
+            }
         }
 
         return directory;

@@ -132,6 +132,10 @@ namespace Syvilin.Bat.Drop.Repository
         protected virtual void Dispose(bool disposing)
         {
             info?.Dispose();
+            (GeneralSettings as BaseFileRepository<GeneralSettings>)?.Dispose();
+            (Templates as BaseFileRepository<Template>)?.Dispose();
+            (Bat2ConnectTemplates as BaseFileRepository<Models.Bat2Connect.Template>)?.Dispose();
+            (Devices as BaseFileRepository<Device>)?.Dispose();
         }
 
         /// <summary>

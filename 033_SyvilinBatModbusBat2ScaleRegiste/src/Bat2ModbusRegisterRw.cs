@@ -435,12 +435,11 @@ namespace Syvilin.Bat.Modbus.Bat2Scale.Registers {
             if ( (v153Addr & RegistersV153.MBREG_CONFIG_VERSION) != 0 ) {
                 this.BirdSamples[idx].Male = (value & LG_SAMPLE_GENDER) != 0;
                 this.BirdSamples[idx].MinutesBetweenSavedAndNow = (byte) ((value & LG_SAMPLE_MASK_MINUTES_BETWEEN_SAVED_AND_NOW) >> LG_SAMPLE_MASK_MINUTES_BETWEEN_SAVED_AND_NOW_SHIFT);
-                // As written this keeps only the low 8 bits of what is already held before OR-ing
-                // in bit 16.
-                this.BirdSamples[idx].Weight &= 0xFF;
+                // Keeps the low 16 bits held and replaces bit 16.
+                this.BirdSamples[idx].Weight &= 0xFFFF;
                 this.BirdSamples[idx].Weight |= (value & LG_SAMPLE_WEIGHT_MSB) << 16;
             } else {
-                this.BirdSamples[idx].Weight &= ~0xFF;
+                this.BirdSamples[idx].Weight &= ~0xFFFF;
                 this.BirdSamples[idx].Weight |= value;
             }
 
@@ -472,6 +471,11 @@ namespace Syvilin.Bat.Modbus.Bat2Scale.Registers {
             this.Configuration.ScaleName = this.ScaleName;
             return result;
         }
+
+        /// <summary>
+        /// Writes back the saving and statistic parameters of Configuration, each set committed.
+        /// </summary>
+        public bool WriteConfig() => this.WriteSavingParameters(this.Configuration.SavingParameters) && this.WriteStatisticParameters(this.Configuration.StatisticParameters);
 
         /// <summary>
         /// Only decoded versions count. V199 is also what an unknown code maps to.
@@ -1776,7 +1780,7 @@ namespace Syvilin.Bat.Modbus.Bat2Scale.Registers {
                 return result;
             }
 
-            while ( this.Statistics.TimeStamp.Date < this.CurrentDateTime.Date && this.ReadNextDayStatistics() ) {
+            while ( this.Statistics?.TimeStamp.Date < this.CurrentDateTime.Date && this.ReadNextDayStatistics() ) {
                 result.Add(this.Statistics);
             }
 

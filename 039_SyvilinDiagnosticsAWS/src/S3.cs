@@ -57,6 +57,14 @@ namespace Syvilin.Diagnostics.AWS {
         #region Private - Static Methods
 
         private static Amazon.S3.Transfer.TransferUtility CreateTransferUtility() {
+            // SYVILIN_S3_SERVICE_URL (e.g. http://127.0.0.1:9000) points the uploads at another S3 server.
+            var serviceUrl = Environment.GetEnvironmentVariable("SYVILIN_S3_SERVICE_URL");
+            if (!string.IsNullOrEmpty(serviceUrl)) {
+                return new Amazon.S3.Transfer.TransferUtility(new AmazonS3Client(
+                    new BasicAWSCredentials(UpAccessKey, UpSecretKey),
+                    new AmazonS3Config { ServiceURL = serviceUrl, ForcePathStyle = true }));
+            }
+
             return new Amazon.S3.Transfer.TransferUtility(new AmazonS3Client(
                 new BasicAWSCredentials(UpAccessKey, UpSecretKey),
                 RegionEndpoint.EUCentral1));

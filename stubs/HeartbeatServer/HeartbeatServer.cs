@@ -1,5 +1,6 @@
 // Stand-in for the heartbeat and update server, which can't be had here: a small local HTTP server.
-// POST <base>/heartbeat answers with this server's own heartbeat endpoint and the newest update found
+// POST <base>/heartbeat answers with this server's own endpoint (as the Heartbeat endpoint the BAT1 agent reads and
+// the Settings endpoint the BAT2 program's agent reads) and the newest update found
 // in the folder it is given (the file whose name carries the highest version, e.g. bat1_8.2.0.msi);
 // GET <base>/updates/<file> serves a file of that folder, with an ETag (304 on If-None-Match).
 using System;
@@ -95,7 +96,7 @@ namespace HeartbeatServer
                 : null;
             return new
             {
-                endpoints = new[] { new { type = "Heartbeat", address = BaseAddress.TrimEnd('/') } },
+                endpoints = new[] { new { type = "Heartbeat", address = BaseAddress.TrimEnd('/') }, new { type = "Settings", address = BaseAddress.TrimEnd('/') } },
                 updateInfo = newest == null ? null : new { version = newest.Match.Value, address = BaseAddress + "updates/" + newest.File }
             };
         }

@@ -59,9 +59,9 @@ public class Sender
         var name = new List<string>
         {
             "bat_drop",
-            SystemInfoExtended.WindowsProductName.Replace(@" ", Delimiter, StringComparison.InvariantCultureIgnoreCase),
-            SystemInfoExtended.SystemLanguage.Replace(@" ", Delimiter, StringComparison.InvariantCultureIgnoreCase),
-            SystemInfoExtended.UiLanguage.Replace(@" ", Delimiter, StringComparison.InvariantCultureIgnoreCase),
+            SystemInfoExtended.WindowsProductName.Replace(@" ", Delimiter),
+            SystemInfoExtended.SystemLanguage.Replace(@" ", Delimiter),
+            SystemInfoExtended.UiLanguage.Replace(@" ", Delimiter),
             SystemInfoExtended.TerminalId.ToString(),
             isFeedbackPositive.ToString()
         };

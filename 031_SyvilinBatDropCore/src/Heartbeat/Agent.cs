@@ -66,9 +66,10 @@ namespace Syvilin.Bat.Drop.Core.Heartbeat
         /// </summary>
         public void Init()
         {
+            var entered = false;
             try
             {
-                _ = semaphore.Wait(SemaphoreTimeout);
+                entered = semaphore.Wait(SemaphoreTimeout);
 
                 heartbeatSavedSettings = LoadSettingsOrDefault();
                 var endpoint = heartbeatSavedSettings?.Heartbeat?.Endpoints?.FirstOrDefault(f => f.Type == EndpointType.Settings);
@@ -87,7 +88,10 @@ namespace Syvilin.Bat.Drop.Core.Heartbeat
             }
             finally
             {
-                semaphore.Release();
+                if (entered)
+                {
+                    semaphore.Release();
+                }
             }
         }
 
@@ -138,7 +142,7 @@ namespace Syvilin.Bat.Drop.Core.Heartbeat
             logger.Info("Run Silent Update");
             var result = RelaunchHelper.RegisterApplicationRestart(RestartOptions.None);
 
-            if (result != HResultValue.S_OK)
+            if (result != HResultValue.Ok)
             {
                 logger.Error($"Register application restart failed: {result}");
                 return;
@@ -164,9 +168,10 @@ namespace Syvilin.Bat.Drop.Core.Heartbeat
 
         private async Task CheckUpdate()
         {
+            var entered = false;
             try
             {
-                _ = await semaphore.WaitAsync(SemaphoreTimeout).ConfigureAwait(false);
+                entered = await semaphore.WaitAsync(SemaphoreTimeout).ConfigureAwait(false);
 
                 var provider = new Provider();
 
@@ -181,7 +186,10 @@ namespace Syvilin.Bat.Drop.Core.Heartbeat
             }
             finally
             {
-                _ = semaphore.Release();
+                if (entered)
+                {
+                    _ = semaphore.Release();
+                }
             }
         }
 
@@ -290,6 +298,11 @@ namespace Syvilin.Bat.Drop.Core.Heartbeat
 
             var savedEndpoint =
                 heartbeatSavedSettings?.Heartbeat?.Endpoints?.FirstOrDefault(f => f.Type == EndpointType.Settings);
+
+            if (savedEndpoint != null)
+            {
+                savedEndpoint.Address = actualEndpoint.Address;
+            }
         }
 
         private Sensors.Api.Models.UserInfo GetInfo()

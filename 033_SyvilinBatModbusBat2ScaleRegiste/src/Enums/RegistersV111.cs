@@ -53,6 +53,13 @@ namespace Syvilin.Bat.Modbus.Bat2Scale.Registers.Enums
 		MBREG_CONFIG_COMPARISONFLOCK = 0x002a,
 		MBREG_CONFIG_CORRECTION_DAY1 = 0x002b,
 		MBREG_CONFIG_CORRECTION_DAY2 = 0x002c,
-		MBREG_CONFIG_CORRECTION_CORRECTION = 0x002d
+		MBREG_CONFIG_CORRECTION_CORRECTION = 0x002d,
+		/// <summary>
+		/// The base configuration read before the version is known runs START to MBREG_CONFIG_MODEL:
+		/// the version, build and hardware model, which every layout holds at 1 to 3. Register 0 does
+		/// not decode, and reading on past 3 would decode the configuration before it is created.
+		/// </summary>
+		START = MBREG_CONFIG_VERSION,
+		MBREG_CONFIG_MODEL = MBREG_CONFIG_HWVERSION
 	}
 }

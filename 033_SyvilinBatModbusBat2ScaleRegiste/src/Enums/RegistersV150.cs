@@ -74,6 +74,10 @@ namespace Syvilin.Bat.Modbus.Bat2Scale.Registers.Enums
         /// stored settings.
         /// </summary>
         MBREG_CONFIG_SAVE = 500,
+        /// <summary>
+        /// Commits the configuration registers written before it (the save command).
+        /// </summary>
+        MBREG_WS_CONFIG_COMMIT = MBREG_CONFIG_SAVE,
 
         MBREG_FLOCK_HEADER_NUMBER = 1001,
         /// <summary>
@@ -227,6 +231,14 @@ namespace Syvilin.Bat.Modbus.Bat2Scale.Registers.Enums
         MBREG_FLOCK_LOAD = 1500,
         MBREG_FLOCK_SAVE = 1501,
         MBREG_FLOCK_DELETE = 1502,
+        /// <summary>
+        /// Writing a flock number loads that flock into the 1001 to 1129 block (the load command).
+        /// </summary>
+        MBREG_FLOCK_REQUEST = MBREG_FLOCK_LOAD,
+        /// <summary>
+        /// Stores the 1001 to 1129 block as the flock its header number names (the save command).
+        /// </summary>
+        MBREG_FLOCK_SAVE_COMMIT = MBREG_FLOCK_SAVE,
 
         MBREG_DATETIME_DAY = 2001,
         MBREG_DATETIME_MONTH = 2002,
@@ -235,8 +247,16 @@ namespace Syvilin.Bat.Modbus.Bat2Scale.Registers.Enums
         MBREG_DATETIME_MIN = 2005,
 
         MBREG_DATETIME_SAVE = 2500,
+        /// <summary>
+        /// Sets the clock to the five date registers written before it (the save command).
+        /// </summary>
+        MBREG_DATETIME_NOW = MBREG_DATETIME_SAVE,
 
         MBREG_WEIGHING_ONLINE = 3001,
+        /// <summary>
+        /// First of the 13 weighing registers 3001 to 3013, written as one block.
+        /// </summary>
+        MBREG_WS_QW_MODE = MBREG_WEIGHING_ONLINE,
         MBREG_WEIGHING_INITIALDAYNUMBER = 3002,
         MBREG_WEIGHING_FLOCKNUMBER = 3003,
         MBREG_WEIGHING_QW_USEBOTHGENDERS = 3004,

@@ -422,6 +422,7 @@ namespace Syvilin.Bat.Modbus.Bat2Scale.Registers.Enums
         /// 0x1771. Code should not rely on which name comes back.
         /// </summary>
         MBREG_SAMPLE_FIRST_REG = 0x1771,
+        MBREG_RESULTS_SAMPLE_FIRST = MBREG_SAMPLE_FIRST_REG,
         /// <summary>
         /// Samples 00 to 100 are 101 pairs, so 202 registers from 0x1771 to 0x183a. Sample n has U
         /// at 0x1771 + 2n and L at U + 1. For example, sample 50 has U at 0x1771 + 100 = 0x17d5.
@@ -634,6 +635,7 @@ namespace Syvilin.Bat.Modbus.Bat2Scale.Registers.Enums
         /// member is inclusive: 0x183a - 0x1771 + 1 = 202.
         /// </summary>
         MREG_SAMPLE_LAST_REG = 0x183a,
+        MBREG_RESULTS_SAMPLE_LAST = MREG_SAMPLE_LAST_REG,
 
         /// <summary>
         /// One past the highest register, 0x183a + 1 = 6203. It gives the size of a table indexed

@@ -46,7 +46,7 @@ namespace Syvilin.Bat.Modbus.Common.Discovery
                     udp.Client.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.Broadcast, 1);
                     // DontRoute keeps the broadcast on the directly attached network.
                     udp.Client.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.DontRoute, 1);
-                    var ipEndPoint = new IPEndPoint(IPAddress.Broadcast, port);
+                    var ipEndPoint = new IPEndPoint(LantronixMessages.Address, port);
 
                     udp.Send(data, data.Length, ipEndPoint);
                     yield return udp;
@@ -126,7 +126,11 @@ namespace Syvilin.Bat.Modbus.Common.Discovery
 
     static class LantronixMessages
     {
-        public static int Port { get; } = 30718;
+        // SYVILIN_GATEWAY_DISCOVERY=host:port sends the query there instead of the broadcast address
+        // and port 30718 (e.g. 127.0.0.1 and the simulated gateway's discovery port).
+        static string[] Setting => Environment.GetEnvironmentVariable("SYVILIN_GATEWAY_DISCOVERY")?.Split(':');
+        public static int Port => Setting?.Length == 2 ? int.Parse(Setting[1]) : 30718;
+        public static IPAddress Address => Setting?.Length == 2 ? IPAddress.Parse(Setting[0]) : IPAddress.Broadcast;
         public static byte[] DiscoveryMessage => new byte[] { 0x00, 0x00, 0x00, 0xf6 };
 
         public static T[] SubArray<T>(this T[] data, int index, int length)

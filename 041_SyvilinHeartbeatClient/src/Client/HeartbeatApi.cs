@@ -3,6 +3,7 @@ using System.Linq;
 using System.Net.Http;
 using System.Text;
 using System.Threading.Tasks;
+using Api.Common;
 using Newtonsoft.Json;
 using Sensors.Api.Models;
 

@@ -3,7 +3,6 @@ using System.Linq;
 using Syvilin.Bat.Modbus.Bat2Scale.Registers;
 using Syvilin.Bat.Modbus.Common;
 using Syvilin.Bat.Modbus.Common.Connectivity;
-using Syvilin.Bat.Modbus.Common.Exceptions;
 using Syvilin.Bat.Modbus.Common.Parameters;
 
 namespace Syvilin.Bat.Modbus.Bat2Scale

@@ -1,9 +1,9 @@
 using System.Collections.Generic;
 
-namespace Sensors.Api.Client
+namespace Api.Common
 {
     /// <summary>
-    /// An HTTP answer of the sensors API: status, headers and the body read as <typeparamref name="T"/>.
+    /// An HTTP answer of an API call: status, status message, headers and the body read as <typeparamref name="T"/>.
     /// </summary>
     public class ApiResponse<T>
     {
@@ -22,13 +22,5 @@ namespace Sensors.Api.Client
         public IDictionary<string, string> Headers { get; }
 
         public T Data { get; }
-    }
-
-    public class Configuration
-    {
-        /// <summary>
-        /// Request timeout in milliseconds.
-        /// </summary>
-        public int Timeout { get; set; } = 100000;
     }
 }
