@@ -4,10 +4,11 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Threading;
-using Syvilin.Wpf.Properties;
 
 namespace Syvilin.Wpf.Commands
 {
+    using Syvilin.Wpf.Properties;
+
     /// <summary>
     /// 一个命令类，该命令类可以在相关的调用之间进行中继。C#的处理命令之间进行对话。
     /// </summary>
@@ -121,7 +122,7 @@ namespace Syvilin.Wpf.Commands
             // Null, a T, or any IEnumerable pass this check. Any other type throws.
             if (parameter != null && !(parameter is T) && !(parameter is System.Collections.IEnumerable))
             {
-                throw new ArgumentException(Resources.InvalidCommandParameter);
+                throw new ArgumentException(string.Format(Resources.InvalidCommandParameter, typeof(T)));
             }
             // A null parameter becomes default(T), for example 0 when T is int.
             return canExecute == null || canExecute(parameter == null ? default : (T)parameter);
@@ -140,7 +141,7 @@ namespace Syvilin.Wpf.Commands
             // instead of running the action.
             if (!CanExecute(parameter))
             {
-                throw new InvalidOperationException(Resources.CannotExecuteCommand);
+                throw new InvalidOperationException(string.Format(Resources.CannotExecuteCommand, parameter));
             }
             execute(parameter == null ? default : (T)parameter);
         }

@@ -1,3 +1,4 @@
+using Syvilin.Wpf.Controls.Models.Card;
 using Syvilin.Wpf.Controls.ViewModels.Card;
 using Syvilin.Wpf.StockIcons;
 
@@ -6,7 +7,7 @@ namespace Syvilin.Wpf.Controls.SampleViewModels
     public class SampleCardSmallViewModel : CardSmallViewModel
     {
         public SampleCardSmallViewModel()
-            :base(PackIconStockIconsKind.FARCloud, "Cloud")
+            :base(PackIconStockIconsKind.FARCloud, "Cloud", null)
         {
             this.Status = "CONNECTED";
             this.Flag = CardState.Ok;

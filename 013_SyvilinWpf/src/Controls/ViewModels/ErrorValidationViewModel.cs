@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Text;
 using ReactiveUI;
 
@@ -25,6 +26,17 @@ namespace Syvilin.Wpf.Controls.ViewModels
         {
             get { return validationErrorText; }
             set { this.RaiseAndSetIfChanged(ref validationErrorText, value); }
+        }
+
+        /// <summary>
+        /// Sets the field and raises PropertyChanged when the value differs; true when it changed.
+        /// </summary>
+        protected bool SetProperty<T>(ref T field, T value, [CallerMemberName] string propertyName = null)
+        {
+            if (EqualityComparer<T>.Default.Equals(field, value))
+                return false;
+            this.RaiseAndSetIfChanged(ref field, value, propertyName);
+            return true;
         }
 
         protected void SetError(string message)

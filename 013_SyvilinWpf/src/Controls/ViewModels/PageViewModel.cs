@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using Syvilin.Wpf.Controls.Models.Navigation;
@@ -24,6 +25,8 @@ namespace Syvilin.Wpf.Controls.ViewModels
             public StockIcon Icon => throw new NotImplementedException();
 
             public Uri BarMenu => throw new NotImplementedException();
+
+            public IEnumerable<Uri> GetChildren() => Enumerable.Empty<Uri>();
         }
 
         private Uri barMenu;

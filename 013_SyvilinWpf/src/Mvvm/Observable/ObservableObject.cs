@@ -1,5 +1,4 @@
 using Syvilin.Wpf.Mvvm.Annotations;
-using Syvilin.Wpf.Properties;
 using System;
 using System.ComponentModel;
 using System.Diagnostics;
@@ -9,6 +8,8 @@ using System.Runtime.CompilerServices;
 
 namespace Syvilin.Wpf.Mvvm.Observable
 {
+    using Syvilin.Wpf.Properties;
+
     /// <summary>
     /// The event is marked NonSerialized so subscribers are not serialized along with the object.
     /// </summary>

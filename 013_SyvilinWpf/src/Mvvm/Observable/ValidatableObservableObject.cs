@@ -1,5 +1,4 @@
 using Syvilin.Wpf.Mvvm.Annotations;
-using Syvilin.Wpf.Properties;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -11,6 +10,8 @@ using System.Runtime.CompilerServices;
 
 namespace Syvilin.Wpf.Mvvm.Observable
 {
+    using Syvilin.Wpf.Properties;
+
     /// <summary>
     /// Object that implements INotifyPropertyChanged, INotifyDataErrorInfo and IDataErrorInfo and invalidates itself when  
     /// one of its properties is set and or if one of nested properties (INotifiyPropertyChanged or INotifyCollectionChanged)

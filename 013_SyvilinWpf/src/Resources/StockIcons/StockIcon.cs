@@ -31,6 +31,15 @@ namespace Syvilin.Wpf.Resources.StockIcons
         SadFace,
         Clock,
         Delete,
-        MaleFemaleSign
+        MaleFemaleSign,
+        None,
+        Unknown,
+        Information,
+        Happy,
+        Sad,
+        Sensor,
+        CircularStar,
+        PinkHeart,
+        BlueDiamond
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using ReactiveUI;
+using Syvilin.Wpf.Controls.Models.Calendar;
 
 namespace Syvilin.Wpf.Controls.ViewModels.Calendar
 {

@@ -76,6 +76,27 @@ namespace Syvilin.Wpf.Controls.ViewModels.Navigation
             this.Log().Debug($"Navigate to: {page}; result: {result}");
         }
 
+        /// <summary>
+        /// Navigates to the item's page; the item goes along as the navigation's extra data, so
+        /// Navigated(NavigationItem) gets it back.
+        /// </summary>
+        public void NavigateTo(NavigationItem item)
+        {
+            if (item?.Item?.Source == null)
+                return;
+
+            var result = NavigationService.Navigate(item.Item.Source, item);
+
+            this.Log().Debug($"Navigate to: {item.Item.Source}; result: {result}");
+        }
+
+        /// <summary>
+        /// Called when a navigation started with a NavigationItem has arrived.
+        /// </summary>
+        protected virtual void Navigated(NavigationItem page)
+        {
+        }
+
         private void NavigationService_Navigated(object sender, NavigationEventArgs e)
         {
             // Guards SelectionChanged so setting the indexes below does not start a second
@@ -89,6 +110,11 @@ namespace Syvilin.Wpf.Controls.ViewModels.Navigation
             if (SelectedIndex == 0 && ClearHistoryOnHomePage)
             {
                 NavigationService.ClearHistory();
+            }
+
+            if (e.ExtraData is NavigationItem item)
+            {
+                Navigated(item);
             }
 
             this.RaisePropertyChanged(nameof(CanGoBack));

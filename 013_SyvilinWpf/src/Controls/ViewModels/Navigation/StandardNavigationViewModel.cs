@@ -10,7 +10,7 @@ namespace Syvilin.Wpf.Controls.ViewModels.Navigation
     public class StandardNavigationViewModel : NavigationViewModel, INavigationChanged
     {
         public StandardNavigationViewModel(NavigationService navService, IEnumerable<PageViewModel> pages)
-            : base(navService)
+            : base(navService, null, null)
         {
             // With null pages the list stays null and no initial page is set, so later selection
             // or navigation will throw.
