@@ -113,7 +113,7 @@ public partial class App : IDisposable, IEnableLogger
 
         this.Log().Fatal(exception, $"Unhandled exception");
 
-        MessageBox.Show(string.Format(Resources.ExceptionUnhandled, SettingsManager.ContactMail), Resources.ExceptionUnhandledTitle);
+        MessageBox.Show(string.Format(Syvilin.Bat.Drop.Properties.Resources.ExceptionUnhandled, SettingsManager.ContactMail), Syvilin.Bat.Drop.Properties.Resources.ExceptionUnhandledTitle);
     }
 
     /// <summary>
@@ -189,11 +189,11 @@ public partial class App : IDisposable, IEnableLogger
         {
             ShowNoCommand = true,
             ShowCancelCommand = false,
-            YesButtonText = Resources.Yes,
-            NoButtonText = Resources.No
+            YesButtonText = Syvilin.Bat.Drop.Properties.Resources.Yes,
+            NoButtonText = Syvilin.Bat.Drop.Properties.Resources.No
         };
 
-        var result = await DropMessageBox.ShowAsync(Resources.MissingCalvolorDriversTitle, Resources.MissingCalvolorDriversText, settings).ConfigureAwait(false);
+        var result = await DropMessageBox.ShowAsync(Syvilin.Bat.Drop.Properties.Resources.MissingCalvolorDriversTitle, Syvilin.Bat.Drop.Properties.Resources.MissingCalvolorDriversText, settings).ConfigureAwait(false);
         if (result != MessageBoxResult.Yes)
         {
             this.Log().Info("User doesn't want to install FTDIT drivers.");
@@ -321,7 +321,7 @@ public partial class App : IDisposable, IEnableLogger
 
     private static void SetCulture()
     {
-        TranslationSource.ResManager = Resources.ResourceManager;
+        TranslationSource.ResManager = Syvilin.Bat.Drop.Properties.Resources.ResourceManager;
     }
 
     protected override void OnExit(ExitEventArgs e)

@@ -17,7 +17,7 @@ public class ScaleDetailOptionsConverter : IValueConverter
     /// <inheritdoc />
     public object Convert(object? value, Type targetType, object parameter, CultureInfo culture)
     {
-        var preview = Enum.GetValues<ScalePreview>();
+        var preview = (ScalePreview[])Enum.GetValues(typeof(ScalePreview));
 
         if (value is HardwareVersion hardwareVersion)
         {

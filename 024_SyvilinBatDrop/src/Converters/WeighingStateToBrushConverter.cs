@@ -24,7 +24,7 @@ public class WeighingStateToBrushConverter : IValueConverter
         brush = weighingState switch
         {
             WeighingStatus.Manual => Brush.ManualAllowed,
-            WeighingStatus.Completed => Brush.Positive,
+            WeighingStatus.Finished => Brush.Positive,
             WeighingStatus.Unrealized => Brush.Positive,
             _ => Brush.Default
         };

@@ -52,7 +52,7 @@ public class Exporter : IExporter
         // Falls back to grams when there are no settings or no unit is set.
         var result = SettingsManager.GetGeneralSettings()
                                     ?.DisplayUnits ??
-                     Bat2.Module.Model.Enums.Unit.Gram;
+                     Bat2.Module.Model.Enums.Unit.Kg;
         return result;
     }
 }

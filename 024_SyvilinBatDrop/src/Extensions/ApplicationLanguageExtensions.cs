@@ -1,6 +1,7 @@
 using System;
 using Syvilin.Bat.Drop.Repository.Models.Enums;
 using Syvilin.Wpf.Localization;
+using Language = Syvilin.Wpf.Localization.Language;
 
 namespace Syvilin.Bat.Drop.Extensions;
 
@@ -13,7 +14,7 @@ public static class ApplicationLanguageExtensions
     {
         return model switch
         {
-            ApplicationLanguage.EnUs=> Language.EnUs,
+            ApplicationLanguage.English=> Language.EnUs,
             ApplicationLanguage.DeDe => Language.DeDe,
             _ => throw new ArgumentOutOfRangeException(nameof(model), Properties.Resources.ExceptionLanguageOutOfRange),
         };

@@ -68,11 +68,11 @@ namespace Syvilin.Bat.Drop.Extensions
             switch (config.HwVersion)
             {
                 case HwVersion.Gsm:
-                case HwVersion.Wifi:
+                case HwVersion.MBridge:
                     result.Scale.Gsm = config.Gsm.MapTo();
                     break;
                 case HwVersion.Modbus:
-                case HwVersion.Dacs:
+                case HwVersion.DacsAcs6:
                 case HwVersion.DacsLw1:
                     result.Scale.Modbus = config.Rs485.MapTo();
                     break;
@@ -114,10 +114,10 @@ namespace Syvilin.Bat.Drop.Extensions
             // to 1.69 and 1.99 are 1.6x; anything else, such as 1.30, throws.
             return version.Minor switch
             {
-                >= 10 and < 20 => ConfigVersion.Ver11x,
-                >= 50 and < 60 => ConfigVersion.Ver15x,
-                >= 60 and < 70 => ConfigVersion.Ver16x,
-                99 => ConfigVersion.Ver16x,
+                >= 10 and < 20 => ConfigVersion.v11x,
+                >= 50 and < 60 => ConfigVersion.v15x,
+                >= 60 and < 70 => ConfigVersion.v16x,
+                99 => ConfigVersion.v16x,
                 _ => throw new ArgumentOutOfRangeException(nameof(version), version, Properties.Resources.ExceptionUnsupportedFwVersion)
             };
         }
@@ -136,8 +136,8 @@ namespace Syvilin.Bat.Drop.Extensions
                 Repository.Models.Enums.HardwareVersion.Gsm => "TypeGsm",
                 Repository.Models.Enums.HardwareVersion.Modbus => "TypeModbus",
                 Repository.Models.Enums.HardwareVersion.DacsLw1 => "TypeDacsLw1",
-                Repository.Models.Enums.HardwareVersion.Dacs => "TypeDacsAcs6",
-                Repository.Models.Enums.HardwareVersion.Wifi => "TypeMBridge",
+                Repository.Models.Enums.HardwareVersion.DacsAcs6 => "TypeDacsAcs6",
+                Repository.Models.Enums.HardwareVersion.MBridge => "TypeMBridge",
                 Repository.Models.Enums.HardwareVersion.Bat2Connect => "Bat2Connect",
                 _ => throw new ArgumentOutOfRangeException(nameof(type), type, Properties.Resources.ExceptionUnsupportedHwType)
             };
@@ -165,11 +165,11 @@ namespace Syvilin.Bat.Drop.Extensions
             switch (model.Type)
             {
                 case Repository.Models.Enums.HardwareVersion.Gsm:
-                case Repository.Models.Enums.HardwareVersion.Wifi:
+                case Repository.Models.Enums.HardwareVersion.MBridge:
                     SetGsm(ref builder, model.Scale.Gsm);
                     break;
                 case Repository.Models.Enums.HardwareVersion.Modbus:
-                case Repository.Models.Enums.HardwareVersion.Dacs:
+                case Repository.Models.Enums.HardwareVersion.DacsAcs6:
                 case Repository.Models.Enums.HardwareVersion.DacsLw1:
                     SetModbus(ref builder, model.Scale.Modbus);
                     break;

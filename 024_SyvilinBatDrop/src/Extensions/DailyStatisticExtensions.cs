@@ -4,6 +4,7 @@ using System.Linq;
 using Bat2.Module.Model;
 using Bat2.Module.Model.Enums;
 using Syvilin.Bat.Drop.Repository.Models.Bat2;
+using Histogram = Syvilin.Bat.Drop.Repository.Models.Bat2.Histogram;
 
 namespace Syvilin.Bat.Drop.Extensions
 {

@@ -16,30 +16,30 @@ public static class HardwareVersionExtensions
 	{
 		return model switch
 		       {
-			       Repository.Models.Enums.HardwareVersion.Classic  => Bat2.Module.Model.Enums.HwVersion.Classic,
-			       Repository.Models.Enums.HardwareVersion.Classic2 => Bat2.Module.Model.Enums.HwVersion.Classic2,
-			       Repository.Models.Enums.HardwareVersion.Modular  => Bat2.Module.Model.Enums.HwVersion.Modular,
-			       Repository.Models.Enums.HardwareVersion.Level    => Bat2.Module.Model.Enums.HwVersion.Level,
-			       Repository.Models.Enums.HardwareVersion.Sense    => Bat2.Module.Model.Enums.HwVersion.Sense,
-			       Repository.Models.Enums.HardwareVersion.Mobile   => Bat2.Module.Model.Enums.HwVersion.Mobile,
+			       Repository.Models.Enums.HardwareVersion.NoModule => Bat2.Module.Model.Enums.HwVersion.NoModule,
+			       Repository.Models.Enums.HardwareVersion.Gsm      => Bat2.Module.Model.Enums.HwVersion.Gsm,
+			       Repository.Models.Enums.HardwareVersion.Modbus   => Bat2.Module.Model.Enums.HwVersion.Modbus,
+			       Repository.Models.Enums.HardwareVersion.MBridge  => Bat2.Module.Model.Enums.HwVersion.MBridge,
+			       Repository.Models.Enums.HardwareVersion.DacsLw1  => Bat2.Module.Model.Enums.HwVersion.DacsLw1,
+			       Repository.Models.Enums.HardwareVersion.DacsAcs6 => Bat2.Module.Model.Enums.HwVersion.DacsAcs6,
 			       Repository.Models.Enums.HardwareVersion.Unknown  => throw new ArgumentOutOfRangeException(nameof(model)),
 			       _                                                => throw new NotSupportedException($"This model: {model} is not supported in BAT2 memory module!"),
 		       };
 	}
 
 	/// <summary>
-	/// Any module value outside the six named generations throws rather than mapping to Unknown.
+	/// Any module value outside the six module types throws rather than mapping to Unknown.
 	/// </summary>
 	public static Repository.Models.Enums.HardwareVersion MapFrom(this Bat2.Module.Model.Enums.HwVersion model)
 	{
 		return model switch
 		       {
-			       Bat2.Module.Model.Enums.HwVersion.Classic  => Repository.Models.Enums.HardwareVersion.Classic,
-			       Bat2.Module.Model.Enums.HwVersion.Classic2 => Repository.Models.Enums.HardwareVersion.Classic2,
-			       Bat2.Module.Model.Enums.HwVersion.Modular  => Repository.Models.Enums.HardwareVersion.Modular,
-			       Bat2.Module.Model.Enums.HwVersion.Level    => Repository.Models.Enums.HardwareVersion.Level,
-			       Bat2.Module.Model.Enums.HwVersion.Sense    => Repository.Models.Enums.HardwareVersion.Sense,
-			       Bat2.Module.Model.Enums.HwVersion.Mobile   => Repository.Models.Enums.HardwareVersion.Mobile,
+			       Bat2.Module.Model.Enums.HwVersion.NoModule => Repository.Models.Enums.HardwareVersion.NoModule,
+			       Bat2.Module.Model.Enums.HwVersion.Gsm      => Repository.Models.Enums.HardwareVersion.Gsm,
+			       Bat2.Module.Model.Enums.HwVersion.Modbus   => Repository.Models.Enums.HardwareVersion.Modbus,
+			       Bat2.Module.Model.Enums.HwVersion.MBridge  => Repository.Models.Enums.HardwareVersion.MBridge,
+			       Bat2.Module.Model.Enums.HwVersion.DacsLw1  => Repository.Models.Enums.HardwareVersion.DacsLw1,
+			       Bat2.Module.Model.Enums.HwVersion.DacsAcs6 => Repository.Models.Enums.HardwareVersion.DacsAcs6,
 			       _                                          => throw new ArgumentOutOfRangeException(nameof(model)),
 		       };
 	}

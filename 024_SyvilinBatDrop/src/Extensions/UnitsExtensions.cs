@@ -12,9 +12,15 @@ public static class UnitsExtensions
 	{
 		return model switch
 		       {
-			       Bat2.Module.Model.Enums.Unit.Gram     => WeightUnits.Gram,
-			       Bat2.Module.Model.Enums.Unit.Ounce    => WeightUnits.Ounce,
+			       Bat2.Module.Model.Enums.Unit.Kg       => WeightUnits.Gram,
+			       Bat2.Module.Model.Enums.Unit.Lb       => WeightUnits.Ounce,
 			       _                                     => throw new ArgumentOutOfRangeException(nameof(model)),
 		       };
 	}
+
+	/// <summary>
+	/// The unit's short name in the program's language: kg for metric, lb for imperial.
+	/// </summary>
+	public static string GetLocalizableName(this Bat2.Module.Model.Enums.Unit model) =>
+		model == Bat2.Module.Model.Enums.Unit.Lb ? Properties.Resources.Lb : Properties.Resources.Kg;
 }

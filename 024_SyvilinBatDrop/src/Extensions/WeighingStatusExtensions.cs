@@ -18,9 +18,9 @@ public static class WeighingStatusExtensions
 		// Both flags set at once is contradictory and throws instead of choosing one state.
 		return (running, waitingForStart) switch
 		       {
-			       (false, true)  => Repository.Models.Enums.WeighingStatus.WaitingForStart,
-			       (true, false)  => Repository.Models.Enums.WeighingStatus.Running,
-			       (false, false) => Repository.Models.Enums.WeighingStatus.Stopped,
+			       (false, true)  => Repository.Models.Enums.WeighingStatus.Waiting,
+			       (true, false)  => Repository.Models.Enums.WeighingStatus.Weighing,
+			       (false, false) => Repository.Models.Enums.WeighingStatus.Finished,
 			       _              => throw new ArgumentOutOfRangeException(nameof(model), "Unsupported variation of weighing status."),
 		       };
 	}

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Api.Common.Models;
 using Syvilin.Bat.Drop.Repository.Models.Bat2;
+using Histogram = Syvilin.Bat.Drop.Repository.Models.Bat2.Histogram;
 
 namespace Syvilin.Bat.Drop.Extensions;
 

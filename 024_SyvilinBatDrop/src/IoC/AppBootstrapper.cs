@@ -33,7 +33,7 @@ public sealed class AppBootstrapper : IDisposable
     [SuppressMessage("Maintainability", "CA1506:Avoid excessive class coupling", Justification = "<Ausstehend>")]
     public static void RegisterParts(IMutableDependencyResolver dependencyResolver)
     {
-        ArgumentNullException.ThrowIfNull(dependencyResolver);
+        if (dependencyResolver is null) throw new ArgumentNullException(nameof(dependencyResolver));
 
         // Kept in a static field so the private registration helpers can reach it; RegisterParts
         // must run before them.
@@ -101,7 +101,7 @@ public sealed class AppBootstrapper : IDisposable
 
         // Passing true here and false from Home selects a different download mode for the detail
         // view.
-        resolver.Register(() => new ScaleDetailViewModel(templatesVm, homeVm,
+        resolver.Register(() => new ViewModels.Home.ScaleDetailViewModel(templatesVm, homeVm,
             async () => { await Locator.Current.GetService<DownloadViewModel>()!.DownloadScaleDataAsync(true).ConfigureAwait(true); }));
     }
 

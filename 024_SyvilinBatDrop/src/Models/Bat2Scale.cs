@@ -1,5 +1,6 @@
 using Bat2.Module.Model;
 using Syvilin.Bat.Drop.Repository.Models.Bat2;
+using Flock = Bat2.Module.Model.Flock;
 
 namespace Syvilin.Bat.Drop.Models;
 

@@ -8,5 +8,6 @@ namespace Bat2.Module.Model.Enums
         Enter = 0,
         Leave = 1,
         Both = 2,
+        Disabled = 3,
     }
 }

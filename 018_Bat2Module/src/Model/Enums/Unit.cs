@@ -7,5 +7,6 @@ namespace Bat2.Module.Model.Enums
     {
         Kg = 0,
         Lb = 1,
+        Undefined = 2,
     }
 }

@@ -119,7 +119,7 @@ public class FeedbackViewModel : BaseViewModel
             };
             // The failure text is formatted with the contact address, so the user gets somewhere
             // else to send feedback.
-            var message = success ? Resources.FeedbackSend : string.Format(Resources.FeedbackFail, Settings.SettingsManager.ContactMail);
+            var message = success ? Resources.FeedbackSend : string.Format(Resources.FeedbackFail, Drop.Settings.SettingsManager.ContactMail);
 
             // The finally block always shows a result box, after either success or a caught
             // exception.

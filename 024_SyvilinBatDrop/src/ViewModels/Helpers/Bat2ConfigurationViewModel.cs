@@ -12,7 +12,6 @@ using Syvilin.Bat.Drop.Extensions;
 using Syvilin.Bat.Drop.Properties;
 using Syvilin.Bat.Drop.Repository.Models.Enums;
 using Syvilin.Bat.Drop.ViewModels.Helpers.Configuration;
-using Syvilin.Bat.Drop.ViewModels.Interfaces;
 
 namespace Syvilin.Bat.Drop.ViewModels.Helpers;
 

@@ -49,7 +49,7 @@ public class ScaleDetailViewModel : BaseViewModel
             return;
         }
 
-        await ShowDialogAsync(nameof(ExportStatisticsDialog)).ConfigureAwait(false);
+        await ShowDialogAsync(nameof(Views.Home.ExportStatisticsDialog)).ConfigureAwait(false);
     }
 
 
@@ -70,12 +70,12 @@ public class ScaleDetailViewModel : BaseViewModel
         // Only the cloned configuration is renamed; the scale's own configuration keeps its name.
         copyTemplate.Configuration.Name = newName;
         
-        if (copyTemplate.Configuration.Type == HardwareVersion.Undefined)
+        if (copyTemplate.Configuration.Type == HardwareVersion.Unknown)
         {
             // Resumes on the UI context because the template list and a message box are touched
             // afterwards.
             var selected = await SelectHwTypeMessageBox.ShowAsync(copyTemplate.Configuration.FirmwareVersion.MapVersion()).ConfigureAwait(true);
-            if (selected == HardwareVersion.Undefined)
+            if (selected == HardwareVersion.Unknown)
             {
                 // Cancelling the hardware type choice adds no template.
                 return;
@@ -94,7 +94,7 @@ public class ScaleDetailViewModel : BaseViewModel
     {
         // Any template whose name begins with the given name counts as taken, not only exact
         // matches.
-        var alreadyExist = templatesVm.Templates.Select(s => s.Configuration.Name).Where(w => w.StartsWith(name, StringComparison.InvariantCulture));
+        var alreadyExist = templatesVm.Templates.Select(s => s.Name).Where(w => w.StartsWith(name, StringComparison.InvariantCulture));
         var materializedAlreadyExist = alreadyExist as string[] ?? alreadyExist.ToArray();
         
         // With no name starting with this one, the original name is kept without a suffix.

@@ -51,7 +51,7 @@ public class AddTemplateDialogViewModel : Bat2TypeViewModel, INotifyDataErrorInf
         // Configuration must be assigned before SelectedFirmware. The firmware pipeline writes
         // FirmwareVersion only into a configuration that already exists.
         Configuration = new Bat2ConfigurationViewModel();
-        SelectedFirmware = Bat2.Module.Model.Enums.ConfigVersion.v1_60;
+        SelectedFirmware = Bat2.Module.Model.Enums.ConfigVersion.v16x;
     }
 
     /// <inheritdoc />

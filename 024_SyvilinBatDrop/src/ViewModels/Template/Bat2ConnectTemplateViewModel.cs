@@ -1,7 +1,6 @@
 using ReactiveUI;
 using Syvilin.Bat.Drop.Extensions;
 using Syvilin.Bat.Drop.Repository.Models.Enums;
-using Syvilin.Bat.Drop.ViewModels.Bat2Connect.Helpers;
 using Syvilin.Bat.Drop.ViewModels.Helpers;
 using Syvilin.Bat.Drop.ViewModels.Template.Bat2Connect;
 

@@ -32,7 +32,7 @@ public abstract class Bat2TypeViewModel : BaseViewModel
     private Bat2ConfigurationViewModel configuration;
 
     /// <summary>
-    /// Device types offered for firmware below v1_50.
+    /// Device types offered for firmware below v15x.
     /// </summary>
     private readonly IEnumerable<string> v1_1xDevices = new List<string>
     {
@@ -43,7 +43,7 @@ public abstract class Bat2TypeViewModel : BaseViewModel
     };
 
     /// <summary>
-    /// Device types offered for v1_50 and later.
+    /// Device types offered for v15x and later.
     /// </summary>
     private readonly IEnumerable<string> v1_5xDevices = new List<string>
     {
@@ -62,7 +62,7 @@ public abstract class Bat2TypeViewModel : BaseViewModel
         // Any unmatched string, null included, maps to Unknown.
         return i switch
         {
-            GsmType => HardwareVersion.Gateway,
+            GsmType => HardwareVersion.Gsm,
             ModbusType => HardwareVersion.Modbus,
             DacsLw1Type => HardwareVersion.DacsLw1,
             DacsACS6Type => HardwareVersion.DacsAcs6,
@@ -74,22 +74,22 @@ public abstract class Bat2TypeViewModel : BaseViewModel
 
     protected Bat2TypeViewModel()
     {
-        // Firmware is compared by enum number: v1_50 or higher gets the v1_5x list, anything lower
+        // Firmware is compared by enum number: v15x or higher gets the v1_5x list, anything lower
         // gets the v1_1x list.
         deviceTypes = this.WhenAnyValue(x => x.SelectedFirmware)
-            .Select((ConfigVersion f) => { return (int)f >= (int)ConfigVersion.v1_50 ? this.v1_5xDevices : this.v1_1xDevices; })
+            .Select((ConfigVersion f) => { return (int)f >= (int)ConfigVersion.v15x ? this.v1_5xDevices : this.v1_1xDevices; })
             .Do(
                 i =>
                 {
                     if (Configuration != null)
                     {
-                        // The firmware choice becomes the minor version. For example, v1_60 gives
+                        // The firmware choice becomes the minor version. For example, v16x gives
                         // Version 1.60, and any unlisted value gives 1.99.
                         int firmVer = SelectedFirmware switch
                         {
-                            ConfigVersion.v1_10 => 10,
-                            ConfigVersion.v1_50 => 50,
-                            ConfigVersion.v1_60 => 60,
+                            ConfigVersion.v11x => 10,
+                            ConfigVersion.v15x => 50,
+                            ConfigVersion.v16x => 60,
                             _ => 99
                         };
 
@@ -102,7 +102,7 @@ public abstract class Bat2TypeViewModel : BaseViewModel
 
         // Whenever the offered list changes, SelectedType is kept inside it. A null or missing
         // type falls back to the first entry; for example, DacsLw1Type becomes GsmType when
-        // switching from v1_10 to v1_60.
+        // switching from v11x to v16x.
         this.WhenAnyValue(x => x.DeviceTypes)
             .Where(x => x != null)
             .Do(

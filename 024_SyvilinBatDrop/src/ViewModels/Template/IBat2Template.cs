@@ -6,6 +6,8 @@ namespace Syvilin.Bat.Drop.ViewModels.Template;
 /// </summary>
 public interface IBat2Template
 {
+    string Name { get; set; }
+
     DateTimeOffset CreatedTimeStamp { get; set; }
 
     DateTimeOffset UpdatedTimeStamp { get; set; }

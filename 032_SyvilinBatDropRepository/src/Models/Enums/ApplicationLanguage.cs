@@ -9,6 +9,8 @@ namespace Syvilin.Bat.Drop.Repository.Models.Enums {
         English,
 
         [EnumMember(Value = "czech")]
-        Czech
+        Czech,
+        [EnumMember(Value = "german")]
+        DeDe
     }
 }

@@ -1,8 +1,9 @@
 namespace Syvilin.Bat.Drop.Repository.Models.Enums {
     /// <summary>
-    /// This is the only member, so default(Bat2ConnectVersion) is v1_11_0.
+    /// v1_11_0 is first, so default(Bat2ConnectVersion) is v1_11_0.
     /// </summary>
     public enum Bat2ConnectVersion {
-        v1_11_0
+        v1_11_0,
+        None
     }
 }

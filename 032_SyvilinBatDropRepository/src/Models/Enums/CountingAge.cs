@@ -9,6 +9,8 @@ namespace Syvilin.Bat.Drop.Repository.Models.Enums {
         Days,
 
         [EnumMember(Value = "weeks")]
-        Weeks
+        Weeks,
+        [EnumMember(Value = "weighing")]
+        Weighing
     }
 }

@@ -9,6 +9,12 @@ namespace Syvilin.Bat.Drop.Repository.Models.Enums {
         MBridge,
         DacsLw1,
         DacsAcs6,
-        Bat2Connect
+        Bat2Connect,
+        Unknown,
+        Bat1,
+        Bat1Db4,
+        Bat2,
+        Bat2Db8,
+        Bat2Wifi
     }
 }

@@ -7,6 +7,8 @@ namespace Syvilin.Bat.Drop.Repository.Models.Enums {
     /// </summary>
     public enum MovingAverage {
         [EnumMember(Value = "24hours")]
-        _24hours
+        _24hours,
+        [EnumMember(Value = "off")]
+        Off
     }
 }

@@ -12,6 +12,8 @@ namespace Syvilin.Bat.Drop.Repository.Models.Enums {
         AutomaticWithoutGain,
 
         [EnumMember(Value = "automatic_with_growth_curve")]
-        UseGrowthCurves
+        UseGrowthCurves,
+        [EnumMember(Value = "manual")]
+        Manual
     }
 }

@@ -15,7 +15,7 @@ public class ModbusViewModel : ReactiveObject, IChangable<ModbusViewModel>
         Address = 2;
         Speed = Speed.S9600;
         Parity = Parity.None;
-        Protocol = Protocol.Rtu;
+        Protocol = Protocol.ModbusRtu;
         ReplyDelay = 0;
         SilentInterval = 50;
     }

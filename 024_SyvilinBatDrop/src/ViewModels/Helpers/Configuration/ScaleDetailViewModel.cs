@@ -25,15 +25,15 @@ public class ScaleDetailViewModel : ReactiveObject, IChangable<ScaleDetailViewMo
     public ScaleDetailViewModel()
     {
         this.Units = Unit.Undefined;
-        this.AutoMode = AutoMode.On;
+        this.AutoMode = AutoMode.WithGain;
         this.JumpMode = JumpMode.Disabled;
-        this.Backlight = Backlight.Automatic;
+        this.Backlight = Backlight.Auto;
         this.Modbus = new ModbusViewModel();
         this.Gsm = new GsmViewModel();
         // Both gain commands ignore their parameter and only set AutoMode, so binding either one
         // raises the usual change notification.
-        this.UseAutomaticGainOnCommand = ReactiveCommand.Create<object>(_ => this.AutoMode = AutoMode.On);
-        this.UseAutomaticGainOffCommand = ReactiveCommand.Create<object>(_ => this.AutoMode = AutoMode.Off);
+        this.UseAutomaticGainOnCommand = ReactiveCommand.Create<object>(_ => this.AutoMode = AutoMode.WithGain);
+        this.UseAutomaticGainOffCommand = ReactiveCommand.Create<object>(_ => this.AutoMode = AutoMode.WithoutGain);
     }
     public Unit Units { get => this.units; set => this.RaiseAndSetIfChanged(ref this.units, value); }
     public AutoMode AutoMode { get => this.autoMode; set => this.RaiseAndSetIfChanged(ref this.autoMode, value); }

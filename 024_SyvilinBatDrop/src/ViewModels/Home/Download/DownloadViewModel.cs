@@ -17,6 +17,7 @@ using Bat2.Module.Connection;
 using Bat2.Module.Model;
 using Bat2Connect.Usb;
 using Bat2Connect.Usb.Models;
+using DynamicData;
 using ReactiveUI;
 using Sensors.Api.Models;
 using Splat;
@@ -28,6 +29,7 @@ using Syvilin.Bat.Drop.Repository.Models.Enums;
 using Syvilin.Bat.Drop.Settings;
 using Syvilin.Bat.Drop.ViewModels.Helpers;
 using Resources = Syvilin.Bat.Drop.Properties.Resources;
+using Flock = Bat2.Module.Model.Flock;
 
 namespace Syvilin.Bat.Drop.ViewModels.Home.Download;
 
@@ -135,7 +137,7 @@ public class DownloadViewModel : BaseViewModel, INotifyDataErrorInfo, IDisposabl
     }
 
     public IEnumerable<string> ExistingMemoryModuleScaleNames => homeViewModel.Devices
-        .Where(w => w.Configuration.Type != HardwareVersion.BAT2Connect).Select(s => s.Configuration.Name);
+        .Where(w => w.Configuration.Type != HardwareVersion.Bat2Connect).Select(s => s.Configuration.Name);
 
     #region Bat2Connect
 
@@ -183,7 +185,7 @@ public class DownloadViewModel : BaseViewModel, INotifyDataErrorInfo, IDisposabl
                         Target = platformStat.Target,
                         Sigma = platformStat.Sigma,
                         Cv = platformStat.Cv,
-                        Uniformity = (byte)Math.Round(platformStat.Uniformity, 0),
+                        Uniformity = (byte)Math.Round((double)platformStat.Uniformity, 0),
                         Histogram = values.CalculateHistogram()
                     }
                 }
@@ -310,7 +312,7 @@ public class DownloadViewModel : BaseViewModel, INotifyDataErrorInfo, IDisposabl
                 Bat2ConnectInfos = usbReader.GetBat2ConnectInfo(cancelTokenSource.Token);
                 SelectedBat2ConnectInfo = Bat2ConnectInfos.FirstOrDefault();
             }
-            else if (homeViewModel.SelectedDevice.Configuration.Type == HardwareVersion.BAT2Connect)
+            else if (homeViewModel.SelectedDevice.Configuration.Type == HardwareVersion.Bat2Connect)
             {
                 var bat2Scales = usbReader.GetBat2ConnectInfo(cancelTokenSource.Token);
                 // The stored identification number may have come from either the serial number or
@@ -652,7 +654,7 @@ public class DownloadViewModel : BaseViewModel, INotifyDataErrorInfo, IDisposabl
             newDevice.Configuration = new Bat2ConfigurationViewModel
             {
                 Name = NewScaleName,
-                Type = HardwareVersion.BAT2Connect,
+                Type = HardwareVersion.Bat2Connect,
                 IdentificationNumber = newScaleSerialNumber
             };
 
@@ -747,7 +749,6 @@ public class DownloadViewModel : BaseViewModel, INotifyDataErrorInfo, IDisposabl
         using var dialog = new FolderBrowserDialog()
         {
             Description = Resources.SelectBat2ConnectFolder,
-            UseDescriptionForTitle = true,
             ShowNewFolderButton = false
         };
         if (dialog.ShowDialog() == DialogResult.OK)

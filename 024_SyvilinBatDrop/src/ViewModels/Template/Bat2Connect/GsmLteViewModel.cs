@@ -40,7 +40,7 @@ public class GsmLteViewModel : ReactiveObject, INotifyDataErrorInfo, IChangable<
   public GsmLteViewModel()
   {
     SmsEnable = false;
-    SendingFrequency = SendingFrequency.SEND_EVERY_DAY;
+    SendingFrequency = SendingFrequency.Day;
     SendingTimeHour = 0;
     SendingTimeMinute = 0;
     // The list starts empty rather than null, because DeepClone and IsEqualTo enumerate it.

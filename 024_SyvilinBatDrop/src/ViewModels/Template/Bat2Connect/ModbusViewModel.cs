@@ -32,8 +32,8 @@ public class ModbusViewModel : ReactiveObject, IChangable<ModbusViewModel>, IClo
     Enable =false;
     Address = 2;
     BaudRate = ModbusSpeed.S9600;
-    Parity = ModbusParity.PARITY_NONE;
-    Protocol = ModbusProtocol.MODBUS_RTU;
+    Parity = ModbusParity.None;
+    Protocol = ModbusProtocol.Rtu;
     ReplyDelay = 50;
     SilentInterval = 0;
 

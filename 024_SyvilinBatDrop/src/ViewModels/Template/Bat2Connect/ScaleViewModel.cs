@@ -34,11 +34,11 @@ public class ScaleViewModel : ReactiveObject , IChangable<ScaleViewModel> , IClo
     public ScaleViewModel()
     {
         ScaleName = string.Empty;
-        Country = Country.UnitedStatesOfAmerica;
+        Country = Country.UnitedStates;
         Language = Language.English;
         UsePounds = false;
         UseUniformity = true;
-        DateFormat = DateFormat.MonthDayYear;
+        DateFormat = DateFormat.Slash_MMDDYYYY;
         Use12HoursFormat = false;
         DisplayTurnOff = 1;
         BacklightIntensity = 100;

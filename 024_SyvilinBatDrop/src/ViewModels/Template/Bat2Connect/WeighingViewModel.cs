@@ -78,13 +78,13 @@ public class WeighingViewModel : ReactiveObject, IChangable<WeighingViewModel>, 
         InitialWeightMale = 30;
         InitialWeightFemale = 30;
         CountingAge = CountingAge.Weighing;
-        FlockSex = Sex.Undefined;
+        FlockSex = Sex.Mixed;
         MovingAverage = MovingAverage.Off;
         UsingGrowthCurveId = 0;
         GrowthCurves = CurvesHelper.GetDefaultCurves();
-        WeighingMode = WeighingMode.Automatic;
+        WeighingMode = WeighingMode.AutomaticWithGain;
         InitialWeighingMode = WeighingMode.Manual;
-        FinalWeighingMode = WeighingMode.Automatic;
+        FinalWeighingMode = WeighingMode.AutomaticWithGain;
         WeighingTimeStart = 0;
         // If the time is counted in seconds from midnight, 86340 is 23 h 59 min (23 * 3600 + 59 *
         // 60).
@@ -93,7 +93,7 @@ public class WeighingViewModel : ReactiveObject, IChangable<WeighingViewModel>, 
         // IsCurveMode follows WeighingMode, so it is true only while the mode is Curve; at this
         // point it starts false because the mode was just set to Automatic.
         isCurveMode = this.WhenAnyValue(vm => vm.WeighingMode)
-            .Select(mode => mode == WeighingMode.Curve)
+            .Select(mode => mode == WeighingMode.UseGrowthCurves)
             .ToProperty(this, vm => vm.IsCurveMode);
         // The first default curve becomes the edited one; with no default curves, EditedCurve
         // stays null and AddPointCommand stays disabled.
@@ -316,7 +316,7 @@ public class WeighingViewModel : ReactiveObject, IChangable<WeighingViewModel>, 
     /// setting is read on each access.
     /// </summary>
     public static string WeightUnit =>
-        SettingsManager.GetGeneralSettings().DisplayUnits != Bat2.Module.Model.Enums.Unit.Imperial ? Resources.Kg : Resources.Lb;
+        SettingsManager.GetGeneralSettings().DisplayUnits != Bat2.Module.Model.Enums.Unit.Lb ? Resources.Kg : Resources.Lb;
 
 
     public CurveViewModel EditedCurve

@@ -84,7 +84,7 @@ namespace Syvilin.Bat.Drop.ViewModels.Template.Download
             set => this.RaiseAndSetIfChanged(ref this.downloadTemplateName, value);
         }
 
-        public IEnumerable<string> ExistingTemplatesNames => this.templatesVm.Templates.Select(s => s.Configuration.Name);
+        public IEnumerable<string> ExistingTemplatesNames => this.templatesVm.Templates.Select(s => s.Name);
 
         public bool HasErrors { get; set; }
 
@@ -126,10 +126,10 @@ namespace Syvilin.Bat.Drop.ViewModels.Template.Download
 
             // The user must choose a hardware type when the module reports none. Picking none
             // again abandons the download.
-            if (this.configuration.Type == HardwareVersion.None)
+            if (this.configuration.Type == HardwareVersion.Unknown)
             {
                 var newType = await SelectHwTypeMessageBox.ShowAsync(this.configuration.FirmwareVersion.MapVersion()).ConfigureAwait(true);
-                if (newType == HardwareVersion.None)
+                if (newType == HardwareVersion.Unknown)
                 {
                     return;
                 }
@@ -274,7 +274,7 @@ namespace Syvilin.Bat.Drop.ViewModels.Template.Download
 
             // Templates are matched by name, and the first match wins. The created timestamp is
             // kept, and only the updated one moves.
-            var update = this.templatesVm.Templates.FirstOrDefault(f => f.Configuration.Name == this.DownloadTemplateName);
+            var update = this.templatesVm.Templates.OfType<Bat2TemplateViewModel>().FirstOrDefault(f => f.Name == this.DownloadTemplateName);
             if (update == null)
             {
                 this.Log().Debug("Downloaded configuration: name for configuration is empty!");

@@ -23,7 +23,7 @@ namespace Syvilin.Bat.Drop.Views.Helpers.Bat2.Configuration
             // Any other DataContext type leaves the toggle at its XAML default.
             if (this.DataContext is Bat2ConfigurationViewModel context)
             {
-                this.useAutomaticGain.IsOn = context.Scale.AutoMode == global::Bat2.Module.Model.Enums.AutoMode.Dynamic;
+                this.useAutomaticGain.IsOn = context.Scale.AutoMode == global::Bat2.Module.Model.Enums.AutoMode.WithGain;
             }
         }
     }

@@ -3,6 +3,7 @@ using System.Numerics;
 using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Controls;
+using Syvilin.Bat.Drop.Extensions;
 using Syvilin.Bat.Drop.Settings;
 using Syvilin.Bat.Drop.ViewModels.Helpers;
 using Syvilin.Wpf.Localization;
@@ -88,7 +89,7 @@ namespace Syvilin.Bat.Drop.Views.Helpers.Bat2.Configuration
             double minimum = MinimumKilograms;
             double maximum = MaximumKilograms;
 
-            if (unit == Unit.Pounds)
+            if (unit == Unit.Lb)
             {
                 // Both bounds are doubled for pounds, for example 30 kg becomes a maximum of 60.
                 minimum *= 2;

@@ -14,7 +14,7 @@ public partial class AlgorithmView
         // Define string for displaing unit.
         this.InitializeComponent();
         // Falls back to kilograms when general settings are unavailable.
-        var unit = Settings.SettingsManager.GetGeneralSettings()?.DisplayUnits ?? global::Bat2.Module.Model.Enums.Unit.Kg;
+        var unit = Syvilin.Bat.Drop.Settings.SettingsManager.GetGeneralSettings()?.DisplayUnits ?? global::Bat2.Module.Model.Enums.Unit.Kg;
 
         this.calibrationValue.UnitString = (unit == global::Bat2.Module.Model.Enums.Unit.Kg)
             ? Properties.Resources.Kg : Properties.Resources.Lb;

@@ -12,13 +12,13 @@ public partial class FlockView : UserControl
         InitializeComponent();
 
         // Missing general settings fall back to kilograms.
-        var unit = SettingsManager.GetGeneralSettings()?.DisplayUnits ?? Unit.Si;
+        var unit = SettingsManager.GetGeneralSettings()?.DisplayUnits ?? Unit.Kg;
 
-        initialUndefined.UnitString = unit == Unit.Si ? Properties.Resources.Kg : Properties.Resources.Lb;
+        initialUndefined.UnitString = unit == Unit.Kg ? Properties.Resources.Kg : Properties.Resources.Lb;
 
         // Pound limits are the kilogram range converted: 0.03 kg ≈ 0.066 lb, 10 kg ≈ 22.046 lb.
-        initialUndefined.Minimum = unit == Unit.Si ? 0.03 : 0.066;
-        initialUndefined.Maximum = unit == Unit.Si ? 10.0 : 22.046;
+        initialUndefined.Minimum = unit == Unit.Kg ? 0.03 : 0.066;
+        initialUndefined.Maximum = unit == Unit.Kg ? 10.0 : 22.046;
         initialUndefined.Step = 0.01;
     }
 }

@@ -14,7 +14,7 @@ public partial class WeighingView
         // Define string for displaing unit.
         this.InitializeComponent();
         // Defaults to kilograms when general settings are unavailable.
-        var unit = Settings.SettingsManager.GetGeneralSettings()?.DisplayUnits ?? global::Bat2.Module.Model.Enums.Unit.Kg;
+        var unit = Syvilin.Bat.Drop.Settings.SettingsManager.GetGeneralSettings()?.DisplayUnits ?? global::Bat2.Module.Model.Enums.Unit.Kg;
 
         this.initialUndefined.UnitString = (unit == global::Bat2.Module.Model.Enums.Unit.Kg)
             ? Properties.Resources.Kg : Properties.Resources.Lb;
