@@ -171,7 +171,7 @@ namespace Syvilin.Tests
                 var pnputil = File.ReadAllText(Path.Combine(root, "standins", "pnputil.log"));
                 Assert.Contains("-i -a " + Path.Combine(target, "Drivers", "calvolor", "ftdiport.inf"), pnputil);
                 Assert.Contains("-i -a " + Path.Combine(target, "Drivers", "calvolor", "ftdibus.inf"), pnputil);
-                var updater = Settings.GetAutoUpdate().UpdateFile(new UpdateRegistry(UpdaterRegistryKey).Etag);
+                var updater = InstallUtil.Settings.GetAutoUpdate().UpdateFile(new UpdateRegistry(UpdaterRegistryKey).Etag);
                 Assert.Equal(updater, TaskPath());
                 Assert.Single(TaskService.Instance.FindTask(TaskName).Runs);
                 Assert.Contains("ApplicationNameSmall", File.ReadAllText(updater + ".config"));

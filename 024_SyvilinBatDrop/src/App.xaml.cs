@@ -162,8 +162,8 @@ public partial class App : IDisposable, IEnableLogger
                 }
                 catch (Exception e)
                 {
+                    // Rethrown on a pool thread this would end the program; the heartbeat is only left off.
                     this.Log().Error(e, "Heartbeat failed!");
-                    throw;
                 }
             });
 
@@ -257,9 +257,8 @@ public partial class App : IDisposable, IEnableLogger
 
     private async Task InstallMissingDriversAsync(CalvolorReport report, CalvolorManager manager)
     {
-        // Only CalvolorDrivers.Usb is ever added here. If the only trigger was the legacy driver,
-        // option stays empty and no install runs.
-        var option = default(CalvolorDrivers);
+        // The legacy driver is installed when it is missing, as IsDrivingMissing prompted for it.
+        var option = report.IsLegacyUsbDriverInstalled ? default(CalvolorDrivers) : CalvolorDrivers.UsbLegacy;
         if (report.IsCalvolorUsbDriverInstalled == false)
         {
             option |= CalvolorDrivers.Usb;
@@ -329,6 +328,7 @@ public partial class App : IDisposable, IEnableLogger
         // Ends the watcher loop, which then disposes both event handles.
         this.shutdownEvent?.Set();
         base.OnExit(e);
+        this.Dispose();
     }
 
     protected virtual void Dispose(bool disposing)
@@ -341,6 +341,7 @@ public partial class App : IDisposable, IEnableLogger
         this.shutdownEvent?.Dispose();
         this.startupEvent?.Dispose();
         this.heartbeat?.Dispose();
+        new AppBootstrapper().Dispose();
     }
 
     /// <inheritdoc />

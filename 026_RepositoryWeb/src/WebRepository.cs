@@ -25,10 +25,11 @@ namespace Repository.Web
 
         private void WebApi_ConnectivityStatusChanged(object sender, Communication.Contract.Wcf.DataContracts.WebApiConnectionInfo e)
         {
-            // Subscribing here means every successful login or token refresh re-adds the
-            // processors, and every lost login removes them.
+            // Every successful login or token refresh raises this event; the processors are removed
+            // first so they are attached once, and every lost login removes them.
             if (e.Logged.IsLogged())
             {
+                RemoveAllProcessing();
                 AddAllProcessing();
             }
             else

@@ -47,6 +47,15 @@ namespace Bat2ModbusScale
 
         public Scale this[byte address] => scales[address];
 
+        /// <summary>Takes the scale off the line: its address answers no more.</summary>
+        public void Unplug(byte address)
+        {
+            lock (scales)
+            {
+                scales.Remove(address);
+            }
+        }
+
         /// <summary>Resets every open connection, as a gateway losing its network does.</summary>
         public void DropConnections()
         {
@@ -104,7 +113,14 @@ namespace Bat2ModbusScale
                 while (true)
                 {
                     var request = Framing == Framing.Rtu ? ReadRtu(stream) : ReadAscii(stream);
-                    if (request == null || !scales.TryGetValue(request[0], out var scale))
+                    Scale scale = null;
+                    lock (scales)
+                    {
+                        if (request != null)
+                            scales.TryGetValue(request[0], out scale);
+                    }
+
+                    if (scale == null)
                     {
                         continue;
                     }

@@ -1,6 +1,8 @@
 // Stand-in for the FTDI D2XX driver's managed wrapper (not served here, and the driver is Windows
-// hardware): it reports no device attached, so every open fails and every I/O call answers
-// FT_DEVICE_NOT_OPENED. Only the members this project calls.
+// hardware). With the environment variable BAT2_SIMULATED_MODULE set it lists one device, the
+// simulated BAT2 memory module reader (SimulatedModule.cs); otherwise it reports no device attached,
+// so every open fails and every I/O call answers FT_DEVICE_NOT_OPENED. Only the members this project
+// calls.
 namespace FTD2XX_NET
 {
     public class CALVOLOR
@@ -50,74 +52,117 @@ namespace FTD2XX_NET
             public string Description;
         }
 
+        private SimulatedModule module;
+
         public bool IsOpen { get; protected set; }
+
+        private FT_STATUS Opened => module == null ? FT_STATUS.FT_DEVICE_NOT_OPENED : FT_STATUS.FT_OK;
 
         public FT_STATUS GetNumberOfDevices(ref uint devcount)
         {
-            devcount = 0;
+            devcount = SimulatedModule.IsAttached ? 1u : 0u;
             return FT_STATUS.FT_OK;
         }
 
-        public FT_STATUS GetDeviceList(FT_DEVICE_INFO_NODE[] devicelist) => FT_STATUS.FT_OK;
+        public FT_STATUS GetDeviceList(FT_DEVICE_INFO_NODE[] devicelist)
+        {
+            if (SimulatedModule.IsAttached && devicelist.Length > 0)
+            {
+                devicelist[0] = SimulatedModule.Node();
+            }
+            return FT_STATUS.FT_OK;
+        }
 
-        public FT_STATUS OpenByIndex(uint index) => FT_STATUS.FT_DEVICE_NOT_FOUND;
+        public FT_STATUS OpenByIndex(uint index) => Open(index == 0);
 
-        public FT_STATUS OpenByLocation(uint location) => FT_STATUS.FT_DEVICE_NOT_FOUND;
+        public FT_STATUS OpenByLocation(uint location) => Open(location == SimulatedModule.LocationId);
+
+        private FT_STATUS Open(bool found)
+        {
+            if (!found || !SimulatedModule.IsAttached)
+            {
+                return FT_STATUS.FT_DEVICE_NOT_FOUND;
+            }
+            module = new SimulatedModule(SimulatedModule.ImagePath);
+            IsOpen = true;
+            return FT_STATUS.FT_OK;
+        }
 
         public FT_STATUS Close()
         {
+            module = null;
             IsOpen = false;
             return FT_STATUS.FT_OK;
         }
 
         public FT_STATUS GetDescription(out string description)
         {
-            description = string.Empty;
-            return FT_STATUS.FT_DEVICE_NOT_OPENED;
+            description = module == null ? string.Empty : SimulatedModule.Description;
+            return Opened;
         }
 
         public FT_STATUS GetSerialNumber(out string serialNumber)
         {
-            serialNumber = string.Empty;
-            return FT_STATUS.FT_DEVICE_NOT_OPENED;
+            serialNumber = module == null ? string.Empty : SimulatedModule.SerialNumber;
+            return Opened;
         }
 
-        public FT_STATUS SetLatency(byte latency) => FT_STATUS.FT_DEVICE_NOT_OPENED;
+        public FT_STATUS SetLatency(byte latency) => Opened;
 
-        public FT_STATUS SetTimeouts(uint readTimeout, uint writeTimeout) => FT_STATUS.FT_DEVICE_NOT_OPENED;
+        public FT_STATUS SetTimeouts(uint readTimeout, uint writeTimeout) => Opened;
 
-        public FT_STATUS SetBitMode(byte mask, byte bitMode) => FT_STATUS.FT_DEVICE_NOT_OPENED;
+        public FT_STATUS SetBitMode(byte mask, byte bitMode)
+        {
+            if (module != null)
+            {
+                module.BitMode = bitMode;
+            }
+            return Opened;
+        }
 
-        public FT_STATUS SetBaudRate(uint baudRate) => FT_STATUS.FT_DEVICE_NOT_OPENED;
+        public FT_STATUS SetBaudRate(uint baudRate) => Opened;
 
-        public FT_STATUS SetDataCharacteristics(byte dataBits, byte stopBits, byte parity) => FT_STATUS.FT_DEVICE_NOT_OPENED;
+        public FT_STATUS SetDataCharacteristics(byte dataBits, byte stopBits, byte parity) => Opened;
 
-        public FT_STATUS SetFlowControl(ushort flowControl, byte xon, byte xoff) => FT_STATUS.FT_DEVICE_NOT_OPENED;
+        public FT_STATUS SetFlowControl(ushort flowControl, byte xon, byte xoff) => Opened;
 
-        public FT_STATUS SetDTR(bool enable) => FT_STATUS.FT_DEVICE_NOT_OPENED;
+        public FT_STATUS SetDTR(bool enable) => Opened;
 
-        public FT_STATUS SetRTS(bool enable) => FT_STATUS.FT_DEVICE_NOT_OPENED;
+        public FT_STATUS SetRTS(bool enable) => Opened;
 
-        public FT_STATUS SetBreak(bool enable) => FT_STATUS.FT_DEVICE_NOT_OPENED;
+        public FT_STATUS SetBreak(bool enable) => Opened;
 
-        public FT_STATUS Purge(uint purgeMask) => FT_STATUS.FT_DEVICE_NOT_OPENED;
+        public FT_STATUS Purge(uint purgeMask)
+        {
+            if (module != null && (purgeMask & (uint)FT_PURGE.FT_PURGE_RX) != 0)
+            {
+                module.PurgeReceived();
+            }
+            return Opened;
+        }
 
         public FT_STATUS GetRxBytesAvailable(ref uint rxQueue)
         {
-            rxQueue = 0;
-            return FT_STATUS.FT_DEVICE_NOT_OPENED;
+            rxQueue = module == null ? 0 : (uint)module.ReceivedCount;
+            return Opened;
         }
 
         public FT_STATUS Write(byte[] dataBuffer, int numBytesToWrite, ref uint numBytesWritten)
         {
             numBytesWritten = 0;
-            return FT_STATUS.FT_DEVICE_NOT_OPENED;
+            if (module == null)
+            {
+                return FT_STATUS.FT_DEVICE_NOT_OPENED;
+            }
+            module.Write(dataBuffer, numBytesToWrite);
+            numBytesWritten = (uint)numBytesToWrite;
+            return FT_STATUS.FT_OK;
         }
 
         public FT_STATUS Read(byte[] dataBuffer, uint numBytesToRead, ref uint numBytesRead)
         {
-            numBytesRead = 0;
-            return FT_STATUS.FT_DEVICE_NOT_OPENED;
+            numBytesRead = module == null ? 0 : (uint)module.Read(dataBuffer, (int)numBytesToRead);
+            return Opened;
         }
     }
 }

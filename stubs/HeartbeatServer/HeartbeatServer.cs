@@ -3,6 +3,8 @@
 // the Settings endpoint the BAT2 program's agent reads) and the newest update found
 // in the folder it is given (the file whose name carries the highest version, e.g. bat1_8.2.0.msi);
 // GET <base>/updates/<file> serves a file of that folder, with an ETag (304 on If-None-Match).
+// It also stands for the sensors API's statistics upload: POST <base>/stats with a bearer token keeps the JSON
+// body (Statistics, and a line of StatisticsFile when set) and answers 201; without a token 401.
 using System;
 using System.IO;
 using System.Linq;
@@ -30,6 +32,25 @@ namespace HeartbeatServer
         public string BaseAddress { get; }
 
         public int Heartbeats { get; private set; }
+
+        private readonly System.Collections.Generic.List<string> statistics = new System.Collections.Generic.List<string>();
+
+        /// <summary>
+        /// The statistics uploads received (JSON bodies), in order.
+        /// </summary>
+        public System.Collections.Generic.IReadOnlyList<string> Statistics
+        {
+            get
+            {
+                lock (statistics)
+                    return statistics.ToList();
+            }
+        }
+
+        /// <summary>
+        /// A file each statistics upload is appended to as one line.
+        /// </summary>
+        public string StatisticsFile { get; set; }
 
         public void Start()
         {
@@ -63,6 +84,27 @@ namespace HeartbeatServer
                     response.ContentType = "application/json";
                     response.AddHeader("ETag", ETag(body));
                     response.OutputStream.Write(body, 0, body.Length);
+                }
+                else if (context.Request.HttpMethod == "POST" && path == "stats")
+                {
+                    var authorization = context.Request.Headers["Authorization"] ?? string.Empty;
+                    if (!authorization.StartsWith("Bearer ", StringComparison.Ordinal) || authorization.Length == 7)
+                    {
+                        response.StatusCode = (int)HttpStatusCode.Unauthorized;
+                        return;
+                    }
+
+                    string body;
+                    using (var reader = new StreamReader(context.Request.InputStream, Encoding.UTF8))
+                        body = reader.ReadToEnd();
+                    lock (statistics)
+                    {
+                        statistics.Add(body);
+                        if (StatisticsFile != null)
+                            File.AppendAllText(StatisticsFile, body.Replace("\n", " ") + Environment.NewLine);
+                    }
+
+                    response.StatusCode = (int)HttpStatusCode.Created;
                 }
                 else if (context.Request.HttpMethod == "GET" && path.StartsWith("updates/", StringComparison.Ordinal)
                     && File.Exists(Path.Combine(updatesFolder, Path.GetFileName(path))))
@@ -113,13 +155,13 @@ namespace HeartbeatServer
     public static class Program
     {
         /// <summary>
-        /// HeartbeatServer.exe [port] [updates folder]: serves until Enter is pressed or the process ends.
+        /// HeartbeatServer.exe [port] [updates folder] [statistics file]: serves until Enter is pressed or the process ends.
         /// </summary>
         public static void Main(string[] args)
         {
             var port = args.Length > 0 ? int.Parse(args[0]) : 8765;
             var folder = Path.GetFullPath(args.Length > 1 ? args[1] : "updates");
-            using (var server = new Server(port, folder))
+            using (var server = new Server(port, folder) { StatisticsFile = Path.GetFullPath(args.Length > 2 ? args[2] : "statistics.jsonl") })
             {
                 server.Start();
                 Console.WriteLine($"Heartbeat server at {server.BaseAddress} serving updates from {folder}");

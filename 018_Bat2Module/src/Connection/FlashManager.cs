@@ -114,7 +114,7 @@ public class FlashManager : IFlashManager
         if (!atFlash.Connected())
             return false;
 
-        if (!atFlash.Write(0, data, size))
+        if (!atFlash.Write(0, data, size) || !atFlash.Flush())
             return false;
 
         // Verify write was successful

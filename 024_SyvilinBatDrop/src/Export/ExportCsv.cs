@@ -25,8 +25,8 @@ public class ExportCsv
 		using var sw = new StreamWriter(fileName);
 		// Invariant culture keeps decimal points fixed regardless of the user's locale; the
 		// delimiter is a semicolon by default.
-		using var csv = new CsvWriter(sw, CultureInfo.InvariantCulture, false);
-		csv.Context.Configuration.Delimiter = Delimiter;
+		// The delimiter goes in with the configuration: the writer reads it once, when it is built.
+		using var csv = new CsvWriter(sw, new CsvConfiguration(CultureInfo.InvariantCulture) { Delimiter = Delimiter });
 		// The class map decides which columns appear and their header text, so one writer serves
 		// every file layout.
 		csv.Context.RegisterClassMap(mapType);

@@ -802,5 +802,14 @@ namespace Syvilin.Bat.Drop.Properties {
                 return ResourceManager.GetString("Samples", resourceCulture);
             }
         }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The configuration could not be written to the memory module..
+        /// </summary>
+        public static string UploadConfigurationFail {
+            get {
+                return ResourceManager.GetString("UploadConfigurationFail", resourceCulture);
+            }
+        }
     }
 }

@@ -44,9 +44,9 @@ namespace Repository.Web.WebApi
         private readonly ConcurrentDictionary<string, Guid?> deviceMapping;
         private readonly IManagerSettings settingsManager;
 
-        private readonly StatsApi statsApi = new StatsApi();
-        private readonly DeviceApi deviceApi = new DeviceApi();
-        private readonly LocationApi locationApi = new LocationApi();
+        private readonly StatsApi statsApi = new StatsApi(new Configuration());
+        private readonly DeviceApi deviceApi = new DeviceApi(new Configuration());
+        private readonly LocationApi locationApi = new LocationApi(new Configuration());
 
         /// <summary>
         /// The timeout is in milliseconds: 120 * 1000 gives 120000, which is two minutes.
@@ -126,6 +126,10 @@ namespace Repository.Web.WebApi
             deviceApi.Configuration.BasePath = batApi.Value;
             deviceApi.Configuration.AccessToken = accessToken;
             deviceApi.Configuration.Timeout = ApiResponseTimeout;
+
+            locationApi.Configuration.BasePath = batApi.Value;
+            locationApi.Configuration.AccessToken = accessToken;
+            locationApi.Configuration.Timeout = ApiResponseTimeout;
         }
 
         public async Task<bool> SyncStatisticAsync(StatisticSample sample)

@@ -38,7 +38,7 @@ namespace ServiceCommon.ExternalConfiguration
         private readonly char delimiter;
         private readonly Encoding encoding = Encoding.UTF8;
         private readonly string decimalSeparator;
-        private readonly Logger logger = LogManager.GetCurrentClassLogger();
+        private readonly NLog.Logger logger = LogManager.GetCurrentClassLogger();
 
         #endregion
 

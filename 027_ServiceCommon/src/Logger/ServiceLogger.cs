@@ -21,6 +21,7 @@ namespace ServiceCommon.Logger
         private readonly string serviceName;
 
         public ServiceLogger(string name)
+            : base(name, System.Reflection.Assembly.GetEntryAssembly()?.GetName().Version)
         {
             serviceName = name;
             Settings.Path = AppFolders.Data;
@@ -51,7 +52,7 @@ namespace ServiceCommon.Logger
                     // the file log and never Sentry.
                     o.MinimumBreadcrumbLevel = LogLevel.Error;
                     o.MinimumEventLevel = LogLevel.Error;
-                    o.Dsn = new Sentry.Dsn(Settings.SentryDns);
+                    o.Dsn = Settings.SentryDns;
                     o.Environment = "production";
                     o.AddTag("pid", "${processid}");
                     o.AddTag("application", "${appName}");
@@ -67,7 +68,7 @@ namespace ServiceCommon.Logger
         protected override void RegisterRenderers()
         {
             LayoutRenderer.Register("appName", logEvent => serviceName);
-            LayoutRenderer.Register("osVersion", logEvent => SystemInfo.OsVersion);
+            LayoutRenderer.Register("osVersion", logEvent => Syvilin.Logging.SystemInfo.OsVersion);
             LayoutRenderer.Register("terminalId", logEvent => HwId.SystemId);
             base.RegisterRenderers();
         }

@@ -27,6 +27,7 @@ namespace Communication.DataSource.Modbus
     {
         readonly TimeSpan firstShortTimerMs = TimeSpan.FromSeconds(10);
         readonly TimeSpan readStatsTimerMs = TimeSpan.FromMinutes(15);
+        readonly TimeSpan readSamplesTimerMs = TimeSpan.FromMinutes(1);
         readonly IBat2ModbusRegisterRw registerDecoder;
         readonly IProcessQueue queue;
         readonly Guid terminalId;
@@ -550,16 +551,16 @@ namespace Communication.DataSource.Modbus
         }
 
         /// <summary>
-        /// Any unit other than g or kg falls back to grams.
+        /// The scale's unit (033 reads the weights in kg or lb); any other falls back to grams.
         /// </summary>
         static WeightUnits ConvertUnits(WeightUnit model)
         {
             switch (model)
             {
-                case WeightUnit.g:
-                    return WeightUnits.Grams;
-                case WeightUnit.kg:
+                case WeightUnit.Kg:
                     return WeightUnits.Kilograms;
+                case WeightUnit.Lb:
+                    return WeightUnits.Pounds;
                 default:
                     return WeightUnits.Grams;
             }
@@ -583,20 +584,26 @@ namespace Communication.DataSource.Modbus
                 return false;
             }
             OnCommunicationOkStatusChanged(true);
+            var newest = lastRead;
             foreach (var weight in registerDecoder.BirdWeights)
             {
                 weight.SensorUid = Id;
-                // Weights at or before lastRead are dropped as already delivered. lastRead is
-                // never advanced here, so the filter only uses the value given to the constructor.
+                // Weights at or before lastRead are dropped as already delivered.
                 if (IsNewWeight(weight))
                 {
                     DataRead(weight);
+                    if (!newest.HasValue || weight.TimeStamp > newest)
+                        newest = weight.TimeStamp;
                 }
                 else
                 {
                     logger.Debug(string.Format("Discard old sample : {0}", weight));
                 }
             }
+            // lastRead advances to the start of the newest weight's minute: the scale stamps weights to the
+            // minute (033 adds a decreasing millisecond count), so later weights of that minute still pass.
+            if (newest.HasValue)
+                lastRead = newest.Value.AddTicks(-(newest.Value.Ticks % TimeSpan.TicksPerMinute));
             return true;
         }
 
@@ -633,6 +640,12 @@ namespace Communication.DataSource.Modbus
         /// </summary>
         public void Activate()
         {
+            CreateRepeatableRequest<ModbusReadSamplesRequest>(
+                firstInterval: firstShortTimerMs,
+                getCommonInterval: () => readSamplesTimerMs,
+                priority: Priority.Low
+            );
+
             CreateRepeatableRequest<ModbusReadStatisticsRequest>(
                 firstInterval: firstShortTimerMs,
                 getCommonInterval: () => readStatsTimerMs,

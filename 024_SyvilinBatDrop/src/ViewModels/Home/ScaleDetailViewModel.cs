@@ -70,12 +70,12 @@ public class ScaleDetailViewModel : BaseViewModel
         // Only the cloned configuration is renamed; the scale's own configuration keeps its name.
         copyTemplate.Configuration.Name = newName;
         
-        if (copyTemplate.Configuration.Type == HardwareVersion.Unknown)
+        if (copyTemplate.Configuration.Type == HardwareVersion.NoModule)
         {
             // Resumes on the UI context because the template list and a message box are touched
             // afterwards.
             var selected = await SelectHwTypeMessageBox.ShowAsync(copyTemplate.Configuration.FirmwareVersion.MapVersion()).ConfigureAwait(true);
-            if (selected == HardwareVersion.Unknown)
+            if (selected == HardwareVersion.NoModule)
             {
                 // Cancelling the hardware type choice adds no template.
                 return;

@@ -100,6 +100,7 @@ public class AddTemplateBat2ConnectDialogViewModel : BaseViewModel, INotifyDataE
         var template = new Bat2ConnectTemplateViewModel
         {
             Name = NewTemplateName,
+            Version = FirmwareVersion,
             CreatedTimeStamp = now,
             UpdatedTimeStamp = now,
             Configuration = new ConfigurationViewModel()

@@ -59,7 +59,7 @@ public abstract class Bat2TypeViewModel : BaseViewModel
     /// <returns>Scale device type</returns>
     public static HardwareVersion MapTypeToHwVersion(string i)
     {
-        // Any unmatched string, null included, maps to Unknown.
+        // NoModule (the type dialog's cancel) maps to NoModule; any unmatched string, null included, maps to Unknown.
         return i switch
         {
             GsmType => HardwareVersion.Gsm,
@@ -68,6 +68,7 @@ public abstract class Bat2TypeViewModel : BaseViewModel
             DacsACS6Type => HardwareVersion.DacsAcs6,
             MBridgeType => HardwareVersion.MBridge,
             Bat2Connect => HardwareVersion.Bat2Connect,
+            NoModule => HardwareVersion.NoModule,
             _ => HardwareVersion.Unknown,
         };
     }

@@ -604,7 +604,7 @@ public class TemplatesViewModel : BaseViewModel
 
             // The configuration is mapped to the module format at write time, so any unsaved edits
             // are included.
-            flashManager.WriteConfigSection(template.Configuration.MapFrom());
+            var uploaded = flashManager.WriteConfigSection(template.Configuration.MapFrom());
 
             LogHost.Log(this).Info($"Template: {SelectedTemplate.Name}; upload to memory module: finished");
 
@@ -615,7 +615,7 @@ public class TemplatesViewModel : BaseViewModel
                 YesButtonText = Resources.Ok
             };
             await DropMessageBox.ShowAsync(Resources.UploadConfiguration,
-                Resources.UploadConfigurationOk,
+                uploaded ? Resources.UploadConfigurationOk : Resources.UploadConfigurationFail,
                 mss)
                 .ConfigureAwait(false);
         }

@@ -11,7 +11,7 @@ namespace ServiceCommon.Wcf.Modbus
     [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single, ConcurrencyMode = ConcurrencyMode.Single)]
     public class ModbusDiagnosticWcfService : SubscriptionManager<ICommunicationCallback>, ICommunication
     {
-        private readonly Logger logger = LogManager.GetCurrentClassLogger();
+        private readonly NLog.Logger logger = LogManager.GetCurrentClassLogger();
         private readonly ModbusWcfService modbusWcfService;
         private readonly Func<Settings.DeviceSettings.DeviceSettingsTree> getDevicesFunc;
 

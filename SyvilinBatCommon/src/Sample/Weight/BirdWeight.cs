@@ -8,6 +8,13 @@ namespace Syvilin.Bat.Common.Sample.Weight
     /// </summary>
     public class BirdWeight : TimeStampedSample
     {
+        /// <summary>
+        /// For serializers (WCF sends bird weights to the collector's GUI).
+        /// </summary>
+        public BirdWeight()
+        {
+        }
+
         public BirdWeight(double weight, DateTimeOffset timeStamp)
         {
             this.Value = weight;

@@ -622,7 +622,10 @@ public class DownloadViewModel : BaseViewModel, INotifyDataErrorInfo, IDisposabl
                 }
             }
 
-            origin = origin.OrderByDescending(o => o.TimeStamp).ToList();
+            // Reordered in place, newest first, so the stored list itself is sorted.
+            var sorted = origin.OrderByDescending(o => o.TimeStamp).ToList();
+            origin.Clear();
+            origin.AddRange(sorted);
         });
     }
 

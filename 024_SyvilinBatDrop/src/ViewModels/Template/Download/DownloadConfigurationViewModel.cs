@@ -126,10 +126,10 @@ namespace Syvilin.Bat.Drop.ViewModels.Template.Download
 
             // The user must choose a hardware type when the module reports none. Picking none
             // again abandons the download.
-            if (this.configuration.Type == HardwareVersion.Unknown)
+            if (this.configuration.Type == HardwareVersion.NoModule)
             {
                 var newType = await SelectHwTypeMessageBox.ShowAsync(this.configuration.FirmwareVersion.MapVersion()).ConfigureAwait(true);
-                if (newType == HardwareVersion.Unknown)
+                if (newType == HardwareVersion.NoModule)
                 {
                     return;
                 }

@@ -1,0 +1,21 @@
+using System;
+using Communication.Contract.Wcf.DataContracts;
+using Settings.DeviceSettings;
+
+namespace Settings
+{
+    public interface IManagerSettings
+    {
+        /// <summary>
+        /// The configured devices, read again from the file when <paramref name="reload"/> is set.
+        /// </summary>
+        DeviceSettingsTree LoadDevices(bool reload);
+
+        void SaveConnection(WebApiConnectionInfo connection);
+
+        /// <summary>
+        /// Records a device's synchronization with the cloud (a null name keeps the name); false for an unknown uid.
+        /// </summary>
+        bool UpdateDevice(string uid, string name, DateTime synchronized, Guid? guid);
+    }
+}
