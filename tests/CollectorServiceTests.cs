@@ -33,6 +33,7 @@ using Syvilin.Bat.Modbus.Common.Parameters;
 using Syvilin.HardwareId;
 using Utilities.Timer;
 using Xunit;
+using Flock = Syvilin.Bat.Modbus.Bat2Scale.Registers.Types.Flock;
 
 namespace Syvilin.Tests
 {

@@ -31,7 +31,11 @@ namespace Syvilin.Bat.Collector.Core.Service_References
 
         protected void Init()
         {
-            this.factory = new DuplexChannelFactory<T>(this.callbacks, ServiceNetPipeBindingConstants.NetPipeBinding, this.address);
+            // A net.tcp address takes TCP without security (named pipes can't be reached under Mono).
+            var binding = this.address.StartsWith("net.tcp:", StringComparison.OrdinalIgnoreCase)
+                ? new NetTcpBinding(SecurityMode.None)
+                : ServiceNetPipeBindingConstants.NetPipeBinding;
+            this.factory = new DuplexChannelFactory<T>(this.callbacks, binding, this.address);
             this.factory.AddGenericResolver<T>();
             this.Channel = this.factory.CreateChannel();
         }

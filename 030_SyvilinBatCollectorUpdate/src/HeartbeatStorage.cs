@@ -18,6 +18,6 @@ namespace Syvilin.Bat.Collector.Update
 
         public string ETag { get; set; }
 
-        public Heartbeat.HeartbeatInfo Heartbeat { get; set; }
+        public global::Heartbeat.HeartbeatInfo Heartbeat { get; set; }
     }
 }

@@ -3,9 +3,9 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using AutoUpdate;
+using Syvilin.AutoUpdate;
 using NLog;
-using Utilities.Process;
+using Syvilin.AutoUpdate.Process;
 
 namespace Syvilin.Bat.Collector.Update
 {
@@ -13,11 +13,17 @@ namespace Syvilin.Bat.Collector.Update
     {
         private const string AppName = "BAT Collector";
         private const string GuiProcessName = "Syvilin.Bat.Collector";
-        private const string ServiceDisplayName = "ModbusSensorsService";
+        // The service's key (ModbusSensorsService.Name), which UpdateService matches against ServiceName.
+        private const string ServiceName = "ModbusSensorsService";
         private const string ServiceFileName = "ModbusSensors.Service.exe";
 
         private static readonly Logger logger = LogManager.GetCurrentClassLogger();
-        private static readonly AutoUpdateInstaller autoUpdateInstaller = new AutoUpdateInstaller("Syvilin.Bat.Collector.Update.exe");
+        private static readonly Installer autoUpdateInstaller = new Installer("Syvilin.Bat.Collector.Update.exe", "Syvilin.Bat.Collector.Update.Setup.exe", "Syvilin.Bat.Collector.Update.Setup.Offline.exe");
+
+        /// <summary>
+        /// Where the updater's setup is downloaded from; SYVILIN_COLLECTOR_UPDATES points it elsewhere (e.g. at this machine).
+        /// </summary>
+        private static string UpdateStore => Environment.GetEnvironmentVariable("SYVILIN_COLLECTOR_UPDATES") ?? "https://updates.example/download/";
 
         static void Main(string[] args)
         {
@@ -26,7 +32,7 @@ namespace Syvilin.Bat.Collector.Update
             logger.Info("Start auto-update application.");
 
             RemovePreviousAutoUpdate(args?.FirstOrDefault());
-            if (autoUpdateInstaller.Update(out var path, out var parameters, "https://updates.example/download/Update.setup.exe"))
+            if (autoUpdateInstaller.Update(out var path, out var parameters, UpdateStore + "Update.setup.exe"))
             {
                 logger.Info("Start new process with updated version of auto-update application.");
                 System.Diagnostics.Process.Start(autoUpdateInstaller.UpdateFile(path), parameters);
@@ -47,7 +53,7 @@ namespace Syvilin.Bat.Collector.Update
                 InstallApplicationProperties appProperties = ProcessUtility.GetInstallApplicationProperties(AppName);
                 string serviceFile = appProperties != null ? Path.Combine(appProperties.InstallLocation, ServiceFileName) : ServiceFileName;
 
-                var heartbeat = new UpdateHeartbeat(appProperties, GuiProcessName, ServiceDisplayName, serviceFile);
+                var heartbeat = new UpdateHeartbeat(appProperties, GuiProcessName, ServiceName, serviceFile);
                 await heartbeat.RunUpdateHeartbeatAsync();
             }
             catch (Exception exception)

@@ -2,13 +2,17 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
+using NLog;
 using Sensors.Api.Models;
 using Settings;
 using Settings.Core;
 using Settings.Core.Repository;
 using OSInfo = Sensors.Api.Models.OSInfo;
 using AppInfo = Sensors.Api.Models.AppInfo;
-using Utilities.Process;
+using Syvilin.AutoUpdate;
+using Syvilin.AutoUpdate.Process;
+using Syvilin.AutoUpdate.Schema;
+using Syvilin.Heartbeat.Client;
 using Syvilin.Bat.Collector.Update.Update;
 
 namespace Syvilin.Bat.Collector.Update
@@ -18,9 +22,11 @@ namespace Syvilin.Bat.Collector.Update
         private const string UPDATE_FILE = "bat_collector_update.msi";
         private const string UPDATE_DIRECTORY = "UpdateFile";
 
+        private static readonly Logger logger = LogManager.GetCurrentClassLogger();
+
         private readonly JsonCoreEngine<HeartbeatSettings> heartbeatStorage;
         private readonly IManagerSettings managerSettings;
-        private readonly IHeartbeatClient heartbeatClient;
+        private readonly IProvider heartbeatClient;
 
         private readonly IUpdateProcess updateProcess;
         private readonly IUpdateService updateService;
@@ -30,8 +36,8 @@ namespace Syvilin.Bat.Collector.Update
         public UpdateHeartbeat(InstallApplicationProperties appInfo, string guiProcessName, string serviceDisplayName, string serviceFileName) : this(
             new HeartbeatStorage(),
             new ManagerSettings(),
-            new HeartbeatClient(),
-            new UpdateProcess(new AutoUpdate.AutoUpdateRegistry(@"Software\Syvilin\BAT Collector"), appInfo, guiProcessName),
+            new Provider(),
+            new UpdateProcess(new UpdateRegistry(@"Software\Syvilin\BAT Collector"), appInfo, guiProcessName),
             new UpdateService(serviceDisplayName, serviceFileName)
             )
         {
@@ -40,7 +46,7 @@ namespace Syvilin.Bat.Collector.Update
         public UpdateHeartbeat(
             JsonCoreEngine<HeartbeatSettings> heartbeatStorage,
             IManagerSettings managerSettings,
-            IHeartbeatClient heartbeatClient,
+            IProvider heartbeatClient,
             IUpdateProcess updateProcess,
             IUpdateService updateService)
         {
@@ -55,19 +61,37 @@ namespace Syvilin.Bat.Collector.Update
 
         public async Task RunUpdateHeartbeatAsync()
         {
-            var heartbeatResult = await heartbeatClient.SendHeartbeatAsync(heartbeatUrl, GetUserInfo());
-            if (heartbeatResult != null)
+            try
             {
-                UpdateEndpoints(heartbeatResult.Heartbeat?.Endpoints);
-                await UpdateApplicationAsync(heartbeatResult.Heartbeat?.UpdateInfo);
+                var heartbeatResult = await heartbeatClient.SendAsync(heartbeatUrl, GetUserInfo());
+                if (heartbeatResult != null)
+                {
+                    // An answer with the saved answer's ETag holds the endpoints that were kept then.
+                    if (heartbeatResult.ETag != heartbeatStorage.Load()?.ETag)
+                    {
+                        UpdateEndpoints(heartbeatResult.Heartbeat?.Endpoints);
+                    }
 
-                heartbeatStorage.Save(heartbeatResult);
+                    await UpdateApplicationAsync(heartbeatResult.Heartbeat?.UpdateInfo);
+
+                    heartbeatStorage.Save(new HeartbeatSettings
+                    {
+                        TimeStamp = DateTimeOffset.Now,
+                        ETag = heartbeatResult.ETag,
+                        Heartbeat = heartbeatResult.Heartbeat
+                    });
+                }
+            }
+            catch (Exception exception)
+            {
+                // The heartbeat client and the update process throw on failures; the service is started all the same.
+                logger.Error(exception, "Heartbeat or update failed.");
             }
 
             updateService.Start();
         }
 
-        private void UpdateEndpoints(Heartbeat.Endpoint[] endpoints)
+        private void UpdateEndpoints(global::Heartbeat.Endpoint[] endpoints)
         {
             if (endpoints != null && endpoints.Any() && managerSettings.UpdateEndpoints(endpoints.ToList()))
             {
@@ -75,7 +99,7 @@ namespace Syvilin.Bat.Collector.Update
             }
         }
 
-        private async Task UpdateApplicationAsync(Heartbeat.UpdateInfo updateInfo)
+        private async Task UpdateApplicationAsync(global::Heartbeat.UpdateInfo updateInfo)
         {
             if (IsValidUpdate(updateInfo) && 
                 !updateProcess.ApplicationIsLatestVersion(updateInfo.Version) && 
@@ -90,7 +114,7 @@ namespace Syvilin.Bat.Collector.Update
             }
         }
 
-        private static bool IsValidUpdate(Heartbeat.UpdateInfo updateInfo)
+        private static bool IsValidUpdate(global::Heartbeat.UpdateInfo updateInfo)
         {
             return updateInfo != null && !string.IsNullOrEmpty(updateInfo.Version) && !string.IsNullOrEmpty(updateInfo.Address);
         }
@@ -118,7 +142,7 @@ namespace Syvilin.Bat.Collector.Update
             };
         }
 
-        private async Task<FileInfo> GetUpdateFileAsync(Heartbeat.UpdateInfo updateInfo)
+        private async Task<FileInfo> GetUpdateFileAsync(global::Heartbeat.UpdateInfo updateInfo)
         {
             string updateFileName = GetUpdateFilePath(updateInfo.Address);
             return updateProcess.UpdateFileIsLatestVersion(updateInfo.Version, updateFileName) ? new FileInfo(updateFileName) : await heartbeatClient.FetchUpdateAsync(updateInfo.Address, updateFileName);

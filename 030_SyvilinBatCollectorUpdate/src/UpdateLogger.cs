@@ -15,6 +15,7 @@ namespace Syvilin.Bat.Collector.Update
         private readonly string name;
 
         public UpdateLogger(string name)
+            : base(name, System.Reflection.Assembly.GetEntryAssembly()?.GetName().Version)
         {
             this.name = name;
             Settings.Path = global::Settings.Core.AppFolders.Data;
@@ -39,7 +40,7 @@ namespace Syvilin.Bat.Collector.Update
                 o.BreadcrumbLayout = "${message}";
                 o.MinimumBreadcrumbLevel = LogLevel.Error;
                 o.MinimumEventLevel = LogLevel.Error;
-                o.Dsn = new Dsn(this.Settings.SentryDns);
+                o.Dsn = this.Settings.SentryDns;
                 o.Environment = "production";
                 o.AddTag("pid", "${processid}");
                 o.AddTag("application", "${appName}");

@@ -65,6 +65,23 @@ namespace Settings
                 return true;
             }
         }
+
+        public string HeartbeatUrl => Settings.HeartbeatUrl;
+
+        public SystemInfo SystemInfo { get; } = new SystemInfo();
+
+        public bool UpdateEndpoints(List<Heartbeat.Endpoint> endpoints)
+        {
+            lock (storage)
+            {
+                if (endpoints.Select(e => (e.Type, e.Address)).SequenceEqual(Settings.Endpoints.Select(e => (e.Type, e.Address))))
+                    return false;
+                Settings.Endpoints = endpoints;
+                Settings.HeartbeatUrl = endpoints.FirstOrDefault(e => e.Type == Heartbeat.EndpointType.Heartbeat)?.Address ?? Settings.HeartbeatUrl;
+                storage.Save(Settings);
+                return true;
+            }
+        }
     }
 
     public class SettingsTree

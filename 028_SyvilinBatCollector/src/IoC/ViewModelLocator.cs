@@ -7,9 +7,8 @@ namespace Syvilin.Bat.Collector.IoC
 	using Repository.Sensor;
 	using Service_References.Modbus;
 	using Service_References.WebApi;
-	using Syvilin.Bat.Modbus.Common.Devices;
+	using Syvilin.Bat.Modbus.Common;
 	using ViewModels;
-	using ViewModels.Card;
 	using ViewModels.Cloud;
 	using ViewModels.Dialogs;
 	using ViewModels.Feedback;
@@ -25,12 +24,14 @@ namespace Syvilin.Bat.Collector.IoC
 	using Syvilin.Bat.Collector.Models.Watcher;
 	using Syvilin.Bat.Collector.ViewModels.Services;
 	using Syvilin.Bat.Collector.Views.Dialogs;
+	using Syvilin.Wpf.Controls.Models;
+	using Syvilin.Wpf.Controls.Models.Card;
 	using Syvilin.Wpf.Controls.Models.Navigation;
 	using Syvilin.Wpf.Controls.Models.Page;
 	using Syvilin.Wpf.Controls.ViewModels;
 	using Syvilin.Wpf.Controls.ViewModels.Card;
 	using Syvilin.Wpf.Controls.ViewModels.Navigation;
-	using Syvilin.Wpf.Resources.StockIcons;
+	using Syvilin.Wpf.StockIcons;
 	using Properties;
 	using Settings;
 	using Settings.Core;
@@ -455,7 +456,7 @@ namespace Syvilin.Bat.Collector.IoC
 				// login started from any other page leaves navigation unchanged.
 				if ( vm.CurrentPageViewModel.DetailPage.Source == this.cloudModel.LoginContent && vm.CanGoBack )
 				{
-					vm.GoBackCommand.Execute( null );
+					( (System.Windows.Input.ICommand)vm.GoBackCommand ).Execute( null );
 				}
 			};
 		}
@@ -466,7 +467,7 @@ namespace Syvilin.Bat.Collector.IoC
 			{
 				var dict = new Dictionary<string, object>
 				{
-					{ "icon", StockIcon.None },
+					{ "icon", PackIconStockIconsKind.FARCloud },
 					{ "title", "BAT Cloud" },
 					{
 						"switchToDetailAction",
@@ -477,7 +478,7 @@ namespace Syvilin.Bat.Collector.IoC
 				// The card always starts in the logged-out warning state. Later state changes come
 				// from elsewhere.
 				cardBaseViewModel.Status = "You are not logged in";
-				cardBaseViewModel.StateIcon = StockIcon.Unknown;
+				cardBaseViewModel.StateIcon = PackIconStockIconsKind.FARCloud;
 				cardBaseViewModel.Flag = CardState.Warning;
 
 				return cardBaseViewModel;
@@ -490,12 +491,12 @@ namespace Syvilin.Bat.Collector.IoC
 			{
 				var dict = new Dictionary<string, object>
 				{
-					{ "icon", StockIcon.None },
+					{ "icon", PackIconStockIconsKind.FARCloud },
 					{ "title", "Data availability" },
 					{ "switchToDetailAction", null }
 				};
 				var cardBaseViewModel = ContainerLocator.Resolve<CardSmallViewModel>( dict );
-				cardBaseViewModel.StateIcon = StockIcon.None;
+				cardBaseViewModel.StateIcon = PackIconStockIconsKind.FARCloud;
 				cardBaseViewModel.Flag = CardState.Neutral;
 				cardBaseViewModel.Status = Resources.NotImplementedFunction;
 
@@ -509,12 +510,12 @@ namespace Syvilin.Bat.Collector.IoC
 			{
 				var dict = new Dictionary<string, object>
 				{
-					{ "icon", StockIcon.None },
+					{ "icon", PackIconStockIconsKind.FARCloud },
 					{ "title", "Activity" },
 					{ "switchToDetailAction", null }
 				};
 				var cardBaseViewModel = ContainerLocator.Resolve<CardSmallViewModel>( dict );
-				cardBaseViewModel.StateIcon = StockIcon.None;
+				cardBaseViewModel.StateIcon = PackIconStockIconsKind.FARCloud;
 				cardBaseViewModel.Flag = CardState.Neutral;
 				cardBaseViewModel.Status = Resources.NotImplementedFunction;
 
@@ -528,7 +529,7 @@ namespace Syvilin.Bat.Collector.IoC
 			{
 				var dict = new Dictionary<string, object>
 				{
-					{ "icon", StockIcon.None },
+					{ "icon", PackIconStockIconsKind.FARCloud },
 					{ "title", "Settings" },
 					{
 						"switchToDetailAction",
@@ -537,7 +538,7 @@ namespace Syvilin.Bat.Collector.IoC
 					}
 				};
 				var cardBaseViewModel = ContainerLocator.Resolve<CardSmallViewModel>( dict );
-				cardBaseViewModel.StateIcon = StockIcon.Information;
+				cardBaseViewModel.StateIcon = PackIconStockIconsKind.MetroCheck;
 				cardBaseViewModel.Flag = CardState.Normal;
 				cardBaseViewModel.Status = "Everything is set properly";
 
@@ -569,15 +570,15 @@ namespace Syvilin.Bat.Collector.IoC
 			{
 				var dict = new Dictionary<string, object>
 				{
-					{ "icon", StockIcon.None },
+					{ "icon", PackIconStockIconsKind.MiscellaneousDrawing },
 					{ "title", string.Empty },
-					{ "switchToDetailAction", this.CreateActionForDisplaySubContent( 
+					{ "switchToDetailAction", CreateActionForDisplaySubContent( 
 						this.feedbackModel.DetailFeedbackContent, this.feedbackModel.DetailPositiveFeedbackBarMenu) }
 				};
 
 				var cardBaseViewModel = ContainerLocator.Resolve<CardSmallViewModel>( dict );
 				cardBaseViewModel.Status = string.Empty;
-				cardBaseViewModel.Icon = StockIcon.Happy;
+				cardBaseViewModel.Icon = PackIconStockIconsKind.MetroCheck;
 				cardBaseViewModel.Flag = CardState.Normal;
 
 				return cardBaseViewModel;
@@ -590,15 +591,15 @@ namespace Syvilin.Bat.Collector.IoC
 			{
 				var dict = new Dictionary<string, object>
 				{
-					{ "icon", StockIcon.None },
+					{ "icon", PackIconStockIconsKind.MiscellaneousDrawing },
 					{ "title", string.Empty },
-					{ "switchToDetailAction", this.CreateActionForDisplaySubContent(
+					{ "switchToDetailAction", CreateActionForDisplaySubContent(
 						this.feedbackModel.DetailFeedbackContent, this.feedbackModel.DetailNegativeFeedbackBarMenu) }
 				};
 
 				var cardBaseViewModel = ContainerLocator.Resolve<CardSmallViewModel>( dict );
 				cardBaseViewModel.Status = string.Empty;
-				cardBaseViewModel.Icon = StockIcon.Sad;
+				cardBaseViewModel.Icon = PackIconStockIconsKind.MiscellaneousDrawing;
 				cardBaseViewModel.Flag = CardState.Warning;
 
 				return cardBaseViewModel;
@@ -647,9 +648,8 @@ namespace Syvilin.Bat.Collector.IoC
 
 		private FeedbackType GetFeedbackType()
 		{
-			// Each call resolves a fresh main window view model through the MainWindowViewModel
-			// getter, which also builds a new login dialog and page list.
-			var vm = this.MainWindowViewModel;
+			// The main window's own view model (one instance), whose current page is the one shown.
+			var vm = ContainerLocator.Resolve<MainWindowViewModel>();
 
 			var barMenu = vm.CurrentPageViewModel.BarMenu;
 
@@ -734,7 +734,7 @@ namespace Syvilin.Bat.Collector.IoC
 				{
 					if ( vm.CanGoBack )
 					{
-						vm.GoBackCommand.Execute( null );
+						( (System.Windows.Input.ICommand)vm.GoBackCommand ).Execute( null );
 					}
 
 					repetition--;

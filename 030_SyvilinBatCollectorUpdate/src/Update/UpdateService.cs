@@ -5,7 +5,7 @@ using System.ServiceProcess;
 using System.Threading;
 using NLog;
 using ServiceUtil;
-using Utilities.Process;
+using Syvilin.AutoUpdate.Process;
 using Syvilin.Bat.Collector.Core.Service_References.ModbusConnection;
 
 namespace Syvilin.Bat.Collector.Update.Update
@@ -34,6 +34,13 @@ namespace Syvilin.Bat.Collector.Update.Update
         /// RestartService.
         /// </summary>
         private int restartNumber = 1;
+
+        /// <summary>
+        /// The service's diagnostics endpoint; SYVILIN_COLLECTOR_DIAGNOSTIC_ADDRESS names another (a net.tcp address
+        /// where named pipes can't be reached, as under Mono).
+        /// </summary>
+        private static string DiagnosticAddress => Environment.GetEnvironmentVariable("SYVILIN_COLLECTOR_DIAGNOSTIC_ADDRESS")
+            ?? Communication.Contract.Wcf.BindingConstants.ServiceNetPipeBindingConstants.ModbusPipeDiagnosticAddress;
 
         public UpdateService(string serviceDisplayName, string serviceFileName)
         {
@@ -138,7 +145,7 @@ namespace Syvilin.Bat.Collector.Update.Update
                 var callbackHandler = new DiagnosticSetup();
                 using (var client = new ModbusDiagnosticWcfClient(
                     callbackHandler,
-                    Communication.Contract.Wcf.BindingConstants.ServiceNetPipeBindingConstants.ModbusPipeDiagnosticAddress,
+                    DiagnosticAddress,
                     null))
                 {
                     client.Subscribe();

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Communication.Contract.Wcf.DataContracts;
 using Communication.Contract.Wcf.DataContracts.Device.Configuration.Enums;
+using Syvilin.Bat.Modbus.Common.Parameters;
 using Syvilin.Bat.Collector.Models;
 using Syvilin.Bat.Collector.ViewModels.Sensor;
 using Syvilin.Bat.Common;

@@ -114,7 +114,7 @@ namespace Syvilin.Bat.Collector.ViewModels.Feedback
 
         private void UpdateCanSendFeedback()
         {
-            ((RelayCommand)SendFeedbackCommand).RaiseCanExecuteChanged();
+            ((RelayCommand)SendFeedbackCommand).RefreshCanExecuteChanged();
         }
 
         /// <summary>

@@ -53,6 +53,8 @@ namespace Syvilin.Bat.Collector.ViewModels.Sensor
             private set => SetProperty(ref detail, value);
         }
 
+        public SensorDetailFilterViewModel Filter => filterVm;
+
         public ObservableCollection<SensorDataViewModel> FilteredData
         {
             get => filteredData;

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Syvilin.Bat.Modbus.Common.Parameters;
 
 namespace Settings.DataSourceSettings.Modbus
@@ -13,5 +14,10 @@ namespace Settings.DataSourceSettings.Modbus
             ReplyDelay = 1000,
             Repetitions = 2
         };
+
+        /// <summary>
+        /// Names for the scales' uids, the GUI's add-sensor page names a new sensor by them.
+        /// </summary>
+        public Dictionary<string, string> UidMapping { get; set; }
     }
 }

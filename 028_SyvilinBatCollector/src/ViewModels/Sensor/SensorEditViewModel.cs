@@ -1,0 +1,76 @@
+using System;
+using System.Windows.Input;
+using Syvilin.Bat.Collector.Repository.Sensor;
+using Syvilin.Bat.Collector.Service_References.Modbus;
+using Syvilin.Wpf.Commands;
+using Syvilin.Wpf.Controls.ViewModels;
+
+namespace Syvilin.Bat.Collector.ViewModels.Sensor
+{
+    /// <summary>
+    /// Renames the selected sensor (a BAT2 Modbus scale through the service) or removes it.
+    /// </summary>
+    public class SensorEditViewModel : ErrorValidationViewModel
+    {
+        private readonly Action closeAction;
+        private readonly Action goToSectionMenuAction;
+        private readonly SensorValidator validator;
+        private readonly IModbusCommands deviceCommands;
+        private readonly ISensorDataRepository repository;
+        private string name;
+        private ICommand saveCommand;
+        private ICommand deleteCommand;
+        private ICommand cancelCommand;
+
+        public SensorEditViewModel(Action closeAction, Action goToSectionMenuAction, SensorsViewModel sensorsVm,
+            SensorValidator validator, IModbusCommands deviceCommands, ISensorDataRepository repository)
+        {
+            this.closeAction = closeAction;
+            this.goToSectionMenuAction = goToSectionMenuAction;
+            this.validator = validator;
+            this.deviceCommands = deviceCommands;
+            this.repository = repository;
+            Sensor = sensorsVm.SelectedSensor ?? sensorsVm.PreviousSelectedSensor;
+            name = Sensor?.Name;
+        }
+
+        public SensorViewModel Sensor { get; }
+
+        public string Name
+        {
+            get => name;
+            set => SetProperty(ref name, value);
+        }
+
+        public ICommand SaveCommand => saveCommand ?? (saveCommand = new RelayCommand(Save));
+
+        public ICommand DeleteCommand => deleteCommand ?? (deleteCommand = new RelayCommand(() =>
+        {
+            repository.DeleteSensor(Sensor);
+            goToSectionMenuAction?.Invoke();
+        }));
+
+        public ICommand CancelCommand => cancelCommand ?? (cancelCommand = new RelayCommand(() => closeAction?.Invoke()));
+
+        private void Save()
+        {
+            OnValidate();
+            var error = validator.Validate(Sensor, Name);
+            if (error != null)
+            {
+                SetError(error);
+                return;
+            }
+
+            if (Sensor is Bat2ModbusSensorViewModel scale && !deviceCommands.ChangeDeviceNameCommand()(scale.Gateway, (byte)scale.Address, Name))
+            {
+                SetError($"The scale was not renamed to '{Name}'.");
+                return;
+            }
+
+            Sensor.Name = Name;
+            repository.AddOrUpdateSensor(Sensor);
+            closeAction?.Invoke();
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+
+namespace Syvilin.Bat.Collector.Views.Sensor
+{
+    public partial class SensorAddWizardView : UserControl
+    {
+        public SensorAddWizardView()
+        {
+            InitializeComponent();
+        }
+    }
+}

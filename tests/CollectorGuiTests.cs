@@ -1,0 +1,319 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.ServiceModel;
+using System.Threading;
+using System.Timers;
+using Autofac;
+using Bat2ModbusScale;
+using Communication.Contract.Wcf.DataSources;
+using Communication.Contract.Wcf.WebApi;
+using ModbusSensors.Service;
+using Settings;
+using Settings.Core;
+using Syvilin.Bat.Collector.IoC;
+using Syvilin.Bat.Collector.Models.Enums;
+using Syvilin.Bat.Collector.Models.Watcher;
+using Syvilin.Bat.Collector.Repository.Sensor;
+using Syvilin.Bat.Collector.Service_References;
+using Syvilin.Bat.Collector.Service_References.Modbus;
+using Syvilin.Bat.Collector.Service_References.Watchers;
+using Syvilin.Bat.Collector.ViewModels.Sensor;
+using Syvilin.Bat.Collector.ViewModels.Services;
+using Syvilin.Bat.Common.Sample.Base;
+using Syvilin.Bat.Common.Sample.Weight;
+using Syvilin.Bat.Modbus.Bat2Scale;
+using Syvilin.Bat.Modbus.Bat2Scale.Registers;
+using Syvilin.Bat.Modbus.Bat2Scale.Registers.Types;
+using Syvilin.Bat.Modbus.Common.Connectivity;
+using Syvilin.Bat.Modbus.Common.Parameters;
+using Syvilin.Wpf.Controls.Models.Page;
+using Syvilin.Wpf.Controls.ViewModels;
+using Utilities.Timer;
+using Xunit;
+using GuiStatistic = Syvilin.Bat.Collector.Models.StatisticSample;
+
+namespace Syvilin.Tests
+{
+    /// <summary>
+    /// The collector's GUI (028) on the parts its start joins (CollectorModule in the container), against the collector
+    /// service on the simulated BAT2 gateway; the service's Modbus and cloud WCF services are hosted on net.tcp (named pipes
+    /// can't be reached under Mono) and the GUI's clients are pointed there. Mono's WCF drops the samples on callbacks, so the
+    /// samples the service queues for its subscribers are handed to the GUI's callbacks in process; the connects and
+    /// disconnects come over WCF. The views and the locator need WPF (not under Mono): the view models are resolved with
+    /// the arguments the locator gives them. The service watcher watches the stand-in Service Control Manager.
+    /// </summary>
+    public class CollectorGuiTests
+    {
+        [Fact]
+        public void SensorsPageFillsWithTheServicesScalesAndSamplesAndLosesAnUnpluggedScale()
+        {
+            using (var gui = new Gui())
+            {
+                var callbacks = new ModbusConnectionCallbacks(ContainerLocator.Resolve<IHardwareDevices>());
+                gui.Service.DataQueue.AddProcessing<TimeSample>(sample => { callbacks.SampleReaded(sample); return true; });
+                var modbus = ContainerLocator.Resolve<ModbusConnectionCommands>();
+                var details = 0;
+                var sensors = ContainerLocator.Resolve<SensorsViewModel>(new Dictionary<string, object>
+                {
+                    { "model", Page("Sensors") },
+                    { "repository", ContainerLocator.Resolve<ISensorDataRepository>() },
+                    { "showDetailAction", (Action)(() => details++) },
+                    { "filterVm", ContainerLocator.Resolve<SensorFilterViewModel>() }
+                });
+
+                Assert.True(modbus.Connect(modbus.Address));
+                gui.Gateway[1].Weigh(1500, false);
+                gui.Service.Start();
+
+                Until(() => sensors.ConnectedSensors.Any(s => s.Uid == gui.Uid), "the scale connected");
+                var scale = sensors.FilteredSensors.OfType<Bat2ModbusSensorViewModel>().Single(s => s.Uid == gui.Uid);
+                Assert.Equal(new object[] { gui.GatewayAddress, 1, SensorState.Active, SensorConnection.Connected },
+                    new object[] { scale.Gateway, scale.Address, scale.State, scale.Connection });
+                Until(() => scale.DaySamples.Any(d => d.Sample is GuiStatistic), "the day's statistics");
+                var statistic = (GuiStatistic)scale.DaySamples.First(d => d.Sample is GuiStatistic).Sample;
+                Assert.Equal(new int?[] { 1867, 0, null }, new[] { statistic.FemaleValue, statistic.MaleValue, statistic.UndefinedValue });
+                Until(() => scale.HourSamples.Any(d => d.Sample is BirdWeight && d.Sample.Value == 1500), "the bird weight");
+
+                sensors.Filter.Type = SensorType.Co2;
+                Assert.Empty(sensors.FilteredSensors);
+                sensors.Filter.ResetFilterCommand.Execute(null);
+                sensors.SelectedSensor = scale;
+                Assert.Equal(1, details);
+
+                gui.Gateway.Unplug(1);
+                Until(() => scale.Connection == SensorConnection.Inactive, "the scale disconnected");
+                Until(() => !sensors.ConnectedSensors.Any(), "no connected scale left");
+            }
+        }
+
+        [Fact]
+        public void DetailShowsTheLatestSampleOfEachPeriodWithinTheFilteredDays()
+        {
+            var devices = new DeviceWpfService();
+            var monday = new DateTimeOffset(2024, 3, 4, 10, 0, 0, DateTimeOffset.Now.Offset);
+            devices.ConnectDevice(Syvilin.Bat.Common.DeviceType.Scale, "gw:502", "gw:502-3");
+            foreach (var (time, weight) in new[] { (monday, 100), (monday.AddMinutes(30), 110), (monday.AddHours(5), 120), (monday.AddDays(2), 130), (monday.AddMinutes(10), 105) })
+                devices.SampleRead(new BirdWeight(weight, time) { SensorUid = "gw:502-3" });
+            var sensor = devices.GetSensors().Single();
+            Assert.Equal(new double[] { 130, 120, 110 }, sensor.HourSamples.Select(d => d.Sample.Value));
+            Assert.Equal(new double[] { 130, 120 }, sensor.DaySamples.Select(d => d.Sample.Value));
+            Assert.Equal(new double[] { 130 }, sensor.WeekSamples.Select(d => d.Sample.Value));
+
+            var filter = new SensorDetailFilterViewModel(DateTimeOffset.Now, DateTimeOffset.Now);
+            var detail = new SensorDetailViewModel(Page("Sensors"), sensor, filter);
+            Until(() => detail.FilteredData.Count == 3, "the hours of both days");
+            Assert.Equal(new[] { monday.Date, monday.AddDays(2).Date }, new[] { filter.FilterFrom.Value.Date, filter.FilterTo.Value.Date });
+            Assert.False(filter.FilterIsChanged);
+
+            filter.Period = DataPeriod.Day;
+            Until(() => detail.FilteredData.Count == 2, "one sample a day");
+            Assert.True(filter.FilterIsChanged);
+            filter.FilterFrom = monday.AddDays(1).DateTime;
+            Until(() => detail.FilteredData.Count == 1, "the last day only");
+            Assert.Equal(130, detail.FilteredData.Single().Sample.Value);
+
+            filter.ResetFilterCommand.Execute(null);
+            Until(() => detail.FilteredData.Count == 3, "the hours of both days again");
+            Assert.Equal(DataPeriod.Hour, filter.Period);
+        }
+
+        [Fact]
+        public void WatcherSeesTheStandInServiceStartAndStopAndConnectsAndDisconnectsTheClients()
+        {
+            var standins = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+            Environment.SetEnvironmentVariable("SYVILIN_STANDINS_DIR", standins);
+            try
+            {
+                ServiceUtil.ServiceHelper.InstallServices(new[] { new Uri(typeof(ModbusSensorsService).Assembly.CodeBase).LocalPath });
+                using (var gui = new Gui())
+                {
+                    gui.Service.Start();
+                    var serviceVm = ContainerLocator.Resolve<ModbusServiceViewModel>();
+                    var manager = ContainerLocator.Resolve<ServicesManagerViewModel>("services", new[] { serviceVm });
+                    var told = new ConcurrentQueue<bool>();
+                    manager.ServiceRunningChanged += (sender, service) => told.Enqueue(service.IsRunning);
+                    var watcher = ContainerLocator.Resolve<ISensorsWatcher>();
+                    var controller = (IDisposable)Activator.CreateInstance(
+                        typeof(ServiceUtil.ServiceHelper).Assembly.GetType("System.ServiceProcess.ServiceController"), ModbusSensorsService.Name);
+                    var control = controller.GetType();
+
+                    control.GetMethod("Start").Invoke(controller, null);
+                    Until(() => serviceVm.IsRunning, "the service seen running");
+                    Until(() => watcher.ConnectedSensors.Any(s => s.Uid == gui.Uid), "the scale connected through the Modbus client");
+                    Assert.True(manager.IsAnyServiceRunning);
+
+                    control.GetMethod("Stop").Invoke(controller, null);
+                    Until(() => !serviceVm.IsRunning, "the service seen stopped");
+                    Assert.Empty(watcher.ConnectedSensors);
+                    Assert.Equal(new[] { true, false }, told);
+                }
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("SYVILIN_STANDINS_DIR", null);
+                Directory.Delete(standins, true);
+            }
+        }
+
+        /// <summary>
+        /// The feedback page's send (FeedbackDetailViewModel, refused with a toast while the service's view model says
+        /// it is down) can't be built under Mono (its command's refresh touches WPF's Application): its diagnostic, the
+        /// GUI's Modbus client, is driven as the page drives it.
+        /// </summary>
+        [Fact]
+        public void FeedbackGoesThroughTheModbusClientToTheServicesDiagnostics()
+        {
+            using (var gui = new Gui())
+            {
+                IDiagnostic diagnostic = ContainerLocator.Resolve<ModbusConnectionCommands>();
+
+                diagnostic.SendFeedback("Debian_12_English_unknown_Negative", "scale 2 is silent", true);
+
+                Until(() => gui.ServiceDiagnostic.Feedbacks.Count == 1, "the feedback at the service");
+                Assert.Equal(new object[] { "Debian_12_English_unknown_Negative", "scale 2 is silent", true }, gui.ServiceDiagnostic.Feedbacks.Single());
+            }
+        }
+
+        private static PageModel Page(string title) =>
+            new PageModel { DefaultDetail = new PageViewModel.NavigationPage { Title = title, Source = new Uri("http://localhost/" + title) } };
+
+        /// <summary>
+        /// A gateway with the weighing scale 1 (females of 2000 and 2100 g; the tests may weigh more), the service on it (not started) with its
+        /// Modbus WCF service on net.tcp, and the GUI's container on the same settings with its client pointed there.
+        /// </summary>
+        private sealed class Gui : IDisposable
+        {
+            private readonly ServiceHost host;
+            private readonly ServiceHost webHost;
+
+            public Gui()
+            {
+                Gateway = new Gateway(IPAddress.Loopback, 0, 0, Framing.Rtu, new Scale(1));
+                Folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+                Directory.CreateDirectory(Folder);
+                GatewayAddress = $"127.0.0.1:{Gateway.Port}";
+                using (var source = new EthernetSource { Address = "127.0.0.1", PortNumber = Gateway.Port })
+                {
+                    IBat2ModbusRegisterRw rw = null;
+                    Assert.True(new Bat2ModbusMaster(source, new CommunicationParameters { ReplyDelay = 500, Repetitions = 1 }).IsScaleConnected(1, ref rw));
+                    var flock = new Flock { Number = 2, Title = "BROILER", UseCurves = 0, UseBothGenders = 1, WeighFromHour = 0, WeighTillHour = 23 };
+                    Assert.True(rw.WriteFlock(flock) && rw.WriteWeighingParams(flock, new WeighingParameters()) && rw.Start());
+                    Gateway[1].Weigh(2000, false);
+                    Gateway[1].Weigh(2100, false);
+                }
+
+                File.WriteAllText(Path.Combine(Folder, ManagerSettings.FileName), @"{
+  ""Sources"": [ { ""CommunicationParameters"": { ""Protocol"": ""RTU"", ""ReplyDelay"": 300, ""Repetitions"": 0 } } ],
+  ""Devices"": { ""EthernetSources"": [ { ""Address"": """ + GatewayAddress + @""", ""Devices"": [ { ""Address"": 1 } ] } ] }
+}");
+                Service = new ModbusSensorsService(new ManagerSettings(Folder), ServiceDiagnostic, () => new FastTimer());
+                var address = $"net.tcp://127.0.0.1:{FreePort()}/Modbus";
+                host = new ServiceHost(Service.ModbusService);
+                host.AddServiceEndpoint(typeof(IDataSource), new NetTcpBinding(SecurityMode.None), address);
+                host.Open();
+                var webAddress = $"net.tcp://127.0.0.1:{FreePort()}/WebApi";
+                webHost = new ServiceHost(Service.WebLoginService);
+                webHost.AddServiceEndpoint(typeof(IWebApiConnection), new NetTcpBinding(SecurityMode.None), webAddress);
+                webHost.Open();
+
+                ContainerLocator.Build(builder => builder.RegisterModule(new CollectorModule
+                {
+                    Settings = new ManagerSettings(Folder),
+                    Diagnostic = new Diagnostic(),
+                    ModbusAddress = address,
+                    WebApiAddress = webAddress,
+                    TimerFactory = () => new FastTimer()
+                }));
+            }
+
+            public Gateway Gateway { get; }
+
+            public string GatewayAddress { get; }
+
+            public string Uid => GatewayAddress + "-1";
+
+            public string Folder { get; }
+
+            public ModbusSensorsService Service { get; }
+
+            public Diagnostic ServiceDiagnostic { get; } = new Diagnostic();
+
+            /// <summary>
+            /// The watcher stops; the GUI's WCF clients are left (Mono hangs closing a duplex channel).
+            /// </summary>
+            public void Dispose()
+            {
+                ContainerLocator.Resolve<ModbusServiceWatcher>().Dispose();
+                host.Abort();
+                webHost.Abort();
+                Service.End();
+                Gateway.Dispose();
+                Directory.Delete(Folder, true);
+            }
+        }
+
+        private sealed class Diagnostic : IDiagnostic
+        {
+            public ConcurrentQueue<object[]> Feedbacks { get; } = new ConcurrentQueue<object[]>();
+
+            public void SetDebugMode(bool enable)
+            {
+            }
+
+            public void SendFeedback(string feedbackFileName, string message, bool includeDiagnosticFiles) =>
+                Feedbacks.Enqueue(new object[] { feedbackFileName, message, includeDiagnosticFiles });
+        }
+
+        /// <summary>
+        /// The timers with their intervals shortened a hundred times.
+        /// </summary>
+        private sealed class FastTimer : ITimer
+        {
+            private readonly System.Timers.Timer timer = new System.Timers.Timer();
+
+            public event ElapsedEventHandler Elapsed
+            {
+                add => timer.Elapsed += value;
+                remove => timer.Elapsed -= value;
+            }
+
+            public double Interval
+            {
+                get => timer.Interval * 100;
+                set => timer.Interval = Math.Max(1, value / 100);
+            }
+
+            public bool AutoReset
+            {
+                get => timer.AutoReset;
+                set => timer.AutoReset = value;
+            }
+
+            public void Start() => timer.Start();
+
+            public void Stop() => timer.Stop();
+        }
+
+        private static void Until(Func<bool> condition, string what)
+        {
+            var end = DateTime.UtcNow.AddSeconds(30);
+            while (!condition() && DateTime.UtcNow < end)
+                Thread.Sleep(50);
+            Assert.True(condition(), "timed out waiting for " + what);
+        }
+
+        private static int FreePort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+    }
+}
