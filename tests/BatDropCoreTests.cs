@@ -2,8 +2,6 @@ using System;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Threading;
 using Bat2.Module.Model.Enums;
 using Newtonsoft.Json.Linq;
@@ -30,7 +28,7 @@ namespace Syvilin.Tests
             Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), DataHelper.CompanyName, DataHelper.AppName);
 
         private readonly string scratch = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
-        private readonly int port = FreePort();
+        private readonly int port = HeartbeatTests.FreePort();
 
         public BatDropCoreTests()
         {
@@ -46,15 +44,6 @@ namespace Syvilin.Tests
         {
             Directory.Delete(scratch, true);
             Directory.Delete(DataFolder, true);
-        }
-
-        private static int FreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
         }
 
         [Fact]

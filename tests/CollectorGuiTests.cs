@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.ServiceModel;
 using System.Threading;
 using System.Timers;
@@ -70,14 +69,14 @@ namespace Syvilin.Tests
                 gui.Gateway[1].Weigh(1500, false);
                 gui.Service.Start();
 
-                Until(() => sensors.ConnectedSensors.Any(s => s.Uid == gui.Uid), "the scale connected");
+                CollectorServiceTests.Until(() => sensors.ConnectedSensors.Any(s => s.Uid == gui.Uid), "the scale connected");
                 var scale = sensors.FilteredSensors.OfType<Bat2ModbusSensorViewModel>().Single(s => s.Uid == gui.Uid);
                 Assert.Equal(new object[] { gui.GatewayAddress, 1, SensorState.Active, SensorConnection.Connected },
                     new object[] { scale.Gateway, scale.Address, scale.State, scale.Connection });
-                Until(() => scale.DaySamples.Any(d => d.Sample is GuiStatistic), "the day's statistics");
+                CollectorServiceTests.Until(() => scale.DaySamples.Any(d => d.Sample is GuiStatistic), "the day's statistics");
                 var statistic = (GuiStatistic)scale.DaySamples.First(d => d.Sample is GuiStatistic).Sample;
                 Assert.Equal(new int?[] { 1867, 0, null }, new[] { statistic.FemaleValue, statistic.MaleValue, statistic.UndefinedValue });
-                Until(() => scale.HourSamples.Any(d => d.Sample is BirdWeight && d.Sample.Value == 1500), "the bird weight");
+                CollectorServiceTests.Until(() => scale.HourSamples.Any(d => d.Sample is BirdWeight && d.Sample.Value == 1500), "the bird weight");
 
                 sensors.Filter.Type = SensorType.Co2;
                 Assert.Empty(sensors.FilteredSensors);
@@ -86,8 +85,8 @@ namespace Syvilin.Tests
                 Assert.Equal(1, details);
 
                 gui.Gateway.Unplug(1);
-                Until(() => scale.Connection == SensorConnection.Inactive, "the scale disconnected");
-                Until(() => !sensors.ConnectedSensors.Any(), "no connected scale left");
+                CollectorServiceTests.Until(() => scale.Connection == SensorConnection.Inactive, "the scale disconnected");
+                CollectorServiceTests.Until(() => !sensors.ConnectedSensors.Any(), "no connected scale left");
             }
         }
 
@@ -106,19 +105,19 @@ namespace Syvilin.Tests
 
             var filter = new SensorDetailFilterViewModel(DateTimeOffset.Now, DateTimeOffset.Now);
             var detail = new SensorDetailViewModel(Page("Sensors"), sensor, filter);
-            Until(() => detail.FilteredData.Count == 3, "the hours of both days");
+            CollectorServiceTests.Until(() => detail.FilteredData.Count == 3, "the hours of both days");
             Assert.Equal(new[] { monday.Date, monday.AddDays(2).Date }, new[] { filter.FilterFrom.Value.Date, filter.FilterTo.Value.Date });
             Assert.False(filter.FilterIsChanged);
 
             filter.Period = DataPeriod.Day;
-            Until(() => detail.FilteredData.Count == 2, "one sample a day");
+            CollectorServiceTests.Until(() => detail.FilteredData.Count == 2, "one sample a day");
             Assert.True(filter.FilterIsChanged);
             filter.FilterFrom = monday.AddDays(1).DateTime;
-            Until(() => detail.FilteredData.Count == 1, "the last day only");
+            CollectorServiceTests.Until(() => detail.FilteredData.Count == 1, "the last day only");
             Assert.Equal(130, detail.FilteredData.Single().Sample.Value);
 
             filter.ResetFilterCommand.Execute(null);
-            Until(() => detail.FilteredData.Count == 3, "the hours of both days again");
+            CollectorServiceTests.Until(() => detail.FilteredData.Count == 3, "the hours of both days again");
             Assert.Equal(DataPeriod.Hour, filter.Period);
         }
 
@@ -143,12 +142,12 @@ namespace Syvilin.Tests
                     var control = controller.GetType();
 
                     control.GetMethod("Start").Invoke(controller, null);
-                    Until(() => serviceVm.IsRunning, "the service seen running");
-                    Until(() => watcher.ConnectedSensors.Any(s => s.Uid == gui.Uid), "the scale connected through the Modbus client");
+                    CollectorServiceTests.Until(() => serviceVm.IsRunning, "the service seen running");
+                    CollectorServiceTests.Until(() => watcher.ConnectedSensors.Any(s => s.Uid == gui.Uid), "the scale connected through the Modbus client");
                     Assert.True(manager.IsAnyServiceRunning);
 
                     control.GetMethod("Stop").Invoke(controller, null);
-                    Until(() => !serviceVm.IsRunning, "the service seen stopped");
+                    CollectorServiceTests.Until(() => !serviceVm.IsRunning, "the service seen stopped");
                     Assert.Empty(watcher.ConnectedSensors);
                     Assert.Equal(new[] { true, false }, told);
                 }
@@ -174,7 +173,7 @@ namespace Syvilin.Tests
 
                 diagnostic.SendFeedback("Debian_12_English_unknown_Negative", "scale 2 is silent", true);
 
-                Until(() => gui.ServiceDiagnostic.Feedbacks.Count == 1, "the feedback at the service");
+                CollectorServiceTests.Until(() => gui.ServiceDiagnostic.Feedbacks.Count == 1, "the feedback at the service");
                 Assert.Equal(new object[] { "Debian_12_English_unknown_Negative", "scale 2 is silent", true }, gui.ServiceDiagnostic.Feedbacks.Single());
             }
         }
@@ -211,12 +210,12 @@ namespace Syvilin.Tests
   ""Sources"": [ { ""CommunicationParameters"": { ""Protocol"": ""RTU"", ""ReplyDelay"": 300, ""Repetitions"": 0 } } ],
   ""Devices"": { ""EthernetSources"": [ { ""Address"": """ + GatewayAddress + @""", ""Devices"": [ { ""Address"": 1 } ] } ] }
 }");
-                Service = new ModbusSensorsService(new ManagerSettings(Folder), ServiceDiagnostic, () => new FastTimer());
-                var address = $"net.tcp://127.0.0.1:{FreePort()}/Modbus";
+                Service = new ModbusSensorsService(new ManagerSettings(Folder), ServiceDiagnostic, () => new CollectorServiceTests.FastTimer());
+                var address = $"net.tcp://127.0.0.1:{HeartbeatTests.FreePort()}/Modbus";
                 host = new ServiceHost(Service.ModbusService);
                 host.AddServiceEndpoint(typeof(IDataSource), new NetTcpBinding(SecurityMode.None), address);
                 host.Open();
-                var webAddress = $"net.tcp://127.0.0.1:{FreePort()}/WebApi";
+                var webAddress = $"net.tcp://127.0.0.1:{HeartbeatTests.FreePort()}/WebApi";
                 webHost = new ServiceHost(Service.WebLoginService);
                 webHost.AddServiceEndpoint(typeof(IWebApiConnection), new NetTcpBinding(SecurityMode.None), webAddress);
                 webHost.Open();
@@ -227,7 +226,7 @@ namespace Syvilin.Tests
                     Diagnostic = new Diagnostic(),
                     ModbusAddress = address,
                     WebApiAddress = webAddress,
-                    TimerFactory = () => new FastTimer()
+                    TimerFactory = () => new CollectorServiceTests.FastTimer()
                 }));
             }
 
@@ -267,53 +266,6 @@ namespace Syvilin.Tests
 
             public void SendFeedback(string feedbackFileName, string message, bool includeDiagnosticFiles) =>
                 Feedbacks.Enqueue(new object[] { feedbackFileName, message, includeDiagnosticFiles });
-        }
-
-        /// <summary>
-        /// The timers with their intervals shortened a hundred times.
-        /// </summary>
-        private sealed class FastTimer : ITimer
-        {
-            private readonly System.Timers.Timer timer = new System.Timers.Timer();
-
-            public event ElapsedEventHandler Elapsed
-            {
-                add => timer.Elapsed += value;
-                remove => timer.Elapsed -= value;
-            }
-
-            public double Interval
-            {
-                get => timer.Interval * 100;
-                set => timer.Interval = Math.Max(1, value / 100);
-            }
-
-            public bool AutoReset
-            {
-                get => timer.AutoReset;
-                set => timer.AutoReset = value;
-            }
-
-            public void Start() => timer.Start();
-
-            public void Stop() => timer.Stop();
-        }
-
-        private static void Until(Func<bool> condition, string what)
-        {
-            var end = DateTime.UtcNow.AddSeconds(30);
-            while (!condition() && DateTime.UtcNow < end)
-                Thread.Sleep(50);
-            Assert.True(condition(), "timed out waiting for " + what);
-        }
-
-        private static int FreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
         }
     }
 }

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.ServiceModel;
 using System.Threading;
 using System.Timers;
@@ -87,9 +86,9 @@ namespace Syvilin.Tests
         [Fact]
         public void LoginSyncsThisPcAndTheScalesAndStatisticsReachTheSensorsApiInGrams()
         {
-            var port = FreePort();
+            var port = HeartbeatTests.FreePort();
             using (var collector = new Collector())
-            using (var batApi = new BatApiServer.Server(FreePort()))
+            using (var batApi = new BatApiServer.Server(HeartbeatTests.FreePort()))
             using (var sensorsApi = new HeartbeatServer.Server(port, collector.Folder))
             {
                 batApi.Start();
@@ -238,7 +237,7 @@ namespace Syvilin.Tests
         /// <summary>
         /// The service's timer with its intervals shortened a hundred times.
         /// </summary>
-        private sealed class FastTimer : ITimer
+        internal sealed class FastTimer : ITimer
         {
             private readonly System.Timers.Timer timer = new System.Timers.Timer();
 
@@ -295,7 +294,7 @@ namespace Syvilin.Tests
 
         private static ServiceHost Host(object service, Type contract, out string address)
         {
-            address = $"net.tcp://127.0.0.1:{FreePort()}/{contract.Name}";
+            address = $"net.tcp://127.0.0.1:{HeartbeatTests.FreePort()}/{contract.Name}";
             var host = new ServiceHost(service);
             host.AddServiceEndpoint(contract, new NetTcpBinding(SecurityMode.None), address);
             host.Open();
@@ -314,21 +313,12 @@ namespace Syvilin.Tests
             }
         }
 
-        private static void Until(Func<bool> condition, string what)
+        internal static void Until(Func<bool> condition, string what)
         {
             var end = DateTime.UtcNow.AddSeconds(30);
             while (!condition() && DateTime.UtcNow < end)
                 Thread.Sleep(50);
             Assert.True(condition(), "timed out waiting for " + what);
-        }
-
-        private static int FreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
         }
     }
 }

@@ -4,8 +4,6 @@ using System.Diagnostics;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.ServiceModel;
 using System.Threading;
 using Microsoft.Win32;
@@ -238,7 +236,7 @@ namespace Syvilin.Tests
 
         private void AnswerAliveChecks() => Environment.SetEnvironmentVariable("SYVILIN_COLLECTOR_DIAGNOSTIC_ADDRESS", DiagnosticAddress());
 
-        private static string DiagnosticAddress() => $"net.tcp://127.0.0.1:{FreePort()}/ModbusSensorsService/ModbusDiagnostic";
+        private static string DiagnosticAddress() => $"net.tcp://127.0.0.1:{HeartbeatTests.FreePort()}/ModbusSensorsService/ModbusDiagnostic";
 
         /// <summary>
         /// A collector package for the Windows Installer stand-in: its Property table and the service program with the
@@ -391,18 +389,9 @@ public static class Program {
 
         private static HeartbeatServer.Server StartServer(string updates)
         {
-            var server = new HeartbeatServer.Server(FreePort(), updates);
+            var server = new HeartbeatServer.Server(HeartbeatTests.FreePort(), updates);
             server.Start();
             return server;
-        }
-
-        private static int FreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
         }
 
         private static void RemoveRegistryKeys()

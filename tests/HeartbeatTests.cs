@@ -25,7 +25,7 @@ namespace Syvilin.Tests
 
         public void Dispose() => Directory.Delete(dataFolder, true);
 
-        private static int FreePort()
+        internal static int FreePort()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
