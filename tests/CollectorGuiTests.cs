@@ -132,6 +132,8 @@ namespace Syvilin.Tests
                 using (var gui = new Gui())
                 {
                     gui.Service.Start();
+                    // The scale is connected at the service before the clients subscribe, so they learn of it by asking.
+                    CollectorServiceTests.Until(() => gui.Service.SourceManager.ConnectedSources.Any(source => source.ConnectedSources.Any()), "the scale connected at the service");
                     var serviceVm = ContainerLocator.Resolve<ModbusServiceViewModel>();
                     var manager = ContainerLocator.Resolve<ServicesManagerViewModel>("services", new[] { serviceVm });
                     var told = new ConcurrentQueue<bool>();
