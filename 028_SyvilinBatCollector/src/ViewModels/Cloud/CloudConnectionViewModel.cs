@@ -82,13 +82,13 @@ namespace Syvilin.Bat.Collector.ViewModels.Cloud
         public string BatApi
         {
             get => batApi;
-            set => SetProperty(ref batApi, value);
+            set { if (SetProperty(ref batApi, value)) ((RelayCommand)LoginCommand).RefreshCanExecuteChanged(); }
         }
 
         public string SensorsApi
         {
             get => sensorsApi;
-            set => SetProperty(ref sensorsApi, value);
+            set { if (SetProperty(ref sensorsApi, value)) ((RelayCommand)LoginCommand).RefreshCanExecuteChanged(); }
         }
 
         public IEnumerable<global::Bat.Api.Models.Location> Locations

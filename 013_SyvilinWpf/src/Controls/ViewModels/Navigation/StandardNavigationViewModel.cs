@@ -10,7 +10,9 @@ namespace Syvilin.Wpf.Controls.ViewModels.Navigation
     public class StandardNavigationViewModel : NavigationViewModel, INavigationChanged
     {
         public StandardNavigationViewModel(NavigationService navService, IEnumerable<PageViewModel> pages)
-            : base(navService, null, null)
+            // The menu shows the first page's lists: the pages share one menu, as SelectionChanged
+            // indexes the current page's lists.
+            : base(navService, pages?.FirstOrDefault()?.MainMenuItems, pages?.FirstOrDefault()?.MainMenuOptionItems)
         {
             // With null pages the list stays null and no initial page is set, so later selection
             // or navigation will throw.
