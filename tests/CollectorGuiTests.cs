@@ -41,9 +41,7 @@ namespace Syvilin.Tests
     /// <summary>
     /// The collector's GUI (028) on the parts its start joins (CollectorModule in the container), against the collector
     /// service on the simulated BAT2 gateway; the service's Modbus and cloud WCF services are hosted on net.tcp (named pipes
-    /// can't be reached under Mono) and the GUI's clients are pointed there. Mono's WCF drops the samples on callbacks, so the
-    /// samples the service queues for its subscribers are handed to the GUI's callbacks in process; the connects and
-    /// disconnects come over WCF. The views and the locator need WPF (not under Mono): the view models are resolved with
+    /// can't be reached under Mono) and the GUI's clients are pointed there. The views and the locator need WPF (not under Mono): the view models are resolved with
     /// the arguments the locator gives them. The service watcher watches the stand-in Service Control Manager.
     /// </summary>
     public class CollectorGuiTests
@@ -53,8 +51,6 @@ namespace Syvilin.Tests
         {
             using (var gui = new Gui())
             {
-                var callbacks = new ModbusConnectionCallbacks(ContainerLocator.Resolve<IHardwareDevices>());
-                gui.Service.DataQueue.AddProcessing<TimeSample>(sample => { callbacks.SampleReaded(sample); return true; });
                 var modbus = ContainerLocator.Resolve<ModbusConnectionCommands>();
                 var details = 0;
                 var sensors = ContainerLocator.Resolve<SensorsViewModel>(new Dictionary<string, object>

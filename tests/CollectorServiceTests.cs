@@ -39,8 +39,7 @@ namespace Syvilin.Tests
     /// <summary>
     /// The collector service (ModbusSensors.Service) as its start joins 003, 026 and 027, against the simulated BAT2
     /// gateway and the stand-in Bat API and sensors API servers, all on 127.0.0.1 and free ports. The start hosts
-    /// its WCF services on named pipes, whose clients Mono can't run; the tests host the same service objects on net.tcp
-    /// (Mono's WCF drops the samples' known types on callbacks, so a subscriber here gets connects and disconnects).
+    /// its WCF services on named pipes, whose clients Mono can't run; the tests host the same service objects on net.tcp.
     /// The scales' timers run 100 times faster (statistics after 0.1 s, bird weights every 0.6 s).
     /// </summary>
     public class CollectorServiceTests
@@ -80,6 +79,26 @@ namespace Syvilin.Tests
                         factory.Abort();
                     }
                 }
+            }
+        }
+
+        [Fact]
+        public void ADroppedGatewayIsConnectedAgainAndItsScalesAreReadAgain()
+        {
+            using (var collector = new Collector())
+            {
+                var items = new ConcurrentQueue<object>();
+                collector.Service.DataQueue.AddProcessing<object>(item => { items.Enqueue(item); return true; });
+                collector.Service.Start();
+                bool Connected(string uid, bool connected) => items.OfType<SourceConnectivityInfo>().Any(i => i.Device.SensorUid == uid && i.Device.Connected == connected);
+                Until(() => Connected(collector.Uids[0], true), "scale 1 connected");
+
+                collector.Gateway.DropConnections();
+                Until(() => Connected(collector.Uids[0], false), "scale 1 disconnected with its gateway");
+                var connects = items.OfType<SourceConnectivityInfo>().Count(i => i.Device.SensorUid == collector.Uids[0] && i.Device.Connected);
+                collector.Gateway[1].Weigh(1700, false);
+                Until(() => items.OfType<SourceConnectivityInfo>().Count(i => i.Device.SensorUid == collector.Uids[0] && i.Device.Connected) > connects, "scale 1 connected again");
+                Until(() => items.OfType<BirdWeight>().Any(b => b.SensorUid == collector.Uids[0] && b.Value == 1700), "a bird weight read after the reconnect");
             }
         }
 

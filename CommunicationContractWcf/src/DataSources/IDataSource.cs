@@ -2,8 +2,6 @@ using System.ServiceModel;
 using Services.PublishSubscribe.Contracts;
 using Syvilin.Bat.Common.DeviceStatusInfo;
 using Syvilin.Bat.Common.Sample.Base;
-using Syvilin.Bat.Common.Sample.Statistics;
-using Syvilin.Bat.Common.Sample.Weight;
 
 namespace Communication.Contract.Wcf.DataSources
 {
@@ -27,12 +25,8 @@ namespace Communication.Contract.Wcf.DataSources
     }
 
     /// <summary>
-    /// The samples are sent as the kinds of <see cref="TimeSample"/> a scale reports (Mono 6.8's WCF does not
-    /// apply these known types to callbacks: there a sample's callback fails, connects and disconnects arrive).
+    /// The samples are sent as the kinds of <see cref="TimeSample"/> a scale reports (the known types of TimeSample).
     /// </summary>
-    [ServiceKnownType(typeof(StatisticSample))]
-    [ServiceKnownType(typeof(WeighingInfoSample))]
-    [ServiceKnownType(typeof(BirdWeight))]
     public interface IDataSourceCallback
     {
         [OperationContract(IsOneWay = true)]

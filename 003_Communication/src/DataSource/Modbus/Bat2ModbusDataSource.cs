@@ -707,9 +707,16 @@ namespace Communication.DataSource.Modbus
             repeatableRequests.Remove(type);
         }
 
+        /// <summary>
+        /// Deactivates the scale and takes its read handlers off the queue, so a data source made again for the
+        /// address (the gateway connected again) is the only one that reads it.
+        /// </summary>
         public void Dispose()
         {
             Deactivate();
+            queue.RemoveProcessing<ModbusReadSamplesRequest>(ProcessRequest);
+            queue.RemoveProcessing<ModbusReadStatisticsRequest>(ProcessRequest);
+            queue.RemoveProcessing<ModbusReadAllStatisticsRequest>(ProcessRequest);
         }
 
         void OnCommunicationOkStatusChanged(bool e)
