@@ -9,6 +9,7 @@ using System.Threading;
 using System.Timers;
 using Autofac;
 using Bat2ModbusScale;
+using Communication.Contract.Wcf.DataContracts;
 using Communication.Contract.Wcf.DataSources;
 using Communication.Contract.Wcf.WebApi;
 using ModbusSensors.Service;
@@ -21,7 +22,9 @@ using Syvilin.Bat.Collector.Repository.Sensor;
 using Syvilin.Bat.Collector.Service_References;
 using Syvilin.Bat.Collector.Service_References.Modbus;
 using Syvilin.Bat.Collector.Service_References.Watchers;
+using Syvilin.Bat.Collector.Service_References.WebApi;
 using Syvilin.Bat.Collector.ViewModels.Sensor;
+using Syvilin.Bat.Collector.ViewModels.Sensor.Add;
 using Syvilin.Bat.Collector.ViewModels.Services;
 using Syvilin.Bat.Common.Sample.Base;
 using Syvilin.Bat.Common.Sample.Weight;
@@ -67,6 +70,7 @@ namespace Syvilin.Tests
 
                 CollectorServiceTests.Until(() => sensors.ConnectedSensors.Any(s => s.Uid == gui.Uid), "the scale connected");
                 var scale = sensors.FilteredSensors.OfType<Bat2ModbusSensorViewModel>().Single(s => s.Uid == gui.Uid);
+                CollectorServiceTests.Until(() => scale.State == SensorState.Active, "the scale active at the service");
                 Assert.Equal(new object[] { gui.GatewayAddress, 1, SensorState.Active, SensorConnection.Connected },
                     new object[] { scale.Gateway, scale.Address, scale.State, scale.Connection });
                 CollectorServiceTests.Until(() => scale.DaySamples.Any(d => d.Sample is GuiStatistic), "the day's statistics");
@@ -146,7 +150,7 @@ namespace Syvilin.Tests
 
                     control.GetMethod("Stop").Invoke(controller, null);
                     CollectorServiceTests.Until(() => !serviceVm.IsRunning, "the service seen stopped");
-                    Assert.Empty(watcher.ConnectedSensors);
+                    CollectorServiceTests.Until(() => !watcher.ConnectedSensors.Any(), "no scale connected");
                     Assert.Equal(new[] { true, false }, told);
                 }
             }
@@ -176,6 +180,151 @@ namespace Syvilin.Tests
             }
         }
 
+        /// <summary>
+        /// The add-sensor page scans the gateway for scales 2 and 4 (4 has none), adds scale 2 at a location: the service
+        /// reads it and keeps it in the settings, the Bat API has it at that location.
+        /// </summary>
+        [Fact]
+        public void AddingAScannedScaleActivatesItAtTheServiceAndCreatesItInTheCloudAtTheChosenLocation()
+        {
+            using (var gui = new Gui())
+            using (var batApi = gui.StartWithCloud())
+            {
+                var sensors = Sensors();
+                var add = ContainerLocator.Resolve<AddSensorViewModel>(new Dictionary<string, object>
+                {
+                    { "modbusCommands", ContainerLocator.Resolve<IModbusCommands>() },
+                    { "sensors", ContainerLocator.Resolve<ISensorsWatcher>() },
+                    { "uidMappings", new Dictionary<string, string>() }
+                });
+                var closed = 0;
+                var wizard = new SensorAddWizardViewModel(Page("Sensors"), () => closed++, add, sensors, new SensorValidator(sensors));
+                var uid = gui.GatewayAddress + "-2";
+
+                add.Addresses = "2, 4";
+                add.ScanCommand.Execute(null);
+                CollectorServiceTests.Until(() => add.Value == 100, "the scan's end");
+                Assert.Equal($"No scale found at 4 of {gui.GatewayAddress}.", add.ScanError);
+                add.SelectedSensor = add.AvailableSensors.Single(s => s.Uid == uid);
+                var location = Guid.NewGuid();
+                add.SelectedLocation = new global::Bat.Api.Models.Location { Id = location };
+                wizard.FinishCommand.Execute(null);
+
+                Assert.Equal(1, closed);
+                CollectorServiceTests.Until(() => add.SelectedSensor.State == SensorState.Active, "scale 2 active");
+                gui.Gateway[2].Weigh(1600, false);
+                CollectorServiceTests.Until(() => add.SelectedSensor.HourSamples.Any(d => d.Sample.Value == 1600), "scale 2 read");
+                var scale = new ManagerSettings(gui.Folder).LoadDevices(false).EthernetSources.Single().Devices.Last();
+                Assert.Equal(2, scale.Address);
+                CollectorServiceTests.Until(() => new ManagerSettings(gui.Folder).LoadDevices(false).EthernetSources.Single().Devices.Last().Guid.HasValue, "scale 2's cloud id");
+                var device = Devices(batApi).DeviceGet(new ManagerSettings(gui.Folder).LoadDevices(false).EthernetSources.Single().Devices.Last().Guid.Value);
+                Assert.Equal(new object[] { "2", location }, new object[] { device.Name, device.LocationId });
+                var restarted = new ModbusSensorsService(new ManagerSettings(gui.Folder), null, () => new CollectorServiceTests.FastTimer());
+                restarted.Start();
+                Assert.Contains(restarted.SourceManager.Find(gui.GatewayAddress, 2), restarted.SourceManager.ConnectedSources.OfType<Communication.Connectivity.Modbus.IModbusConnectivitySource>().Single().ActiveSources);
+                restarted.End();
+            }
+        }
+
+        /// <summary>
+        /// The edit page renames scale 1: the simulated scale has the name, and the GUI reads it back from the service.
+        /// </summary>
+        [Fact]
+        public void RenamingAScaleWritesTheNameToTheScale()
+        {
+            using (var gui = new Gui())
+            {
+                var sensors = Sensors();
+                var modbus = ContainerLocator.Resolve<ModbusConnectionCommands>();
+                Assert.True(modbus.Connect(modbus.Address));
+                gui.Service.Start();
+                CollectorServiceTests.Until(() => sensors.Sensors.Any(s => s.Uid == gui.Uid && s.State == SensorState.Active), "scale 1 active");
+                var scale = (Bat2ModbusSensorViewModel)sensors.Sensors.Single(s => s.Uid == gui.Uid);
+                sensors.SelectedSensor = scale;
+                var edit = Edit(sensors);
+                CollectorServiceTests.Until(() => scale.Version == Communication.Contract.Wcf.DataContracts.Device.Configuration.Enums.DeviceVersion.V153, "the scale's version");
+
+                edit.Name = "22";
+                edit.SaveCommand.Execute(null);
+
+                Assert.False(edit.IsValidationError);
+                CollectorServiceTests.Until(() => ScaleName(gui) == "22", "the name at the scale");
+                scale.Name = "1";
+                Assert.True(modbus.GetDeviceNameCommand()(gui.GatewayAddress, 1));
+                CollectorServiceTests.Until(() => scale.Name == "22", "the name read back");
+            }
+        }
+
+        /// <summary>
+        /// The edit page removes scale 1, known in the cloud: the service stops reading it and leaves it out of the
+        /// settings, the Bat API no longer has it, the GUI neither.
+        /// </summary>
+        [Fact]
+        public void DeletingAScaleDeactivatesItAtTheServiceAndDeletesItInTheCloud()
+        {
+            using (var gui = new Gui())
+            using (var batApi = gui.StartWithCloud())
+            {
+                var sensors = Sensors();
+                CollectorServiceTests.Until(() => sensors.Sensors.Any(s => s.Uid == gui.Uid && s.State == SensorState.Active), "scale 1 active");
+                Assert.True(ContainerLocator.Resolve<WebApiCommands>().SyncDevice(new Communication.Contract.Wcf.DataContracts.Device.DeviceNotification { Uid = gui.Uid, Name = "1", LocationId = Guid.NewGuid(), Action = Communication.Contract.Wcf.DataContracts.Device.DeviceAction.Add }));
+                CollectorServiceTests.Until(() => new ManagerSettings(gui.Folder).LoadDevices(false).EthernetSources.Single().Devices.Single().Guid.HasValue, "scale 1's cloud id");
+                var id = new ManagerSettings(gui.Folder).LoadDevices(false).EthernetSources.Single().Devices.Single().Guid.Value;
+                var scale = sensors.Sensors.Single(s => s.Uid == gui.Uid);
+                sensors.SelectedSensor = scale;
+
+                Edit(sensors).DeleteCommand.Execute(null);
+
+                Assert.Empty(new ManagerSettings(gui.Folder).LoadDevices(false).EthernetSources.Single().Devices);
+                Assert.Empty(gui.Service.SourceManager.ConnectedSources.OfType<Communication.Connectivity.Modbus.IModbusConnectivitySource>().Single().ActiveSources);
+                Assert.DoesNotContain(scale, sensors.Sensors);
+                CollectorServiceTests.Until(() => !Exists(batApi, id), "scale 1 gone from the cloud");
+            }
+        }
+
+        private static SensorsViewModel Sensors() => ContainerLocator.Resolve<SensorsViewModel>(new Dictionary<string, object>
+        {
+            { "model", Page("Sensors") },
+            { "repository", ContainerLocator.Resolve<ISensorDataRepository>() },
+            { "showDetailAction", (Action)(() => { }) },
+            { "filterVm", ContainerLocator.Resolve<SensorFilterViewModel>() }
+        });
+
+        private static SensorEditViewModel Edit(SensorsViewModel sensors) => ContainerLocator.Resolve<SensorEditViewModel>(new Dictionary<string, object>
+        {
+            { "closeAction", (Action)(() => { }) },
+            { "goToSectionMenuAction", (Action)(() => { }) },
+            { "sensorsVm", sensors },
+            { "validator", new SensorValidator(sensors) },
+            { "deviceCommands", ContainerLocator.Resolve<IModbusCommands>() },
+            { "repository", ContainerLocator.Resolve<ISensorDataRepository>() }
+        });
+
+        private static global::Bat.Api.Client.DeviceApi Devices(BatApiServer.Server batApi) =>
+            new global::Bat.Api.Client.DeviceApi(new Api.Common.Configuration { BasePath = batApi.BaseAddress.TrimEnd('/'), AccessToken = "token" });
+
+        private static bool Exists(BatApiServer.Server batApi, Guid id)
+        {
+            try
+            {
+                return Devices(batApi).DeviceGet(id) != null;
+            }
+            catch (Api.Common.ApiException)
+            {
+                return false;
+            }
+        }
+
+        private static string ScaleName(Gui gui)
+        {
+            using (var source = new EthernetSource { Address = "127.0.0.1", PortNumber = gui.Gateway.Port })
+            {
+                IBat2ModbusRegisterRw rw = null;
+                new Bat2ModbusMaster(source, new CommunicationParameters { ReplyDelay = 500, Repetitions = 1 }).IsScaleConnected(1, ref rw);
+                return rw != null && rw.ReadDeviceName() ? rw.ScaleName.Trim() : null;
+            }
+        }
+
         private static PageModel Page(string title) =>
             new PageModel { DefaultDetail = new PageViewModel.NavigationPage { Title = title, Source = new Uri("http://localhost/" + title) } };
 
@@ -190,7 +339,7 @@ namespace Syvilin.Tests
 
             public Gui()
             {
-                Gateway = new Gateway(IPAddress.Loopback, 0, 0, Framing.Rtu, new Scale(1));
+                Gateway = new Gateway(IPAddress.Loopback, 0, 0, Framing.Rtu, new Scale(1), new Scale(2), new Scale(3));
                 Folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
                 Directory.CreateDirectory(Folder);
                 GatewayAddress = $"127.0.0.1:{Gateway.Port}";
@@ -211,7 +360,7 @@ namespace Syvilin.Tests
                 Service = new ModbusSensorsService(new ManagerSettings(Folder), ServiceDiagnostic, () => new CollectorServiceTests.FastTimer());
                 var address = $"net.tcp://127.0.0.1:{HeartbeatTests.FreePort()}/Modbus";
                 host = new ServiceHost(Service.ModbusService);
-                host.AddServiceEndpoint(typeof(IDataSource), new NetTcpBinding(SecurityMode.None), address);
+                host.AddServiceEndpoint(typeof(IModbusService), new NetTcpBinding(SecurityMode.None), address);
                 host.Open();
                 var webAddress = $"net.tcp://127.0.0.1:{HeartbeatTests.FreePort()}/WebApi";
                 webHost = new ServiceHost(Service.WebLoginService);
@@ -226,6 +375,29 @@ namespace Syvilin.Tests
                     WebApiAddress = webAddress,
                     TimerFactory = () => new CollectorServiceTests.FastTimer()
                 }));
+            }
+
+            /// <summary>
+            /// Starts the service, connects the GUI's clients and logs the service in to a Bat API stand-in.
+            /// </summary>
+            public BatApiServer.Server StartWithCloud()
+            {
+                var batApi = new BatApiServer.Server(HeartbeatTests.FreePort());
+                batApi.Start();
+                Service.Start();
+                var modbus = ContainerLocator.Resolve<ModbusConnectionCommands>();
+                var web = ContainerLocator.Resolve<WebApiCommands>();
+                Assert.True(modbus.Connect(modbus.Address) && web.Connect(web.Address));
+                var api = new System.Security.Policy.Url(batApi.BaseAddress.TrimEnd('/'));
+                web.ChangeServerConnection(new WebApiConnectionInfo
+                {
+                    Login = new Login { AccessToken = "token", RefreshToken = "refresh", UserName = "user" },
+                    BatApi = api,
+                    SensorsApi = api
+                });
+                CollectorServiceTests.Until(() => Service.WebApi.ConnectionInfo.Logged.IsLogged(), "logged in");
+                CollectorServiceTests.Until(() => Exists(batApi, Syvilin.HardwareId.HwId.SystemId), "this PC in the cloud");
+                return batApi;
             }
 
             public Gateway Gateway { get; }

@@ -297,6 +297,18 @@ namespace Syvilin.Tests
             public void Connected(SourceConnectivityInfo device) => Connects.Enqueue(device.Device.SensorUid);
 
             public void Disconnected(SourceConnectivityInfo device) => Disconnects.Enqueue(device.Device.SensorUid);
+
+            public void Activated(string portId, string deviceAddress) { }
+
+            public void Deactivated(string portId, string deviceAddress) { }
+
+            public void ScanProgress(Syvilin.Bat.Common.Percent percent) { }
+
+            public void DeviceConfiguration(string portId, string deviceAddress, Communication.Contract.Wcf.DataContracts.Device.Configuration.DeviceConfiguration configuration) { }
+
+            public void DeviceNameRead(string portId, string deviceAddress, string name) { }
+
+            public void DeviceVersion(string portId, string deviceAddress, Communication.Contract.Wcf.DataContracts.Device.Configuration.Enums.DeviceVersion version) { }
         }
 
         [CallbackBehavior(ConcurrencyMode = ConcurrencyMode.Multiple, UseSynchronizationContext = false)]

@@ -45,7 +45,7 @@ namespace ModbusSensors.Service
             DataQueue = new ProcessQueue("Data");
             var devices = settings.LoadDevices(false);
             var parameters = (settings.Settings.Sources.FirstOrDefault() ?? new ModbusManagerSettings()).CommunicationParameters;
-            SourceManager = new ModbusSourceManager(devices, parameters, ModbusQueue, HwId.SystemId, timerFactory);
+            SourceManager = new ModbusSourceManager(settings, parameters, ModbusQueue, HwId.SystemId, timerFactory);
             eventsToQueue = new ManagerEventsToQueue(SourceManager, new IQueue[] { DataQueue });
 
             var deviceMapping = devices.EthernetSources
@@ -97,7 +97,7 @@ namespace ModbusSensors.Service
         /// </summary>
         public void HostServices()
         {
-            Host(ModbusService, typeof(IDataSource), ServiceNetPipeBindingConstants.ModbusPipeAddress);
+            Host(ModbusService, typeof(IModbusService), ServiceNetPipeBindingConstants.ModbusPipeAddress);
             Host(DiagnosticService, typeof(ICommunication), ServiceNetPipeBindingConstants.ModbusPipeDiagnosticAddress);
             Host(WebLoginService, typeof(IWebApiConnection), ServiceNetPipeBindingConstants.WebApiPipeAddress);
         }

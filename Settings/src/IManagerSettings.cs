@@ -13,6 +13,11 @@ namespace Settings
         /// </summary>
         DeviceSettingsTree LoadDevices(bool reload);
 
+        /// <summary>
+        /// Saves the configured devices as they are now.
+        /// </summary>
+        void SaveDevices();
+
         void SaveConnection(WebApiConnectionInfo connection);
 
         /// <summary>

@@ -40,6 +40,12 @@ namespace Settings
             }
         }
 
+        public void SaveDevices()
+        {
+            lock (storage)
+                storage.Save(Settings);
+        }
+
         public void SaveConnection(WebApiConnectionInfo connection)
         {
             lock (storage)

@@ -1,4 +1,5 @@
 using System.Globalization;
+using System.Runtime.Serialization;
 
 namespace Syvilin.Bat.Common
 {
@@ -6,8 +7,10 @@ namespace Syvilin.Bat.Common
     /// A percentage in percentage points: (Percent)40.0 is 40 %. Instances are compared by value;
     /// a null Percent is equal only to null, and any order comparison with null is false.
     /// </summary>
+    [DataContract]
     public sealed class Percent
     {
+        [DataMember]
         private readonly double value;
 
         private Percent(double value)

@@ -1,9 +1,12 @@
 using Communication.Connectivity;
+using Communication.Connectivity.Modbus;
+using Communication.DataSource.Modbus;
 using Communication.Contract.Wcf.DataSources;
 using Communication.EventToQueue;
 using Communication.Manager;
 using Services.PublishSubscribe;
 using System;
+using System.Linq;
 using System.ServiceModel;
 using Syvilin.Bat.Common.DeviceStatusInfo;
 using Syvilin.Bat.Common.Sample.Base;
@@ -99,6 +102,10 @@ namespace ServiceCommon.Wcf
                 {
                     processQueue.Enqueue(source.CreateSourceConnectivityInfo(device, true));
                 }
+
+                // The active scales of a Modbus source follow as activations.
+                foreach (var device in (source as IModbusConnectivitySource)?.ActiveSources ?? Enumerable.Empty<IModbusDataSource>())
+                    processQueue.Enqueue(source.CreateSourceActivityInfo(device, true));
             }
         }
 

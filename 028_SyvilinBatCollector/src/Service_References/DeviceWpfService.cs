@@ -82,13 +82,12 @@ namespace Syvilin.Bat.Collector.Service_References
         public void ConnectDevice(SourceType sourceType, string deviceSource) => OnUi(() => Source(sourceType, deviceSource).Connected = true);
 
         /// <summary>
-        /// A scale the service reads is active at it.
+        /// A scale is active only once the service says so (<see cref="ActivateDevice"/>).
         /// </summary>
         public void ConnectDevice(DeviceType deviceType, string source, string sensorUid) => OnUi(() =>
         {
             Source(SourceType.Ethernet, source);
             var sensor = Sensor(source, sensorUid);
-            sensor.State = SensorState.Active;
             sensor.Connection = SensorConnection.Connected;
             if (!ConnectedSensors.Contains(sensor))
                 ConnectedSensors.Add(sensor);

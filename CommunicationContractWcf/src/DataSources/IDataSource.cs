@@ -1,5 +1,8 @@
 using System.ServiceModel;
+using Communication.Contract.Wcf.DataContracts.Device.Configuration;
+using Communication.Contract.Wcf.DataContracts.Device.Configuration.Enums;
 using Services.PublishSubscribe.Contracts;
+using Syvilin.Bat.Common;
 using Syvilin.Bat.Common.DeviceStatusInfo;
 using Syvilin.Bat.Common.Sample.Base;
 
@@ -25,7 +28,9 @@ namespace Communication.Contract.Wcf.DataSources
     }
 
     /// <summary>
-    /// The samples are sent as the kinds of <see cref="TimeSample"/> a scale reports (the known types of TimeSample).
+    /// The samples are sent as the kinds of <see cref="TimeSample"/> a scale reports (the known types of TimeSample);
+    /// the Modbus service's news of a scale (<see cref="IModbusServiceCallback"/>, <see cref="IScaleConfigCallback"/>)
+    /// are declared here too, as Mono's WCF calls back only the operations its callback contract declares itself.
     /// </summary>
     public interface IDataSourceCallback
     {
@@ -37,6 +42,24 @@ namespace Communication.Contract.Wcf.DataSources
 
         [OperationContract(IsOneWay = true)]
         void Disconnected(SourceConnectivityInfo device);
+
+        [OperationContract(IsOneWay = true)]
+        void Activated(string portId, string deviceAddress);
+
+        [OperationContract(IsOneWay = true)]
+        void Deactivated(string portId, string deviceAddress);
+
+        [OperationContract(IsOneWay = true)]
+        void ScanProgress(Percent percent);
+
+        [OperationContract(IsOneWay = true)]
+        void DeviceConfiguration(string portId, string deviceAddress, DeviceConfiguration configuration);
+
+        [OperationContract(IsOneWay = true)]
+        void DeviceNameRead(string portId, string deviceAddress, string name);
+
+        [OperationContract(IsOneWay = true)]
+        void DeviceVersion(string portId, string deviceAddress, DeviceVersion version);
     }
 
     /// <summary>

@@ -640,6 +640,9 @@ namespace Communication.DataSource.Modbus
         /// </summary>
         public void Activate()
         {
+            // A scale activated again after Deactivate takes commands again.
+            queue.RemoveProcessing<ModbusDeviceRequest>(ProcessDeviceRequest);
+            queue.AddProcessing<ModbusDeviceRequest>(ProcessDeviceRequest);
             CreateRepeatableRequest<ModbusReadSamplesRequest>(
                 firstInterval: firstShortTimerMs,
                 getCommonInterval: () => readSamplesTimerMs,

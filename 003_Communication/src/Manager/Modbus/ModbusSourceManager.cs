@@ -4,8 +4,9 @@ using System.Linq;
 using System.Net.Sockets;
 using Communication.Connectivity;
 using Communication.Connectivity.Modbus;
+using Communication.DataSource.Modbus;
 using NLog;
-using Settings.DeviceSettings;
+using Settings;
 using Settings.DeviceSettings.SourceSettings;
 using Syvilin.Bat.Modbus.Bat2Scale;
 using Syvilin.Bat.Modbus.Common.Connectivity;
@@ -17,6 +18,34 @@ namespace Communication.Manager.Modbus
 {
     public interface IModbusSourceManager : ISourceManager
     {
+        /// <summary>
+        /// Adds the gateway ("host:port") to the settings and connects it.
+        /// </summary>
+        void AddSource(string address);
+
+        /// <summary>
+        /// Removes the gateway from the settings and disconnects it.
+        /// </summary>
+        void RemoveSource(string address);
+
+        /// <summary>
+        /// Looks on the connected gateways for scales at the addresses that have no device yet; a scale found is
+        /// connected, not active. The progress (0-100) is told after each address.
+        /// </summary>
+        void Scan(IEnumerable<string> addresses, IEnumerable<byte> scaleAddresses, Action<double> progress);
+
+        /// <summary>
+        /// Activates (reads and keeps in the settings) or deactivates (stops reading and leaves out of the settings)
+        /// the gateway's scales by their uids.
+        /// </summary>
+        void Activate(string address, IEnumerable<string> uids, bool activate);
+
+        void SetCommunicationParameters(string address, CommunicationParameters parameters);
+
+        /// <summary>
+        /// The scale at the address of the gateway, null when it has none.
+        /// </summary>
+        Bat2ModbusDataSource Find(string address, byte scaleAddress);
     }
 
     /// <summary>
@@ -24,14 +53,15 @@ namespace Communication.Manager.Modbus
     /// as a source, and its configured scales that answer become its devices. The scales' requests run on the queue.
     /// A gateway that refused, or whose master reports its communication crashed, gets its master built again on its
     /// connection every minute (as often as the scales' bird weights are read); configured scales that didn't answer
-    /// are looked for again then.
+    /// are looked for again then. Changes of the gateways and the active scales are saved in the settings.
     /// </summary>
     public sealed class ModbusSourceManager : IModbusSourceManager, IDisposable
     {
         private static readonly Logger logger = LogManager.GetCurrentClassLogger();
         private static readonly TimeSpan reconnectInterval = TimeSpan.FromMinutes(1);
-        private readonly DeviceSettingsTree devices;
+        private readonly IManagerSettings settings;
         private readonly CommunicationParameters parameters;
+        private readonly Dictionary<string, CommunicationParameters> gatewayParameters = new Dictionary<string, CommunicationParameters>();
         private readonly IProcessQueue queue;
         private readonly Guid terminalId;
         private readonly Func<ITimer> timerFactory;
@@ -39,9 +69,9 @@ namespace Communication.Manager.Modbus
         private readonly Dictionary<string, EthernetSource> connections = new Dictionary<string, EthernetSource>();
         private ITimer reconnectTimer;
 
-        public ModbusSourceManager(DeviceSettingsTree devices, CommunicationParameters parameters, IProcessQueue queue, Guid terminalId, Func<ITimer> timerFactory = null)
+        public ModbusSourceManager(IManagerSettings settings, CommunicationParameters parameters, IProcessQueue queue, Guid terminalId, Func<ITimer> timerFactory = null)
         {
-            this.devices = devices;
+            this.settings = settings;
             this.parameters = parameters;
             this.queue = queue;
             this.terminalId = terminalId;
@@ -71,25 +101,25 @@ namespace Communication.Manager.Modbus
         {
             lock (sources)
             {
-                foreach (var settings in devices.EthernetSources)
+                foreach (var gateway in settings.LoadDevices(false).EthernetSources.ToArray())
                 {
-                    var source = sources.FirstOrDefault(s => s.Id == settings.Address) ?? Connect(settings);
-                    foreach (var device in settings.Devices)
-                        if (source != null && sources.Contains(source) && source.ActiveSources.All(s => s.Address != device.Address))
+                    var source = sources.FirstOrDefault(s => s.Id == gateway.Address) ?? Connect(gateway);
+                    foreach (var device in gateway.Devices.ToArray())
+                        if (source != null && sources.Contains(source) && !source.Activate(device.Address, true))
                             source.AddScale(device.Address);
                 }
             }
         }
 
-        private ModbusConnectivitySource Connect(EthernetSourceSettings settings)
+        private ModbusConnectivitySource Connect(EthernetSourceSettings gateway)
         {
-            if (!connections.TryGetValue(settings.Address, out var connection))
-                connections.Add(settings.Address, connection = new EthernetSource());
+            if (!connections.TryGetValue(gateway.Address, out var connection))
+                connections.Add(gateway.Address, connection = new EthernetSource());
             try
             {
-                connection.ParseEndPoint(settings.Address);
-                var master = new Bat2ModbusMaster(connection, parameters);
-                var source = new ModbusConnectivitySource(settings.Address, master, queue, terminalId, timerFactory);
+                connection.ParseEndPoint(gateway.Address);
+                var master = new Bat2ModbusMaster(connection, gatewayParameters.TryGetValue(gateway.Address, out var changed) ? changed : parameters);
+                var source = new ModbusConnectivitySource(gateway.Address, master, queue, terminalId, timerFactory);
                 master.CommunicationCrashed += (sender, e) => Lost(source);
                 sources.Add(source);
                 SourceConnected?.Invoke(this, source);
@@ -97,7 +127,7 @@ namespace Communication.Manager.Modbus
             }
             catch (Exception e) when (e is SocketException || e is InvalidOperationException)
             {
-                logger.Warn(e, $"Gateway {settings.Address} not connected");
+                logger.Warn(e, $"Gateway {gateway.Address} not connected");
                 connection.Dispose();
                 return null;
             }
@@ -116,6 +146,85 @@ namespace Communication.Manager.Modbus
                 source.Dispose();
                 SourceDisconnected?.Invoke(this, source);
             }
+        }
+
+        public void AddSource(string address)
+        {
+            lock (sources)
+            {
+                var gateways = settings.LoadDevices(false).EthernetSources;
+                if (gateways.All(g => g.Address != address))
+                    gateways.Add(new EthernetSourceSettings { Address = address });
+                settings.SaveDevices();
+            }
+
+            Connect();
+        }
+
+        public void RemoveSource(string address)
+        {
+            lock (sources)
+            {
+                settings.LoadDevices(false).EthernetSources.RemoveAll(g => g.Address == address);
+                settings.SaveDevices();
+                var source = sources.FirstOrDefault(s => s.Id == address);
+                if (source != null)
+                    Lost(source);
+                if (connections.TryGetValue(address, out var connection))
+                    connection.Dispose();
+                connections.Remove(address);
+            }
+        }
+
+        public void Scan(IEnumerable<string> addresses, IEnumerable<byte> scaleAddresses, Action<double> progress)
+        {
+            var scans = addresses.SelectMany(a => scaleAddresses.Select(scale => new { Gateway = a, Scale = scale })).ToList();
+            for (var i = 0; i < scans.Count; i++)
+            {
+                lock (sources)
+                {
+                    var source = sources.FirstOrDefault(s => s.Id == scans[i].Gateway);
+                    if (source != null && source.Find(scans[i].Scale) == null)
+                        source.AddScale(scans[i].Scale, false);
+                }
+
+                progress(100.0 * (i + 1) / scans.Count);
+            }
+        }
+
+        public void Activate(string address, IEnumerable<string> uids, bool activate)
+        {
+            lock (sources)
+            {
+                var gateway = settings.LoadDevices(false).EthernetSources.FirstOrDefault(g => g.Address == address);
+                var source = sources.FirstOrDefault(s => s.Id == address);
+                foreach (var uid in uids)
+                {
+                    if (gateway == null || !byte.TryParse(uid.Substring(uid.LastIndexOf('-') + 1), out var scale))
+                        continue;
+                    source?.Activate(scale, activate);
+                    gateway.Devices.RemoveAll(d => !activate && d.Address == scale);
+                    if (activate && gateway.Devices.All(d => d.Address != scale))
+                        gateway.Devices.Add(new ModbusDeviceSettings { Address = scale });
+                }
+
+                settings.SaveDevices();
+            }
+        }
+
+        public void SetCommunicationParameters(string address, CommunicationParameters parameters)
+        {
+            lock (sources)
+            {
+                gatewayParameters[address] = parameters;
+                sources.FirstOrDefault(s => s.Id == address)?.Master.SetCommunicationParameters(parameters);
+            }
+        }
+
+        public Bat2ModbusDataSource Find(string address, byte scaleAddress)
+        {
+            lock (sources)
+                return sources.FirstOrDefault(s => s.Id == address)?.Find(scaleAddress);
         }
 
         public void Dispose()

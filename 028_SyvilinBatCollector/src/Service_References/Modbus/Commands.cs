@@ -45,5 +45,10 @@ namespace Syvilin.Bat.Collector.Service_References.Modbus
         Func<string, IEnumerable<string>, bool> DeactivateDeviceCommand();
 
         Func<string, CommunicationParameters, bool> ChangeCommunicationParamsForPort();
+
+        /// <summary>
+        /// The progress (0-100) of a scan, as the service tells it.
+        /// </summary>
+        event EventHandler<double> ScanProgress;
     }
 }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Bat.Api.Models;
 using Communication.Contract.Wcf.DataContracts;
+using Communication.Contract.Wcf.DataContracts.Device;
 
 namespace Syvilin.Bat.Collector.Service_References.WebApi
 {
@@ -18,6 +19,11 @@ namespace Syvilin.Bat.Collector.Service_References.WebApi
         Func<WebApiConnectionInfo> GetConnectionInfo { get; }
 
         Func<bool> GetLocationsRequest { get; }
+
+        /// <summary>
+        /// Adds, updates or deletes a device in the cloud.
+        /// </summary>
+        Func<DeviceNotification, bool> SyncDevice { get; }
 
         /// <summary>
         /// Location results come back through this event.

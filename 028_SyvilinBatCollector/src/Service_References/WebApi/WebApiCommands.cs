@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Communication.Contract.Wcf.BindingConstants;
 using Communication.Contract.Wcf.DataContracts;
+using Communication.Contract.Wcf.DataContracts.Device;
 using Communication.Contract.Wcf.WebApi;
 using Syvilin.Bat.Collector.Core.Service_References;
 
@@ -42,6 +43,8 @@ namespace Syvilin.Bat.Collector.Service_References.WebApi
         public Func<WebApiConnectionInfo> GetConnectionInfo => () => callbacks.Connection;
 
         public Func<bool> GetLocationsRequest => () => Send(() => Channel.GetLocationsRequest());
+
+        public Func<DeviceNotification, bool> SyncDevice => device => Send(() => Channel.SyncDevice(device));
 
         public bool Connect(string address)
         {
