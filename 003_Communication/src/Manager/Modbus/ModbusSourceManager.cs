@@ -103,7 +103,7 @@ namespace Communication.Manager.Modbus
             {
                 foreach (var gateway in settings.LoadDevices(false).EthernetSources.ToArray())
                 {
-                    var source = sources.FirstOrDefault(s => s.Id == gateway.Address) ?? Connect(gateway);
+                    var source = Source(gateway.Address) ?? Connect(gateway);
                     foreach (var device in gateway.Devices.ToArray())
                         if (source != null && sources.Contains(source) && !source.Activate(device.Address, true))
                             source.AddScale(device.Address);
@@ -167,7 +167,7 @@ namespace Communication.Manager.Modbus
             {
                 settings.LoadDevices(false).EthernetSources.RemoveAll(g => g.Address == address);
                 settings.SaveDevices();
-                var source = sources.FirstOrDefault(s => s.Id == address);
+                var source = Source(address);
                 if (source != null)
                     Lost(source);
                 if (connections.TryGetValue(address, out var connection))
@@ -183,7 +183,7 @@ namespace Communication.Manager.Modbus
             {
                 lock (sources)
                 {
-                    var source = sources.FirstOrDefault(s => s.Id == scans[i].Gateway);
+                    var source = Source(scans[i].Gateway);
                     if (source != null && source.Find(scans[i].Scale) == null)
                         source.AddScale(scans[i].Scale, false);
                 }
@@ -197,7 +197,7 @@ namespace Communication.Manager.Modbus
             lock (sources)
             {
                 var gateway = settings.LoadDevices(false).EthernetSources.FirstOrDefault(g => g.Address == address);
-                var source = sources.FirstOrDefault(s => s.Id == address);
+                var source = Source(address);
                 foreach (var uid in uids)
                 {
                     if (gateway == null || !byte.TryParse(uid.Substring(uid.LastIndexOf('-') + 1), out var scale))
@@ -217,15 +217,20 @@ namespace Communication.Manager.Modbus
             lock (sources)
             {
                 gatewayParameters[address] = parameters;
-                sources.FirstOrDefault(s => s.Id == address)?.Master.SetCommunicationParameters(parameters);
+                Source(address)?.Master.SetCommunicationParameters(parameters);
             }
         }
 
         public Bat2ModbusDataSource Find(string address, byte scaleAddress)
         {
             lock (sources)
-                return sources.FirstOrDefault(s => s.Id == address)?.Find(scaleAddress);
+                return Source(address)?.Find(scaleAddress);
         }
+
+        /// <summary>
+        /// The connected source of the gateway, null when it has none.
+        /// </summary>
+        private ModbusConnectivitySource Source(string address) => sources.FirstOrDefault(s => s.Id == address);
 
         public void Dispose()
         {
