@@ -191,12 +191,7 @@ namespace Syvilin.Tests
             using (var batApi = gui.StartWithCloud())
             {
                 var sensors = Sensors();
-                var add = ContainerLocator.Resolve<AddSensorViewModel>(new Dictionary<string, object>
-                {
-                    { "modbusCommands", ContainerLocator.Resolve<IModbusCommands>() },
-                    { "sensors", ContainerLocator.Resolve<ISensorsWatcher>() },
-                    { "uidMappings", new Dictionary<string, string>() }
-                });
+                var add = Add(gui);
                 var closed = 0;
                 var wizard = new SensorAddWizardViewModel(Page("Sensors"), () => closed++, add, sensors, new SensorValidator(sensors));
                 var uid = gui.GatewayAddress + "-2";
@@ -257,7 +252,7 @@ namespace Syvilin.Tests
 
         /// <summary>
         /// The edit page removes scale 1, known in the cloud: the service stops reading it and leaves it out of the
-        /// settings, the Bat API no longer has it, the GUI neither.
+        /// settings, the Bat API no longer has it, the GUI neither. A scan of its address offers it again.
         /// </summary>
         [Fact]
         public void DeletingAScaleDeactivatesItAtTheServiceAndDeletesItInTheCloud()
@@ -279,6 +274,13 @@ namespace Syvilin.Tests
                 Assert.Empty(gui.Service.SourceManager.ConnectedSources.OfType<Communication.Connectivity.Modbus.IModbusConnectivitySource>().Single().ActiveSources);
                 Assert.DoesNotContain(scale, sensors.Sensors);
                 CollectorServiceTests.Until(() => !Exists(batApi, id), "scale 1 gone from the cloud");
+
+                var add = Add(gui);
+                add.Addresses = "1";
+                add.ScanCommand.Execute(null);
+                CollectorServiceTests.Until(() => add.Value == 100, "the scan's end");
+                Assert.Null(add.ScanError);
+                Assert.Contains(add.AvailableSensors, s => s.Uid == gui.Uid);
             }
         }
 
@@ -289,6 +291,20 @@ namespace Syvilin.Tests
             { "showDetailAction", (Action)(() => { }) },
             { "filterVm", ContainerLocator.Resolve<SensorFilterViewModel>() }
         });
+
+        /// <summary>
+        /// The add page, opened once the GUI knows the gateway (the page scans the first one it knows).
+        /// </summary>
+        private static AddSensorViewModel Add(Gui gui)
+        {
+            CollectorServiceTests.Until(() => ContainerLocator.Resolve<ISensorsWatcher>().Sources.Any(s => s.Address == gui.GatewayAddress), "the gateway at the GUI");
+            return ContainerLocator.Resolve<AddSensorViewModel>(new Dictionary<string, object>
+            {
+                { "modbusCommands", ContainerLocator.Resolve<IModbusCommands>() },
+                { "sensors", ContainerLocator.Resolve<ISensorsWatcher>() },
+                { "uidMappings", new Dictionary<string, string>() }
+            });
+        }
 
         private static SensorEditViewModel Edit(SensorsViewModel sensors) => ContainerLocator.Resolve<SensorEditViewModel>(new Dictionary<string, object>
         {

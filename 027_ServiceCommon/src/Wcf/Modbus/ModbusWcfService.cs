@@ -52,9 +52,16 @@ namespace ServiceCommon.Wcf.Modbus
 
         /// <summary>
         /// Runs apart from the calls; its progress goes through the queue, after the connects of the scales found.
+        /// A connected scale the service already has at an address is told as connected again first, since a client
+        /// may have dropped it (a removed scale stays connected, inactive).
         /// </summary>
-        public void Scan(string[] sources, byte[] addresses) =>
-            Task.Run(() => sourceManager.Scan(sources, addresses, percent => processQueue.Enqueue((Percent)percent)));
+        public void Scan(string[] sources, byte[] addresses) => Task.Run(() =>
+        {
+            foreach (var source in sourceManager.ConnectedSources.Where(s => sources.Contains(s.Id)).ToList())
+                foreach (var scale in source.ConnectedSources.OfType<IModbusDataSource>().Where(d => addresses.Contains(d.Address)).ToList())
+                    processQueue.Enqueue(source.CreateSourceConnectivityInfo(scale, true));
+            sourceManager.Scan(sources, addresses, percent => processQueue.Enqueue((Percent)percent));
+        });
 
         public void ActivateDevices(string source, string[] uids) => sourceManager.Activate(source, uids, true);
 

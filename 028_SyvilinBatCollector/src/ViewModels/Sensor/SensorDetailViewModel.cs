@@ -82,27 +82,32 @@ namespace Syvilin.Bat.Collector.ViewModels.Sensor
             // the bound one.
             ThreadPool.QueueUserWorkItem((o) =>
             {
-                DateTime from = filterVm.FilterFrom.Value.Date;
-                DateTime to = filterVm.FilterTo.Value.Date;
-
-                var selectedPeriodSamples = this.GetSelectedPeriodSamples();
-
-                List<SensorDataViewModel> filteredData = new List<SensorDataViewModel>();
-
-                foreach (var sample in selectedPeriodSamples)
+                // A pass reads the filter and swaps in its list under one lock, so the last pass to run shows the
+                // latest filter.
+                lock (filterVm)
                 {
-                    DateTime sampleGeneratedDate = ((TimeSample)sample.Sample).TimeStamp.Date;
+                    DateTime from = filterVm.FilterFrom.Value.Date;
+                    DateTime to = filterVm.FilterTo.Value.Date;
 
-                    // Compares whole days, so both the first and last day of the range are
-                    // included in full.
-                    if (DateTimeOffset.Compare(from, sampleGeneratedDate) <= 0 &&
-                        DateTimeOffset.Compare(to, sampleGeneratedDate) >= 0)
+                    var selectedPeriodSamples = this.GetSelectedPeriodSamples();
+
+                    List<SensorDataViewModel> filteredData = new List<SensorDataViewModel>();
+
+                    foreach (var sample in selectedPeriodSamples)
                     {
-                        filteredData.Add(sample);
-                    }
-                }
+                        DateTime sampleGeneratedDate = ((TimeSample)sample.Sample).TimeStamp.Date;
 
-                FilteredData = new ObservableCollection<SensorDataViewModel>(filteredData);
+                        // Compares whole days, so both the first and last day of the range are
+                        // included in full.
+                        if (DateTimeOffset.Compare(from, sampleGeneratedDate) <= 0 &&
+                            DateTimeOffset.Compare(to, sampleGeneratedDate) >= 0)
+                        {
+                            filteredData.Add(sample);
+                        }
+                    }
+
+                    FilteredData = new ObservableCollection<SensorDataViewModel>(filteredData);
+                }
             });
         }
 
