@@ -139,7 +139,7 @@ namespace Communication.EventToQueue
             // After unsubscribing, the still active devices are reported as deactivated directly,
             // so queues see a deactivation for each of them.
             foreach (var dataSource in modbusConnectivitySource.ActiveSources)
-                DataSourceDeactivated(modbusConnectivitySource, dataSource);
+                ActivationChanged(modbusConnectivitySource, dataSource, false);
         }
 
         /// <summary>
