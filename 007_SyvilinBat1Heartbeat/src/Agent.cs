@@ -90,9 +90,15 @@ namespace Syvilin.Bat1.Heartbeat
         /// <returns>Represents the asynchronous operation.</returns>
         public async Task CheckUpdate()
         {
+            var lockTaken = false;
             try
             {
-                await semaphore.WaitAsync(millisecondsTimeout: SemaphoreTimeout).ConfigureAwait(continueOnCapturedContext: false);
+                lockTaken = await semaphore.WaitAsync(millisecondsTimeout: SemaphoreTimeout).ConfigureAwait(continueOnCapturedContext: false);
+                if (!lockTaken)
+                {
+                    this.logger.Warn(message: "Heartbeat check update skipped, lock wait timed out.");
+                    return;
+                }
 
                 if (this.UpdateIsReady)
                 {
@@ -116,7 +122,10 @@ namespace Syvilin.Bat1.Heartbeat
             }
             finally
             {
-                semaphore.Release();
+                if (lockTaken)
+                {
+                    semaphore.Release();
+                }
             }
         }
 
@@ -165,9 +174,15 @@ namespace Syvilin.Bat1.Heartbeat
         /// </summary>
         public void Init()
         {
+            var lockTaken = false;
             try
             {
-                semaphore.Wait(millisecondsTimeout: SemaphoreTimeout);
+                lockTaken = semaphore.Wait(millisecondsTimeout: SemaphoreTimeout);
+                if (!lockTaken)
+                {
+                    throw new TimeoutException(message: "Heartbeat lock wait timed out.");
+                }
+
                 this.Settings = this.settingsStorage.GetSettingsOrDefault();
                 this.SetHeartbeat();
 
@@ -180,7 +195,10 @@ namespace Syvilin.Bat1.Heartbeat
             }
             finally
             {
-                semaphore.Release();
+                if (lockTaken)
+                {
+                    semaphore.Release();
+                }
             }
         }
 
@@ -189,9 +207,15 @@ namespace Syvilin.Bat1.Heartbeat
         /// </summary>
         public void ClearUpdateCache()
         {
+            var lockTaken = false;
             try
             {
-                semaphore.Wait(millisecondsTimeout: SemaphoreTimeout);
+                lockTaken = semaphore.Wait(millisecondsTimeout: SemaphoreTimeout);
+                if (!lockTaken)
+                {
+                    throw new TimeoutException(message: "Heartbeat lock wait timed out.");
+                }
+
                 this.logger.Debug(message: "Clear update cache");
                 this.Settings.UpdateFullName = "";
                 this.settingsStorage.Save(settings: this.Settings);
@@ -203,7 +227,10 @@ namespace Syvilin.Bat1.Heartbeat
             }
             finally
             {
-                semaphore.Release();
+                if (lockTaken)
+                {
+                    semaphore.Release();
+                }
             }
         }
 
