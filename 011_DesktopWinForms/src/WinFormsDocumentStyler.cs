@@ -59,7 +59,7 @@ public static class WinFormsDocumentStyler
         tabs.SizeMode = TabSizeMode.Fixed;
         // Side tabs must stay multiline, because WinForms turns Multiline on for Left and Right
         // alignment anyway.
-        tabs.Multiline = !vertical;
+        tabs.Multiline = true;
         // ItemSize is always given as width by height of a top tab, so on side tabs the 120
         // becomes the strip's vertical extent per tab.
         tabs.ItemSize = vertical ? new Size(120, 32) : new Size(150, 32);
