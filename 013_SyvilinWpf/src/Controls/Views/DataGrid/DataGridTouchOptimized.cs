@@ -62,9 +62,9 @@ namespace Syvilin.Wpf.Controls.Views.DataGrid
             // A release after a drag is taken as a scroll, not a pick, so the command is skipped.
             if (!wasMoved && SelectedItemChangedCommand != null)
             {
-                // CanExecute is asked with null while Execute gets SelectedItem, so a command that
-                // checks its parameter sees different values in each call.
-                if (SelectedItemChangedCommand.CanExecute(null))
+                // CanExecute and Execute both get SelectedItem, so a command that checks its
+                // parameter sees the same value in each call.
+                if (SelectedItemChangedCommand.CanExecute(SelectedItem))
                 {
                     SelectedItemChangedCommand.Execute(SelectedItem);
                 }
