@@ -18,10 +18,12 @@ namespace Syvilin.Wpf.Converters
         public object Convert(object value, System.Type targetType, object parameter, CultureInfo culture)
         {
             // The parameter is split on commas not preceded by a backslash: "a,b\,c" gives "a" and
-            // "b\,c", the second unescaped to "b,c". A null parameter keeps the previous call's
-            // split.
+            // "b\,c", the second unescaped to "b,c". A null parameter gives every converter a null
+            // parameter.
             if (parameter != null)
             { parameters = Regex.Split(parameter.ToString(), "(?<!\\\\),"); }
+            else
+            { parameters = null; }
             return this.Aggregate(value, (current, converter) => converter.Convert(current, targetType, GetParameter(converter), culture));
         }
 
