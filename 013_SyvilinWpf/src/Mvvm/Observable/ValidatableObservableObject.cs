@@ -7,6 +7,7 @@ using System.ComponentModel.DataAnnotations;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Runtime.CompilerServices;
+using System.Runtime.Serialization;
 
 namespace Syvilin.Wpf.Mvvm.Observable
 {
@@ -25,13 +26,19 @@ namespace Syvilin.Wpf.Mvvm.Observable
         /// members is stored under each of them.
         /// </summary>
         [NonSerialized]
-        private readonly Dictionary<string, List<ValidationResult>> errors;
+        private Dictionary<string, List<ValidationResult>> errors;
         [NonSerialized]
         private bool hasErrors;
 
         protected ValidatableObservableObject()
         {
             errors = new Dictionary<string, List<ValidationResult>>();
+        }
+
+        [OnDeserialized]
+        private void OnDeserializedErrors(StreamingContext context)
+        {
+            errors ??= new Dictionary<string, List<ValidationResult>>();
         }
 
         public bool HasErrors 
@@ -72,8 +79,8 @@ namespace Syvilin.Wpf.Mvvm.Observable
         public virtual bool Validate()
         {
             // Runs attribute validation only. AdditionalValidationRules and child errors are not
-            // consulted, and the whole error set is replaced. A single ErrorsChanged is raised,
-            // named "Validate".
+            // consulted, and the whole error set is replaced. ErrorsChanged is raised for each
+            // property whose entry was replaced.
             var validationResults = new List<ValidationResult>();
 
             // This is key: TryValidateObject returns all errors on ALL properties.
@@ -81,6 +88,7 @@ namespace Syvilin.Wpf.Mvvm.Observable
 
             if (validationResults.Any())
             {
+                var changedNames = errors.Keys.ToList();
                 errors.Clear();
 
                 // Iterate over the ValidationResults, adding them to the errors property.
@@ -96,7 +104,8 @@ namespace Syvilin.Wpf.Mvvm.Observable
                     }
                 }
 
-                RefreshErrorsChanged(nameof(Validate));
+                foreach (var name in changedNames.Union(errors.Keys).ToList())
+                    RefreshErrorsChanged(name);
 
                 return false;
             }
@@ -105,8 +114,10 @@ namespace Syvilin.Wpf.Mvvm.Observable
             if (!errors.Any()) 
                 return true;
 
+            var clearedNames = errors.Keys.ToList();
             errors.Clear();
-            RefreshErrorsChanged(nameof(Validate));
+            foreach (var name in clearedNames)
+                RefreshErrorsChanged(name);
 
             return true;
         }
