@@ -25,8 +25,8 @@ namespace Bat1.Connection.Usb {
         /// <summary>
         /// Passed on every SetFlowControl call, but only used with the XOnXOff handshake.
         /// </summary>
-        const byte HandshakeXOnChar=0x0B;
-        const byte HandshakeXOffChar=0x0D;
+        const byte HandshakeXOnChar=0x11;
+        const byte HandshakeXOffChar=0x13;
 
         public Calvolor.Calvolor CalvolorDevice { get; private set; }
         /// <summary>
