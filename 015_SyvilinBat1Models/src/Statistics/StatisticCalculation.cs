@@ -70,7 +70,7 @@ namespace Syvilin.Bat1.Models.Statistics
 			// Sample standard deviation with n-1: sqrt((sum(x^2) - sum(x)^2/n)/(n-1)). For 2, 4:
 			// (20-18)/1 gives sqrt 2.
 			double x = xSum * xSum / Count();
-			x = x2Sum - x;
+			x = Math.Max(0, x2Sum - x);
 			return Math.Sqrt((1.0f / (Count() - 1)) * x);
 		}
 
