@@ -33,7 +33,7 @@ namespace InstallUtil
             {
                 // Writing under HKLM needs an elevated process, hence the administrator check
                 // above.
-                var key = Registry.LocalMachine.OpenSubKey(BROWSER_EMULATION_SUB_KEY, true);
+                var key = Registry.LocalMachine.CreateSubKey(BROWSER_EMULATION_SUB_KEY);
 
                 var value = key.GetValue(programName);
 
