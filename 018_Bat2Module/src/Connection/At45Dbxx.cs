@@ -116,8 +116,8 @@ namespace Bat2.Module.Connection
         /// <returns>Das Adreß-Word für die Page Command-Addresses.</returns>
         private static ushort BufferHighAddress(ushort b)
         {
-	        // Only bit 8 of the offset is kept, so a buffer offset covers 0 to 511.
-	        return (ushort) ((b >> 8) & 0x1);
+	        // Bits 8 and 9 of the offset are kept, so a buffer offset covers 0 to 1023.
+	        return (ushort) ((b >> 8) & 0x3);
         }
 
         /// <summary>
