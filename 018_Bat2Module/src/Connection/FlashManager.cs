@@ -184,6 +184,7 @@ public class FlashManager : IFlashManager
             return Array.Empty<byte>();
 
         ReadProgress = 0;
+        ReadOffset = 0;
 
         // A false return (failed read) also ends the loop, leaving the buffer partly filled.
         while (ReadPacket(out bool isDone, -1))
@@ -201,6 +202,7 @@ public class FlashManager : IFlashManager
             return;
 
         ReadProgress = 0;
+        WriteOffset = 0;
 
         while (WritePacket(out bool isDone))
         {
@@ -212,7 +214,7 @@ public class FlashManager : IFlashManager
     {
         byte[] data = ReadFlashRawData(cancelToken);
 
-        if (cancelToken.IsCancellationRequested)
+        if (cancelToken.IsCancellationRequested || data.Length == 0 || ReadOffset != rawData.Length)
             return false;
 
         File.WriteAllBytes(fileName, data);
