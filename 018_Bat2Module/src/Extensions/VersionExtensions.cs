@@ -50,7 +50,7 @@ namespace Bat2.Module.Extensions
         /// <returns></returns>
         public static ushort Parse(this Version version)
         {
-            return Convert.ToUInt16($"{version.Major}{version.Minor}", 16);
+            return Convert.ToUInt16($"{version.Major}{version.Minor:00}", 16);
         }
     }
 }
