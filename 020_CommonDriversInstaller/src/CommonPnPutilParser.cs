@@ -26,8 +26,8 @@ namespace Common.Drivers.Installer
                 string line = string.Empty;
                 List<string> items = new();
                 // Each "label : value" line adds one field; any other line, blank lines included,
-                // ends the current block and flushes it, so a block at the very end of the text is
-                // only parsed if a non-field line follows it.
+                // ends the current block and flushes it; a block at the very end of the text is
+                // flushed after the loop.
                 while ((line = strreader.ReadLine()) != null)
                 {
                     // A value that itself contains a colon splits into more than two parts and is
@@ -47,6 +47,11 @@ namespace Common.Drivers.Installer
                     // Cleared even when parsing was rejected, so fields never leak into the next
                     // block.
                     items.Clear();
+                }
+
+                if (ParseDriverInfo(items, out DriverInfo lastInfo))
+                {
+                    drivers.Add(lastInfo);
                 }
             }
 
