@@ -175,6 +175,11 @@ namespace Calvolor.Drivers.Installer
             var calvolorInfNames = await GetOemNamesAsync(drivers, cancellationToken).ConfigureAwait(false);
 
             // Uninstall the drivers.
+            if (!calvolorInfNames.Any())
+            {
+                return;
+            }
+
             await UninstallDriverInternalAsync(cancellationToken, calvolorInfNames.ToArray()).ConfigureAwait(false);
         }
 
