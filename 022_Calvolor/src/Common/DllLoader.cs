@@ -7,13 +7,16 @@ using System.Runtime.InteropServices;
 namespace Calvolor.Common
 {
     /// <summary>
-    /// Copies a native library embedded as a resource into the temp folder and points the process
-    /// library search path there.
+    /// Copies a native library embedded as a resource into a private folder under the temp folder
+    /// and points the process library search path there.
     /// </summary>
     public static class DllLoader
     {
         [DllImport("kernel32.dll", EntryPoint = "SetDllDirectory", CharSet = CharSet.Unicode)]
         static extern void SetDllDirectory(string lpPathName);
+
+        private static readonly string LoadDirectory =
+            System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid().ToString("N"));
 
         public static void Load(String dll)
         {
@@ -29,8 +32,9 @@ namespace Calvolor.Common
                     // A single Read may return fewer bytes than requested; the count is not
                     // checked.
                     strmresrc.Read(BuffDllBytes, 0, (int)strmresrc.Length);
-                    // Create dll file in windows temp path...
-                    string DLLPath = System.IO.Path.GetTempPath() + dll;
+                    // Create dll file in a private folder under windows temp path...
+                    Directory.CreateDirectory(LoadDirectory);
+                    string DLLPath = System.IO.Path.Combine(LoadDirectory, dll);
                     // Removes any earlier copy first because CreateNew throws if the file already
                     // exists.
                     File.Delete(DLLPath);
@@ -42,8 +46,8 @@ namespace Calvolor.Common
                 }
             }
 
-            // Runs even when no resource matched, so an existing temp copy can still be found.
-            SetDllDirectory(System.IO.Path.GetTempPath());
+            // Runs even when no resource matched, so an earlier copy from this process can still be found.
+            SetDllDirectory(LoadDirectory);
         }
     }
 }
