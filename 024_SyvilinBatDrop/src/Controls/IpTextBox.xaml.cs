@@ -75,24 +75,20 @@ namespace Syvilin.Bat.Drop.Controls
 
         private static void AddressChanged(DependencyObject dependencyObject, DependencyPropertyChangedEventArgs e)
         {
-            if (e.NewValue is string value)
+            if (dependencyObject is IpTextBox ipTextBox)
             {
-                if (dependencyObject is IpTextBox ipTextBox)
+                var value = e.NewValue as string ?? string.Empty;
+                // Raised while segments are filled from the new Address so their TextChanged
+                // handlers do not write a rebuilt address back into the property mid-update.
+                ipTextBox.suppressAddressUpdate = true;
+                var parts = value.Split('.');
+                // Each dot-separated part fills the segment at the same position; parts beyond
+                // the fourth are ignored, and segments without a part are cleared.
+                for (var index = 0; index < ipTextBox.segments.Count; index++)
                 {
-                    // Raised while segments are filled from the new Address so their TextChanged
-                    // handlers do not write a rebuilt address back into the property mid-update.
-                    ipTextBox.suppressAddressUpdate = true;
-                    var index = 0;
-                    // Each dot-separated part fills the segment at the same position; more than
-                    // four parts would index past the four segments, and fewer leave the later
-                    // segments with their old text.
-                    foreach (var number in value.Split('.'))
-                    {
-                        ipTextBox.segments[index].Text = number;
-                        index++;
-                    }
-                    ipTextBox.suppressAddressUpdate = false;
+                    ipTextBox.segments[index].Text = index < parts.Length ? parts[index] : string.Empty;
                 }
+                ipTextBox.suppressAddressUpdate = false;
             }
         }
 
