@@ -575,8 +575,8 @@ namespace Syvilin.Bat.Drop.Extensions
             // day 0, and the selected curve is ignored.
             if (!flock.UseGrowthCurves)
             {
-                femaleData.Add(0, (ushort)CheckMinimumWeight(flock.InitialWeightFemale).ConvertUnitsToScale(unit));
-                maleData.Add(0, (ushort)CheckMinimumWeight(flock.InitialWeightMale).ConvertUnitsToScale(unit));
+                femaleData.Add(0, (ushort)CheckMinimumWeight(flock.InitialWeightFemale.ConvertUnitsToScale(unit)));
+                maleData.Add(0, (ushort)CheckMinimumWeight(flock.InitialWeightMale.ConvertUnitsToScale(unit)));
                 return;
             }
 
@@ -594,19 +594,19 @@ namespace Syvilin.Bat.Drop.Extensions
             {
                 if (curve.FemaleWeight > 0)
                 {
-                    femaleData.Add(curve.Day, (ushort)CheckMinimumWeight(curve.FemaleWeight).ConvertUnitsToScale(unit));
+                    femaleData.Add(curve.Day, (ushort)CheckMinimumWeight(curve.FemaleWeight.ConvertUnitsToScale(unit)));
                 }
 
                 if (curve.MaleWeight > 0)
                 {
-                    maleData.Add(curve.Day, (ushort)CheckMinimumWeight(curve.MaleWeight).ConvertUnitsToScale(unit));
+                    maleData.Add(curve.Day, (ushort)CheckMinimumWeight(curve.MaleWeight.ConvertUnitsToScale(unit)));
                 }
             }
         }
 
         /// <summary>
-        /// Raises any weight below 30 to 30 before unit conversion, so a value of 12 is sent as 30;
-        /// the floor is applied in display units, before ConvertUnitsToScale.
+        /// Raises any weight below 30 to 30 after unit conversion, so a converted value of 12 is sent as 30;
+        /// the floor is applied in scale units, after ConvertUnitsToScale.
         /// </summary>
         private static double CheckMinimumWeight(double value)
         {
