@@ -31,8 +31,8 @@ public class ConfigurationTemplateSelector : DataTemplateSelector
             }
         }
 
-        // Any other item, including a null selection, throws instead of returning null.
-        throw new NotSupportedException($"Unknown data template: {item}");
+        // Any other item, including a null selection, gets no template.
+        return base.SelectTemplate(item, container);
     }
 
     public DataTemplate? OldTemplate { get; set; }
