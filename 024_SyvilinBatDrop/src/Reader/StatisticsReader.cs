@@ -36,20 +36,20 @@ public static class StatisticsReader
             }
 
             var parts = line.Split(Delimiter);
-            // All nine columns must parse or the whole row is dropped; the number columns use the
-            // current culture, while the time stamp always uses en-US.
+            // All nine columns must parse or the whole row is dropped; the decimal columns use the
+            // invariant culture, the whole-number columns the current culture, while the time stamp always uses en-US.
             if (parts.Length >= ColumnsCount &&
                 DateTime.TryParse(parts[0],
                     new CultureInfo("en-US"),
                     out var timeStamp) && 
-                double.TryParse(parts[1], out var meanWeight) &&
-                double.TryParse(parts[2], out var uniformity) &&
-                double.TryParse(parts[3], out var gain) &&
-                double.TryParse(parts[4], out var cv) &&
-                double.TryParse(parts[5], out var sigma) &&
+                double.TryParse(parts[1], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var meanWeight) &&
+                double.TryParse(parts[2], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var uniformity) &&
+                double.TryParse(parts[3], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var gain) &&
+                double.TryParse(parts[4], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var cv) &&
+                double.TryParse(parts[5], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var sigma) &&
                 int.TryParse(parts[6], out var bodyCount)&&
                 int.TryParse(parts[7], out var day) &&
-                double.TryParse(parts[8], out var target)
+                double.TryParse(parts[8], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var target)
                )
             {
                 // Left as a lazy query, so the samples are filtered twice, once for the histogram
