@@ -201,7 +201,7 @@ public static class TemplateCurves
     ross708Ps.Points.Add(new CurvePointViewModel { Day = 364, FemaleWeight = 3695, MaleWeight = 4810 });
     ross708Ps.Points.Add(new CurvePointViewModel { Day = 392, FemaleWeight = 3755, MaleWeight = 4930 });
     ross708Ps.Points.Add(new CurvePointViewModel { Day = 420, FemaleWeight = 3815, MaleWeight = 5050 });
-    ross708Ps.Points.Add(new CurvePointViewModel { Day = 448, FemaleWeight = 4875, MaleWeight = 5170 });
+    ross708Ps.Points.Add(new CurvePointViewModel { Day = 448, FemaleWeight = 3875, MaleWeight = 5170 });
     ross308.Birds.Add(ross708Ps);
 
     return item;
