@@ -45,8 +45,13 @@ public class Bat2ConfigurationViewModel : ReactiveObject, IChangable<Bat2Configu
 
         DeleteFlockCommand = ReactiveCommand.Create(() =>
         {
-            this.Log().Info($"Delete Flock: {SelectedFlock!.Name}");
-            Flocks.Remove(SelectedFlock!);
+            if (SelectedFlock is null)
+            {
+                return;
+            }
+
+            this.Log().Info($"Delete Flock: {SelectedFlock.Name}");
+            Flocks.Remove(SelectedFlock);
             // Selection moves to the first remaining flock, or to null once the list is empty.
             SelectedFlock = Flocks.FirstOrDefault();
         });
