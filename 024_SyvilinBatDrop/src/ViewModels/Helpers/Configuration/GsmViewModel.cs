@@ -62,6 +62,7 @@ public class GsmViewModel : ReactiveObject, INotifyDataErrorInfo, IChangable<Gsm
         // once, so the schedule fields are filled from the start.
         this.WhenAnyValue(x => x.SendingFrequency).Do(SetSendingFrequency).Subscribe();
         SendingFrequency = SendingFrequency.EveryDay;
+        Numbers.CollectionChanged += (_, _) => this.RaisePropertyChanged(nameof(CanAddPhoneNumber));
     }
 
     private string newNumber;
