@@ -662,10 +662,11 @@ public class DownloadViewModel : BaseViewModel, INotifyDataErrorInfo, IDisposabl
             };
 
 
-            var stats = LoadBat2ConnectStatistics(SelectedBat2ConnectStatisticInfo.FullPath, cancelTokenSource.Token);
+            var stats = LoadBat2ConnectStatistics(SelectedBat2ConnectStatisticInfo?.FullPath, cancelTokenSource.Token);
             // On cancellation no device is added.
             if (cancelTokenSource.IsCancellationRequested)
             {
+                await CloseLastDialogAsync().ConfigureAwait(true);
                 return;
             }
             foreach (var stat in stats.OrderByDescending(o => o.TimeStamp))
@@ -708,9 +709,10 @@ public class DownloadViewModel : BaseViewModel, INotifyDataErrorInfo, IDisposabl
             // then cancelled.
             updateDevice.DownloadTimeStamp = DateTimeOffset.Now;
 
-            var stats = LoadBat2ConnectStatistics(SelectedBat2ConnectStatisticInfo.FullPath, cancelTokenSource.Token);
+            var stats = LoadBat2ConnectStatistics(SelectedBat2ConnectStatisticInfo?.FullPath, cancelTokenSource.Token);
             if (cancelTokenSource.IsCancellationRequested)
             {
+                await CloseLastDialogAsync().ConfigureAwait(true);
                 return;
             }
             System.Windows.Application.Current.Dispatcher.Invoke(() =>
