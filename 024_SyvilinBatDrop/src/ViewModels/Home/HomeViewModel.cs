@@ -240,10 +240,12 @@ namespace Syvilin.Bat.Drop.ViewModels.Home
 
     public void UpdateScales()
     {
-      // The save runs on a pool thread, so the caller does not wait for storage.
+      // The list is copied on the UI thread, where it is changed. The save runs on a pool thread,
+      // so the caller does not wait for storage.
+      var data = Application.Current.Dispatcher.Invoke(() => GetData().ToList());
       _ = ThreadPool.QueueUserWorkItem(_ =>
       {
-        DataContext.Devices.Save(GetData());
+        DataContext.Devices.Save(data);
       });
     }
 
