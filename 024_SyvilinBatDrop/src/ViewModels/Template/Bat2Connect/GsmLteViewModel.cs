@@ -79,7 +79,7 @@ public class GsmLteViewModel : ReactiveObject, INotifyDataErrorInfo, IChangable<
       else
       {
         HasErrors = true;
-        ErrorsChanged?.Invoke(this, new DataErrorsChangedEventArgs(nameof(TelephoneNumbers)));
+        ErrorsChanged?.Invoke(this, new DataErrorsChangedEventArgs(nameof(NewNumber)));
       }
     });
   }
