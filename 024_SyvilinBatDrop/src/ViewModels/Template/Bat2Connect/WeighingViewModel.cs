@@ -401,6 +401,7 @@ public class WeighingViewModel : ReactiveObject, IChangable<WeighingViewModel>, 
     /// </summary>
     private async Task RenameCurveAsync()
     {
+        if (EditedCurve is null) return;
         var newName = await EnterNameBox.ShowAsync(Resources.RenameCurve, 31, EditedCurve.Name,
             new HashSet<string>(GrowthCurves.Select(c => c.Name!)));
         if (!string.IsNullOrWhiteSpace(newName))
@@ -442,6 +443,7 @@ public class WeighingViewModel : ReactiveObject, IChangable<WeighingViewModel>, 
     /// </summary>
     private async Task CopyCurveAsync()
     {
+        if (EditedCurve is null) return;
         var newName = await EnterNameBox.ShowAsync(Resources.CopyCurve, 31,
             EditedCurve.Name, new HashSet<string>(GrowthCurves.Select(c => c.Name!)));
         if (!string.IsNullOrWhiteSpace(newName))
@@ -468,6 +470,7 @@ public class WeighingViewModel : ReactiveObject, IChangable<WeighingViewModel>, 
     /// </summary>
     private async Task DeleteCurveAsync()
     {
+        if (EditedCurve is null) return;
         var dialogResult = await DropMessageBox.ShowAsync(Resources.DeleteCurve + "?",
             Resources.DeleteCurveText + $": {EditedCurve.Name}?",
             new MessageBoxSettings
@@ -581,6 +584,7 @@ public class WeighingViewModel : ReactiveObject, IChangable<WeighingViewModel>, 
             FinalPhaseStartDay = FinalPhaseStartDay,
             CompareGrowthCurveId = CompareGrowthCurveId,
             GrowthCurves = curves,
+            EditedCurve = curves.FirstOrDefault(),
             BirdsType = BirdsType,
             WeighingMode = WeighingMode,
             InitialWeighingMode = InitialWeighingMode,
