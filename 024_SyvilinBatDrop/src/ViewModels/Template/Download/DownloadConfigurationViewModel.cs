@@ -357,8 +357,16 @@ namespace Syvilin.Bat.Drop.ViewModels.Template.Download
 
                         if (result.IsCompleted)
                         {
-                            waitHandler?.Set();
-                            cancelToken?.Cancel();
+                            try
+                            {
+                                cancelToken?.Cancel();
+                                waitHandler?.Set();
+                            }
+                            catch (ObjectDisposedException)
+                            {
+                                // The caller has already stopped waiting and released both objects.
+                            }
+
                             return;
                         }
 
@@ -406,6 +414,12 @@ namespace Syvilin.Bat.Drop.ViewModels.Template.Download
         /// </summary>
         private async Task CreateBat2ConnectConfigurationAsync()
         {
+            if (this.SelectedBat2ConnectConfiguration == null)
+            {
+                this.Log().Debug("CreateBat2ConnectConfiguration: no configuration selected.");
+                return;
+            }
+
             this.Log().Info($"CreateBat2ConnectConfiguration for: {this.SelectedBat2ConnectConfiguration.FullName}");
             var config = JsonConvert.DeserializeObject<Repository.Models.Bat2Connect.Configuration>(File.ReadAllText(this.SelectedBat2ConnectConfiguration.FullName));
             config.Weighing ??= new Weighing();
