@@ -468,7 +468,7 @@ public class TemplatesViewModel : BaseViewModel
         IsTemplateChanged = false;
         UpdateTemplates();
 
-        LogHost.Log(this).Info($"Template: save changes for: {SelectedTemplate!.Name}");
+        LogHost.Log(this).Info($"Template: save changes for: {currentSelection?.Name}");
     }
 
     private void CheckTemplateName()
