@@ -87,16 +87,16 @@ namespace  Syvilin.Bat.Repository
                     {
                         return act();
                     }
-                    catch (System.IO.IOException) when (i < NumberOfRetries)
+                    catch (System.IO.IOException) when (i < NumberOfRetries - 1)
                     {
                         // IOException means that fileStream can't access because it is being used by another process, losing shared write acess
                     }
-                    // Blocks while holding the lock after every IOException, the last one
-                    // included, so three failures stall other callers about 15 s.
+                    // Blocks while holding the lock after every retried IOException, so
+                    // failures stall other callers about 10 s.
                     Task.Delay(DelayOnRetry).GetAwaiter().GetResult();
                 }
-                // Reached only after all three attempts threw IOException, so the caller gets
-                // default(U) instead of an exception.
+                // Not reached in practice: the IOException from the last attempt propagates
+                // to the caller.
                 return default(U);
             }
         }
