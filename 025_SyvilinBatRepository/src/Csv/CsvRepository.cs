@@ -44,6 +44,16 @@ namespace Syvilin.Bat.Repository.Csv
                 if (items == null)
                 {
                     this.items = new BlockingCollection<T>();
+                    if (File.Exists(FileName))
+                    {
+                        using (StreamReader textReader = new StreamReader(FileName))
+                        {
+                            using (CsvReader reader = new CsvReader(textReader, config))
+                            {
+                                InsertData(reader.GetRecords<T>());
+                            }
+                        }
+                    }
                 }
 
                 List<T> entry = new List<T> { data };
