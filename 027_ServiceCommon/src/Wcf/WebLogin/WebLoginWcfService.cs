@@ -43,8 +43,8 @@ namespace ServiceCommon.Wcf.WebLogin
         }
 
         /// <summary>
-        /// Async void: a failed login surfaces on the synchronization context, not to the WCF
-        /// caller, and the call returns before login completes.
+        /// Async void: a failed login is caught here and not reported to the WCF caller, and the
+        /// call returns before login completes.
         /// </summary>
         public async void ChangeServerConnection(WebApiConnectionInfo webApiConnectionInfo)
         {
@@ -55,7 +55,14 @@ namespace ServiceCommon.Wcf.WebLogin
             var first = webApiConnections.FirstOrDefault();
             if (first == null)
                 return;
-            await first.LoginAsync(webApiConnectionInfo);
+            try
+            {
+                await first.LoginAsync(webApiConnectionInfo);
+            }
+            catch (Exception)
+            {
+                // No caller can observe the result of an async void method.
+            }
         }
 
         public void GetExistingConnectionsRequest()
