@@ -88,6 +88,7 @@ namespace Syvilin.Bat.Collector.Core.Service_References
                     // The flag is set before this call, so a failure in the retry lands in the
                     // else branch and is reported; at most one retry per failure.
                     this.TrySend(action);
+                    this.reseted = false;
                 }
                 else
                 {
