@@ -29,6 +29,7 @@ namespace Syvilin.Bat.Collector.Update
                 using (var request = new HttpRequestMessage(HttpMethod.Get, url))
                 {
                     HttpResponseMessage response = await httpClient.SendAsync(request);
+                    response.EnsureSuccessStatusCode();
                     using (Stream contentStream = await response.Content.ReadAsStreamAsync())
                     using (var stream = new FileStream(filename, FileMode.Create, FileAccess.Write, FileShare.None))
                     {
