@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using Syvilin.Bat.Drop.Repository.Migration.Models1_0_0To2_0_0;
 using Syvilin.Bat.Drop.Repository.Models.Bat2;
 using Syvilin.Bat.Repository.Json;
@@ -14,12 +15,16 @@ namespace Syvilin.Bat.Drop.Repository.Migration
 	{
 		/// <summary>
 		/// Returns false on any exception rather than throwing. If templates fail after devices,
-		/// the device file has already been rewritten.
+		/// the device file is restored to its previous content.
 		/// </summary>
 		public static bool Migrate(string devicesFullPath, string templatesFullPath)
 		{
+			byte[] devicesBackup = null;
 			try
 			{
+				if (File.Exists(devicesFullPath))
+					devicesBackup = File.ReadAllBytes(devicesFullPath);
+
 				// Devices are migrated before templates.
 				MigrateDevices(devicesFullPath);
 				MigrateTemplates(templatesFullPath);
@@ -28,6 +33,16 @@ namespace Syvilin.Bat.Drop.Repository.Migration
 			}
 			catch (Exception)
 			{
+				if (devicesBackup != null)
+				{
+					try
+					{
+						File.WriteAllBytes(devicesFullPath, devicesBackup);
+					}
+					catch (Exception)
+					{
+					}
+				}
 				return false;
 			}
 		}
