@@ -134,13 +134,17 @@ namespace Syvilin.Bat.Modbus.Bat2Scale.Registers.Types
 		}
 
 		/// <summary>
-		/// Runs from the end down to index 1. It removes empty points anywhere except index 0, not
-		/// only trailing ones. Index 0 is removed only when it is the single point left.
+		/// Runs from the end down to index 1 and stops at the first non-empty point, so only
+		/// trailing empty points are removed. Index 0 is removed only when it is the single point left.
 		/// </summary>
 		private static CurvePoint[] TrimEmptyPointsFromEnd(List<CurvePoint> curve)
 		{
 			for (int i = curve.Count - 1; i > 0; i--)
 			{
+				if (curve[i].Day != 0 || curve[i].WeightInGrams != 0)
+				{
+					break;
+				}
 				RemoveEmptyPoint(ref curve, i);
 			}
 			if (curve.Count == 1)
