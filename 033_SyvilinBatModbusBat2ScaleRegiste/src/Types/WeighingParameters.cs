@@ -11,8 +11,7 @@ namespace Syvilin.Bat.Modbus.Bat2Scale.Registers.Types
 		public ushort InitialWeightMalesInGrams { get; set; }
 		public DateTime? DelayedStart { get; set; }
 		/// <summary>
-		/// Only the initial day and the delayed start are compared; a change to either initial
-		/// weight alone is not reported.
+		/// The initial day, both initial weights and the delayed start are compared.
 		/// </summary>
 		public bool IsChanged(WeighingParameters obj)
 		{
@@ -21,6 +20,8 @@ namespace Syvilin.Bat.Modbus.Bat2Scale.Registers.Types
 				return true;
 			}
 			return InitialDayNumber != obj.InitialDayNumber ||
+			       InitialWeightFemalesInGrams != obj.InitialWeightFemalesInGrams ||
+			       InitialWeightMalesInGrams != obj.InitialWeightMalesInGrams ||
 			       IsDateTimechanged(DelayedStart, obj.DelayedStart);
 		}
 
