@@ -199,7 +199,7 @@ namespace Syvilin.Bat1.Database.Tables
             {
                 Id = (long)reader["FlockId"],
                 Name = (string)reader["Name"],
-                Note = (string)reader["Note"],
+                Note = reader["Note"] as string,
                 StartedDay = (int)(short)reader["StartedDay"],
                 CurveDefault = ReaderToCurveId(reader, "CurveDefaultId"),
                 CurveFemales = ReaderToCurveId(reader, "CurveFemalesId")
