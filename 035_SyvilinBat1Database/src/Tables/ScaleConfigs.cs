@@ -231,7 +231,7 @@ namespace Syvilin.Bat1.Database.Tables
             // Missing firmware version parts are written as 0 so Load's non-null short casts work.
             command.Parameters.Add(Factory.CreateParameter("@MajorVersion", config.Version.Firmware?.Major ?? 0));
             command.Parameters.Add(Factory.CreateParameter("@MinorVersion", config.Version.Firmware?.Minor ?? 0));
-            command.Parameters.Add(Factory.CreateParameter("@BuildVersion", config.Version.Firmware?.Build ?? 0));
+            command.Parameters.Add(Factory.CreateParameter("@BuildVersion", Math.Max(config.Version.Firmware?.Build ?? 0, 0)));
             command.Parameters.Add(Factory.CreateParameter("@HwVersion", hardwareVersion));
             command.Parameters.Add(Factory.CreateParameter("@ScaleName", config.ScaleName));
             command.Parameters.Add(Factory.CreateParameter("@Country", config.Country));
