@@ -134,7 +134,7 @@ namespace Syvilin.Bat1.DemoData
             Program.Database.CreateTables();
 
             // These are offsets from now and are not aligned to a weekday. Flocks start 121, 71
-            // and 21 days ago, and the two older flocks close 35 days after their start.
+            // and 21 days ago, and the two older flocks close 6 weeks after their start.
             DateTime monday = DateTime.Now.AddDays(-21);
             DateTime mondayComplete = monday.AddDays(-100);
             DateTime mondayActive = monday.AddDays(-50);
@@ -162,8 +162,8 @@ namespace Syvilin.Bat1.DemoData
             // here leaves the weighings stored. The curve is saved first because every flock
             // refers to it.
             Curve curve = SaveBroilerGrowthCurve();
-            SaveFlocksBroilers(mondayComplete, mondayComplete.AddDays(35), curve);
-            SaveFlocksBroilers(mondayActive, mondayActive.AddDays(35), curve);
+            SaveFlocksBroilers(mondayComplete, mondayComplete.AddDays(42), curve);
+            SaveFlocksBroilers(mondayActive, mondayActive.AddDays(42), curve);
             // DateTime.MaxValue leaves the current flock open-ended.
             SaveFlocksBroilers(monday, DateTime.MaxValue, curve);
         }
