@@ -181,7 +181,11 @@ namespace Syvilin.Bat1.Library.Device
             scaleConfig = device.ReadGlobalConfig();
 
             weighingDataList = device.ReadFiles(scaleConfig);
-            // Throws if the reader returned null, since the list is enumerated without a check.
+            // A null result from the reader means reading the files failed.
+            if (weighingDataList == null)
+            {
+                return false;
+            }
             foreach (WeighingData weighingData in weighingDataList)
             {
                 // Samples arrive in kilograms and are converted to the units stored in each
@@ -274,7 +278,10 @@ namespace Syvilin.Bat1.Library.Device
             CommunicationLayer.SetTime(DateTime.Now);
             // Settings set above are only sent to the scale by this save; skipping it leaves the
             // scale unchanged.
-            SaveDevice();
+            if (SaveDevice() == false)
+            {
+                throw new InvalidOperationException("Saving the default configuration to the scale failed!");
+            }
         }
 
         #endregion
