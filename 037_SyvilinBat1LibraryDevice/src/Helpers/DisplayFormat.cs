@@ -18,7 +18,7 @@ namespace Syvilin.Bat1.Library.Device.Helpers
             }
 
             const double precision = 1000;
-            int intValue = (int)(weight * precision);
+            int intValue = (int)((decimal)weight * (decimal)precision);
             double cutValue = (double)intValue / precision;
             return cutValue.ToString("N3");
         }
