@@ -91,6 +91,7 @@ namespace Syvilin.Bat1.Library.Device.Models
             TimeFormat = countryLocale[country].Settings.TimeFormat;
             TimeSeparator = countryLocale[country].Settings.TimeSeparator;
             DaylightSavingMode = countryLocale[country].Settings.DstType;
+            Country = country;
         }
     }
 }
