@@ -97,7 +97,8 @@ namespace Syvilin.Bat1.Library.Device.Models.Flag
         {
             unchecked
             {
-                return ((int)Index * 397) ^ (Name != null ? Name.GetHashCode() : 0);
+                // Category and fleshing score items can be equal across indexes and names, so they share one hash.
+                return (int)((IsCategoryFlag || IsFleshingScoreFlag) ? FilterFlag.Filter6 : Index) * 397;
             }
         }
 
