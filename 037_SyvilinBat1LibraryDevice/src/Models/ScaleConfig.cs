@@ -192,13 +192,14 @@ namespace Syvilin.Bat1.Library.Device.Models
         }
 
         /// <summary>
-        /// FileList, FileGroupList and PasswordConfig are not set here, so they stay null after
-        /// this constructor.
+        /// PasswordConfig is not set here, so it stays null after this constructor.
         /// </summary>
         public ScaleConfig(WeightUnits units)
         {
             Units.Units = units;
             ScaleName = "";
+            FileList = new FileList();
+            FileGroupList = new FileGroupList();
             ActiveFileIndex = -1;
             WeighingConfig = new WeighingConfig();
             StatisticConfig.Histogram = new Syvilin.Bat1.Models.HistogramConfig();
@@ -268,11 +269,13 @@ namespace Syvilin.Bat1.Library.Device.Models
                 return;
             }
 
+            WeighingConfig.WeightSorting.HighLimit = ((float)WeighingConfig.WeightSorting.HighLimit).MoveDecimalPoint(Units.Units, newUnits);
             WeighingConfig.WeightSorting.LowLimit = ((float)WeighingConfig.WeightSorting.LowLimit).MoveDecimalPoint(Units.Units, newUnits);
             StatisticConfig.Histogram.Step = ((float)StatisticConfig.Histogram.Step).MoveDecimalPoint(Units.Units, newUnits);
 
             foreach (Files.File file in FileList.List)
             {
+                file.FileConfig.WeighingConfig.WeightSorting.HighLimit = ((float)file.FileConfig.WeighingConfig.WeightSorting.HighLimit).MoveDecimalPoint(Units.Units, newUnits);
                 file.FileConfig.WeighingConfig.WeightSorting.LowLimit = ((float)file.FileConfig.WeighingConfig.WeightSorting.LowLimit).MoveDecimalPoint(Units.Units, newUnits);
             }
 
