@@ -35,9 +35,9 @@ namespace Syvilin.Bat1.Ui
             for (var i = 1; i <= linesCount; i++)
             {
                 var key = ConfigurationManager.AppSettings[settingsName + i];
-                // A missing key returns null here rather than an empty string, so every numbered
-                // key up to the first empty one has to be present.
-                if (key.Length == 0)
+                // A missing key returns null here rather than an empty string, and ends the
+                // lines the same way an empty one does.
+                if (string.IsNullOrEmpty(key))
                 {
                     break;
                 }
