@@ -322,7 +322,7 @@ namespace Syvilin.Bat1.Ui.Forms.UserControls
       }
 
       // A selected index beyond the file list falls back to the first file.
-      if (this.SelectedFileIndex > this.ScaleConfig.FileList.List.Count)
+      if (this.SelectedFileIndex >= this.ScaleConfig.FileList.List.Count)
       {
         this.SelectedFileIndex = 0;
       }
