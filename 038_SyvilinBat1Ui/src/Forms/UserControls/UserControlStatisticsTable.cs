@@ -671,6 +671,9 @@ namespace Syvilin.Bat1.Ui.Forms.UserControls
                     FlockList.Add(new Flock(flockDefinition, fromDate, toDate));
                 }
 
+                // Reset before calculating, because the inner redraw shows the table with AllPositive.
+                DisplayedFlag = new FlagItem {Index = FilterFlag.AllPositive};
+
                 WeighingList = CreateWeighingList(FlockList, DisplayedFlag);
 
                 // Units must be settled before CalculateFlockData, because curve targets are
