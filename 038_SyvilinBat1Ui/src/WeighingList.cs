@@ -249,8 +249,9 @@ namespace Syvilin.Bat1.Ui
                     // For example, min 1.8, max 2.2 and mean 2.0 give 0.2/2.0*100 = 10.
                     float weighRange = (maxWeight - minWeight) / 2;
 
-                    // This assigns to the histogram object taken from the scale config, so it may
-                    // change the shared config as well.
+                    // The range is set on a copy, so the scale config of the weighing keeps its
+                    // own value.
+                    histogram = new HistogramConfig { Mode = histogram.Mode, Step = histogram.Step };
                     histogram.Range = (int)(100 * weighRange / tmp.Average);
 
                     // A zero range, for example when all samples are equal, falls back to the
