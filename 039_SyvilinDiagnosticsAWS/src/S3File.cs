@@ -129,7 +129,10 @@ namespace Syvilin.Diagnostics.AWS {
                         }
                     }
 
-                    request.Marker = response.NextMarker;
+                    // Without a delimiter NextMarker is not returned, so the last key of the page is used.
+                    request.Marker = string.IsNullOrEmpty(response.NextMarker) && response.S3Objects.Count > 0
+                        ? response.S3Objects[response.S3Objects.Count - 1].Key
+                        : response.NextMarker;
                 } while (response.IsTruncated);
 
                 return keys;
@@ -147,15 +150,23 @@ namespace Syvilin.Diagnostics.AWS {
                 var objectKeys = await ListObjectsAsync(bucketName, key, false);
                 // Quiet mode returns only per-key errors, so the status code alone decides the
                 // result.
-                var deleteRequest = new DeleteObjectsRequest { BucketName = bucketName, Quiet = true };
+                // A batch request accepts at most 1000 keys, so the keys are sent in batches.
+                var keyList = new List<string>(objectKeys);
+                var success = true;
 
-                foreach (var objectKey in objectKeys) {
-                    deleteRequest.AddKey(objectKey);
+                for (var i = 0; i < keyList.Count; i += 1000) {
+                    var deleteRequest = new DeleteObjectsRequest { BucketName = bucketName, Quiet = true };
+
+                    for (var j = i; j < Math.Min(i + 1000, keyList.Count); j++) {
+                        deleteRequest.AddKey(keyList[j]);
+                    }
+
+                    var response = await client.DeleteObjectsAsync(deleteRequest);
+
+                    success &= response.HttpStatusCode == HttpStatusCode.OK;
                 }
 
-                var response = await client.DeleteObjectsAsync(deleteRequest);
-
-                return response.HttpStatusCode == HttpStatusCode.OK;
+                return success;
             } catch (Exception ex) {
                 logger.Error(ex, "Delete S3 object exception!");
 
