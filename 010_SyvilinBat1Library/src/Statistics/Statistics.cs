@@ -69,7 +69,7 @@ namespace Syvilin.Bat1.Library.Statistics
             }
 
             var calculateNumber = xSum * xSum / Count();
-            calculateNumber = x2Sum - calculateNumber;
+            calculateNumber = Math.Max(0, x2Sum - calculateNumber);
             return (float)(Math.Sqrt((1.0f / (Count() - 1)) * calculateNumber));
         }
 
