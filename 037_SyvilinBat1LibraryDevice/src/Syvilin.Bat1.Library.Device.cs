@@ -188,6 +188,11 @@ namespace Syvilin.Bat1.Library.Device
 
       scaleConfig = device.ReadGlobalConfig();
       weighingDataList = device.ReadFiles(scaleConfig);
+      // A null result from the reader means reading the files failed.
+      if (weighingDataList == null)
+      {
+        return false;
+      }
 
       // Samples are converted from grams into each weighing's own configured unit, not the global
       // one.
