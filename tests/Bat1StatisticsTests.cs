@@ -1,6 +1,7 @@
 using System;
 using Bat1.Config;
 using Syvilin.Bat.Common.Units;
+using Syvilin.Bat1.Library.Device.Helpers;
 using Syvilin.Bat1.Models;
 using Syvilin.Bat1.Models.Statistics;
 using Xunit;
@@ -88,6 +89,29 @@ namespace Syvilin.Tests
             Assert.Equal(19.861, StatisticCalculation.GetCv(calculation.Average(), calculation.Sigma()), 3);
             // Within 10 % of 1.3 means 1.17 to 1.43: 1.2 and 1.4.
             Assert.Equal(50, calculation.Uniformity(10, calculation.Average()));
+        }
+
+        [Fact]
+        public void SigmaOfEqualWeightsIsZeroWhereRoundingLeavesANegativeSum()
+        {
+            // For three birds of 1.7 kg the running sums give sum(x^2) - sum(x)^2 / n just below zero.
+            var calculation = new StatisticCalculation();
+            var statistics = new Bat1Statistics();
+            for (var i = 0; i < 3; i++)
+            {
+                calculation.Add(1.7);
+                statistics.Add(1.7f);
+            }
+
+            Assert.Equal(0, calculation.Sigma());
+            Assert.Equal(0, statistics.Sigma());
+        }
+
+        [Fact]
+        public void CutWeightKeepsTheLastShownThousandthOfAKilogram()
+        {
+            // 1.234f is stored as 1.23399997..., which truncated in double gave 1.233.
+            Assert.Equal(1.234.ToString("N3"), DisplayFormat.CutWeight(1.234f, WeightUnits.Kilograms));
         }
 
         [Fact]

@@ -278,6 +278,8 @@ namespace Syvilin.Tests
         {
             var database = NewDatabase();
             var config = NewScaleConfig("SCALE C");
+            // A scale may report its firmware version in two parts.
+            config.Version.Firmware = new Version(7, 2);
 
             database.SaveScaleConfig(config, "PRESET");
 
@@ -285,6 +287,7 @@ namespace Syvilin.Tests
             Assert.True(database.ScaleConfigExists("preset"));
             var loaded = database.LoadScaleConfig(database.GetPredefinedScaleConfigId("PRESET"));
             Assert.Equal("SCALE C", loaded.ScaleName);
+            Assert.Equal(new Version(7, 2, 0), loaded.Version.Firmware);
             Assert.Equal(300, loaded.PowerOffTimeout);
             Assert.Equal('.', loaded.DateSeparator1);
             Assert.Equal(23, loaded.Version.Hardware.Major * 10 + loaded.Version.Hardware.Minor);

@@ -29,6 +29,9 @@ namespace Syvilin.Tests
             Assert.Equal(new DateTime(2017, 8, 16), drivers[1].Date);
             Assert.Equal(new DateTime(2009, 8, 16), drivers[2].Date);
             Assert.Equal(new Version(2, 12, 28, 0), drivers[0].Version);
+            // A listing may end right after the last driver's signer line.
+            var endingAtLastSigner = Listing.Substring(0, Listing.IndexOf("Published name :            oem4.inf")).TrimEnd();
+            Assert.Equal(3, new CalvolorPnPutilParser().Parse(endingAtLastSigner).Count());
         }
 
         [Fact]

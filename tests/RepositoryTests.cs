@@ -49,6 +49,10 @@ namespace Syvilin.Tests
             Assert.Equal(new[] { 1, 2 }, loaded.Select(e => e.Id));
             Assert.Equal(new DateTime(2024, 2, 1, 8, 30, 0), loaded[1].Time);
             Assert.Equal(Kind.Sensor, loaded[1].Kind);
+            // A repository that first appends still loads the records already in the file.
+            var appending = new CsvRepository<Entry>(file);
+            appending.Append(new Entry { Id = 3, Time = new DateTime(2024, 2, 2, 9, 0, 0), Kind = Kind.Scale, Version = new Version(1, 2) });
+            Assert.Equal(new[] { 1, 2, 3 }, appending.Load().Select(e => e.Id));
             File.Delete(file);
         }
     }

@@ -106,10 +106,14 @@ namespace Syvilin.Tests
         public void ValidateChecksEveryPropertyAtOnce()
         {
             var person = new Person();
+            var changed = new List<string>();
+            person.ErrorsChanged += (sender, e) => changed.Add(e.PropertyName);
 
             Assert.False(person.Validate());
             Assert.True(person.HasErrors);
             Assert.Equal("Name is required", person.GetErrors().Single().ErrorMessage);
+            // Bindings refresh the errors of the property that ErrorsChanged names.
+            Assert.Equal(new[] { nameof(Person.Name) }, changed);
 
             person.Name = "Anna";
 
