@@ -85,14 +85,14 @@ namespace Bat.Api.Client
             // The body is an envelope: the message and data are read from it, while the status
             // code comes from the HTTP response itself. Data is rendered back to JSON text and
             // parsed again as the typed result, so it must be non-null and shaped like a Bird.
-            ApiResponse rspns = (ApiResponse)this.Configuration.ApiClient.Deserialize(response, typeof(ApiResponse));
+            ApiResponse apiResponse = (ApiResponse)this.Configuration.ApiClient.Deserialize(response, typeof(ApiResponse));
             // Header names become dictionary keys. ToDictionary throws ArgumentException if the
             // response repeats a header name, for example two Set-Cookie lines.
             return new ApiResponse<Bird>(
                 (int)response.StatusCode,
-                rspns.Message,
+                apiResponse.Message,
                 response.Headers.ToDictionary(x => x.Name, x => x.Value.ToString()),
-                JsonConvert.DeserializeObject<Bird>(rspns.Data.ToString()));
+                JsonConvert.DeserializeObject<Bird>(apiResponse.Data.ToString()));
         }
 
         /// <inheritdoc/>
@@ -132,12 +132,12 @@ namespace Bat.Api.Client
             IRestResponse response = await this.MakeRequestAsync(PathBird, Method.GET, "BirdGet");
 
             // Same envelope handling as the single read, with Data parsed as a sequence of Bird.
-            ApiResponse rspns = (ApiResponse)this.Configuration.ApiClient.Deserialize(response, typeof(ApiResponse));
+            ApiResponse apiResponse = (ApiResponse)this.Configuration.ApiClient.Deserialize(response, typeof(ApiResponse));
             return new ApiResponse<IEnumerable<Bird>>(
                 (int)response.StatusCode,
-                rspns.Message,
+                apiResponse.Message,
                 response.Headers.ToDictionary(x => x.Name, x => x.Value.ToString()),
-                JsonConvert.DeserializeObject<IEnumerable<Bird>>(rspns.Data.ToString()));
+                JsonConvert.DeserializeObject<IEnumerable<Bird>>(apiResponse.Data.ToString()));
         }
 
         /// <inheritdoc/>
@@ -185,12 +185,12 @@ namespace Bat.Api.Client
             IRestResponse response = await this.MakeRequestAsync(PathBird, Method.POST, "BirdPost", postBody);
 
             // Same envelope handling as the reads; Data is expected to hold the created bird.
-            ApiResponse rspns = (ApiResponse)this.Configuration.ApiClient.Deserialize(response, typeof(ApiResponse));
+            ApiResponse apiResponse = (ApiResponse)this.Configuration.ApiClient.Deserialize(response, typeof(ApiResponse));
             return new ApiResponse<Bird>(
                 (int)response.StatusCode,
-                rspns.Message,
+                apiResponse.Message,
                 response.Headers.ToDictionary(x => x.Name, x => x.Value.ToString()),
-                JsonConvert.DeserializeObject<Bird>(rspns.Data.ToString()));
+                JsonConvert.DeserializeObject<Bird>(apiResponse.Data.ToString()));
         }
 
         /// <inheritdoc/>
@@ -236,12 +236,12 @@ namespace Bat.Api.Client
             // Uses the same by-id template as read and delete.
             IRestResponse response = await this.MakeRequestAsync(PathBirdById, Method.PUT, "BirdPut", postBody);
 
-            ApiResponse rspns = (ApiResponse)this.Configuration.ApiClient.Deserialize(response, typeof(ApiResponse));
+            ApiResponse apiResponse = (ApiResponse)this.Configuration.ApiClient.Deserialize(response, typeof(ApiResponse));
             return new ApiResponse<Bird>(
                 (int)response.StatusCode,
-                rspns.Message,
+                apiResponse.Message,
                 response.Headers.ToDictionary(x => x.Name, x => x.Value.ToString()),
-                JsonConvert.DeserializeObject<Bird>(rspns.Data.ToString()));
+                JsonConvert.DeserializeObject<Bird>(apiResponse.Data.ToString()));
         }
 
         /// <inheritdoc/>
@@ -279,14 +279,14 @@ namespace Bat.Api.Client
             IRestResponse response = await this.MakeRequestAsync(PathBirdById, Method.DELETE, "BirdDelete");
 
             // A delete returns no data to parse, so only the envelope code is checked.
-            ApiResponse rspns = (ApiResponse)this.Configuration.ApiClient.Deserialize(response, typeof(ApiResponse));
+            ApiResponse apiResponse = (ApiResponse)this.Configuration.ApiClient.Deserialize(response, typeof(ApiResponse));
             // Success is decided by the envelope's Code matching OkCode, not by the HTTP status; a
             // 2xx reply whose envelope carries another code yields false.
             return new ApiResponse<bool>(
                 (int)response.StatusCode,
-                rspns.Message,
+                apiResponse.Message,
                 response.Headers.ToDictionary(x => x.Name, x => x.Value.ToString()),
-                rspns.Code == OkCode);
+                apiResponse.Code == OkCode);
         }
 
         /// <inheritdoc/>
@@ -325,12 +325,12 @@ namespace Bat.Api.Client
             IRestResponse response = await this.MakeRequestAsync("/bird/template", Method.GET, "BirdTemplateGet");
 
             // Data is parsed as a sequence of Bird, as in the plain list.
-            ApiResponse rspns = (ApiResponse)this.Configuration.ApiClient.Deserialize(response, typeof(ApiResponse));
+            ApiResponse apiResponse = (ApiResponse)this.Configuration.ApiClient.Deserialize(response, typeof(ApiResponse));
             return new ApiResponse<IEnumerable<Bird>>(
                 (int)response.StatusCode,
-                rspns.Message,
+                apiResponse.Message,
                 response.Headers.ToDictionary(x => x.Name, x => x.Value.ToString()),
-                JsonConvert.DeserializeObject<IEnumerable<Bird>>(rspns.Data.ToString()));
+                JsonConvert.DeserializeObject<IEnumerable<Bird>>(apiResponse.Data.ToString()));
         }
 
         /// <inheritdoc/>
@@ -374,12 +374,12 @@ namespace Bat.Api.Client
             IRestResponse response = await this.MakeRequestAsync("/bird/template/byProduct/{name}", Method.GET, "BirdTemplateGetByProductName");
 
             // Same envelope handling as the other list reads.
-            ApiResponse rspns = (ApiResponse)this.Configuration.ApiClient.Deserialize(response, typeof(ApiResponse));
+            ApiResponse apiResponse = (ApiResponse)this.Configuration.ApiClient.Deserialize(response, typeof(ApiResponse));
             return new ApiResponse<IEnumerable<Bird>>(
                 (int)response.StatusCode,
-                rspns.Message,
+                apiResponse.Message,
                 response.Headers.ToDictionary(x => x.Name, x => x.Value.ToString()),
-                JsonConvert.DeserializeObject<IEnumerable<Bird>>(rspns.Data.ToString()));
+                JsonConvert.DeserializeObject<IEnumerable<Bird>>(apiResponse.Data.ToString()));
         }
 
         /// <inheritdoc/>
@@ -415,12 +415,12 @@ namespace Bat.Api.Client
             IRestResponse response = await this.MakeRequestAsync("/bird/template/company", Method.GET, "BirdTemplateGetCompany");
 
             // Data is parsed as a sequence of strings.
-            ApiResponse rspns = (ApiResponse)this.Configuration.ApiClient.Deserialize(response, typeof(ApiResponse));
+            ApiResponse apiResponse = (ApiResponse)this.Configuration.ApiClient.Deserialize(response, typeof(ApiResponse));
             return new ApiResponse<IEnumerable<string>>(
                 (int)response.StatusCode,
-                rspns.Message,
+                apiResponse.Message,
                 response.Headers.ToDictionary(x => x.Name, x => x.Value.ToString()),
-                JsonConvert.DeserializeObject<IEnumerable<string>>(rspns.Data.ToString()));
+                JsonConvert.DeserializeObject<IEnumerable<string>>(apiResponse.Data.ToString()));
         }
 
         /// <inheritdoc/>
@@ -463,12 +463,12 @@ namespace Bat.Api.Client
             // make request
             IRestResponse response = await this.MakeRequestAsync("/bird/template/company/{name}", Method.GET, "BirdTemplateGetCompanyName");
 
-            ApiResponse rspns = (ApiResponse)this.Configuration.ApiClient.Deserialize(response, typeof(ApiResponse));
+            ApiResponse apiResponse = (ApiResponse)this.Configuration.ApiClient.Deserialize(response, typeof(ApiResponse));
             return new ApiResponse<IEnumerable<string>>(
                 (int)response.StatusCode,
-                rspns.Message,
+                apiResponse.Message,
                 response.Headers.ToDictionary(x => x.Name, x => x.Value.ToString()),
-                JsonConvert.DeserializeObject<IEnumerable<string>>(rspns.Data.ToString()));
+                JsonConvert.DeserializeObject<IEnumerable<string>>(apiResponse.Data.ToString()));
         }
 
         /// <inheritdoc/>
@@ -511,12 +511,12 @@ namespace Bat.Api.Client
             // make request
             IRestResponse response = await this.MakeRequestAsync("/bird/byProduct/{name}", Method.GET, "BirdGetByProductName");
 
-            ApiResponse rspns = (ApiResponse)this.Configuration.ApiClient.Deserialize(response, typeof(ApiResponse));
+            ApiResponse apiResponse = (ApiResponse)this.Configuration.ApiClient.Deserialize(response, typeof(ApiResponse));
             return new ApiResponse<IEnumerable<Bird>>(
                 (int)response.StatusCode,
-                rspns.Message,
+                apiResponse.Message,
                 response.Headers.ToDictionary(x => x.Name, x => x.Value.ToString()),
-                JsonConvert.DeserializeObject<IEnumerable<Bird>>(rspns.Data.ToString()));
+                JsonConvert.DeserializeObject<IEnumerable<Bird>>(apiResponse.Data.ToString()));
         }
 
         /// <inheritdoc/>
@@ -551,12 +551,12 @@ namespace Bat.Api.Client
             // make request
             IRestResponse response = await this.MakeRequestAsync("/bird/company", Method.GET, "BirdGetCompany");
 
-            ApiResponse rspns = (ApiResponse)this.Configuration.ApiClient.Deserialize(response, typeof(ApiResponse));
+            ApiResponse apiResponse = (ApiResponse)this.Configuration.ApiClient.Deserialize(response, typeof(ApiResponse));
             return new ApiResponse<IEnumerable<string>>(
                 (int)response.StatusCode,
-                rspns.Message,
+                apiResponse.Message,
                 response.Headers.ToDictionary(x => x.Name, x => x.Value.ToString()),
-                JsonConvert.DeserializeObject<IEnumerable<string>>(rspns.Data.ToString()));
+                JsonConvert.DeserializeObject<IEnumerable<string>>(apiResponse.Data.ToString()));
         }
 
         /// <inheritdoc/>
@@ -599,12 +599,12 @@ namespace Bat.Api.Client
             // make request
             IRestResponse response = await this.MakeRequestAsync("/bird/company/{name}", Method.GET, "BirdGetCompanyName");
 
-            ApiResponse rspns = (ApiResponse)this.Configuration.ApiClient.Deserialize(response, typeof(ApiResponse));
+            ApiResponse apiResponse = (ApiResponse)this.Configuration.ApiClient.Deserialize(response, typeof(ApiResponse));
             return new ApiResponse<IEnumerable<string>>(
                 (int)response.StatusCode,
-                rspns.Message,
+                apiResponse.Message,
                 response.Headers.ToDictionary(x => x.Name, x => x.Value.ToString()),
-                JsonConvert.DeserializeObject<IEnumerable<string>>(rspns.Data.ToString()));
+                JsonConvert.DeserializeObject<IEnumerable<string>>(apiResponse.Data.ToString()));
         }
 
         /// <inheritdoc cref="IApiAccessor.Configuration"/>
