@@ -18,7 +18,7 @@ public class FlashManager : IFlashManager
     /// Mirror of the whole 2 MiB (2 * 1024 * 1024) image. Reads fill it at their flash address, and
     /// raw writes send it out as the source.
     /// </summary>
-    private readonly byte[] rawData = new byte[2097152];
+    private readonly byte[] rawData = new byte[AtFlash.FlashSize];
 
     private const int MReadPacket = 256;
     private const int MWritePacket = 512;
@@ -234,7 +234,7 @@ public class FlashManager : IFlashManager
 
     public static Flash? ParseRawData(byte[] data)
     {
-        if (data == null || data.Length != 2097152) // Flash size is always 2Mb
+        if (data == null || data.Length != AtFlash.FlashSize) // Flash size is always 2Mb
             return null;
 
         SpanReader reader = GetSpanReader(data);
@@ -247,9 +247,9 @@ public class FlashManager : IFlashManager
         done = false;
 
         var packetSize = MReadPacket;
-        // 2097152 is a multiple of 256, so every packet is full and the loop ends through the
+        // FlashSize is a multiple of 256, so every packet is full and the loop ends through the
         // zero-left branch on the next call.
-        int bytesLeftToRead = 2097152 - ReadOffset;
+        int bytesLeftToRead = AtFlash.FlashSize - ReadOffset;
 
         if (bytesLeftToRead == 0)
         {
@@ -272,7 +272,7 @@ public class FlashManager : IFlashManager
 
         if (markerAddress < 0)
         { 
-            OnProgressChanged((double)ReadOffset * 100 / 2097152);
+            OnProgressChanged((double)ReadOffset * 100 / AtFlash.FlashSize);
         }
         else
         {
@@ -307,7 +307,7 @@ public class FlashManager : IFlashManager
         done = false;
 
         var packetSize = MWritePacket;
-        var bytesLeftToWrite = 2097152 - WriteOffset;
+        var bytesLeftToWrite = AtFlash.FlashSize - WriteOffset;
 
         if (bytesLeftToWrite == 0)
         {
@@ -329,7 +329,7 @@ public class FlashManager : IFlashManager
 
         WriteOffset += packetSize;
 
-        OnProgressChanged((double)WriteOffset * 100 / 2097152);
+        OnProgressChanged((double)WriteOffset * 100 / AtFlash.FlashSize);
 
         return true;
     }
