@@ -89,8 +89,7 @@ namespace Syvilin.Bat1.Library.Device.Models.Flag
         {
             // Equality follows the rules of operator ==, including the name rule for category and
             // fleshing score flags.
-            FlagItem copy = MemberwiseClone() as FlagItem;
-            return copy == other;
+            return this == other;
         }
 
         public override int GetHashCode()
