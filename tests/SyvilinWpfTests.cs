@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.ComponentModel.DataAnnotations;
 using System.Globalization;
@@ -65,6 +66,17 @@ namespace Syvilin.Tests
             }
         }
 
+        private class Herd : RecursiveValidatableObservableObject
+        {
+            private ObservableCollection<Person> members;
+
+            public ObservableCollection<Person> Members
+            {
+                get => members;
+                set => SetProperty(ref members, value);
+            }
+        }
+
         [Fact]
         public void PropertyErrorsAreRaisedAndClearedAsTheValueChanges()
         {
@@ -126,6 +138,9 @@ namespace Syvilin.Tests
         {
             var owner = new Person { Name = "Anna" };
             var flock = new Flock { Owner = owner };
+            // The same owner assigned again, and again, is still listened to.
+            flock.Owner = owner;
+            flock.Owner = owner;
             Assert.False(flock.HasErrors);
 
             owner.Name = null;
@@ -133,9 +148,45 @@ namespace Syvilin.Tests
             Assert.True(flock.HasErrors);
             Assert.Equal("Name is required\n", flock[nameof(Flock.Owner)]);
 
+            // The owner's other errors stay when those of its name change.
+            owner.Start = 5;
+            owner.End = 3;
             owner.Name = "Berta";
 
+            Assert.True(flock.HasErrors);
+            Assert.Equal("Start after end\n", flock[nameof(Flock.Owner)]);
+
+            owner.End = 6;
+
             Assert.False(flock.HasErrors);
+
+            // Another, valid owner doesn't keep the errors of the one it replaces.
+            owner.Name = null;
+            flock.Owner = new Person { Name = "Carl" };
+
+            Assert.False(flock.HasErrors);
+        }
+
+        [Fact]
+        public void ChangesOfItemsInANestedCollectionRefreshThePropertyHoldingIt()
+        {
+            var anna = new Person { Name = "Anna" };
+            var herd = new Herd { Members = new ObservableCollection<Person> { anna } };
+            var changed = new List<string>();
+            herd.PropertyChanged += (s, e) => changed.Add(e.PropertyName);
+
+            anna.Name = "Berta";
+
+            Assert.Equal(new[] { nameof(Herd.Members) }, changed);
+
+            // The same collection assigned again is still listened to.
+            herd.Members = herd.Members;
+            var carl = new Person { Name = "Carl" };
+            herd.Members[0] = carl;
+            changed.Clear();
+            carl.Name = "Dora";
+
+            Assert.Equal(new[] { nameof(Herd.Members) }, changed);
         }
 
         [Fact]

@@ -19,7 +19,8 @@ namespace Syvilin.Wpf.Mvvm.Observable
     {
         /// <summary>
         /// Keyed by this object's property name. Holds the errors last reported by the nested
-        /// object in that property. Entries are replaced on each report and never removed.
+        /// object in that property. Entries are replaced on each report and removed when the
+        /// property gets another value.
         /// </summary>
         [NonSerialized] private readonly Dictionary<string, List<ValidationResult>> childErrors;
 
@@ -29,15 +30,16 @@ namespace Syvilin.Wpf.Mvvm.Observable
         }
 
         /// <summary>
-        /// A collection gets only CollectionChanged and returns early, so its own PropertyChanged
-        /// and ErrorsChanged are not hooked. Items already in a collection when it is assigned get
-        /// no listeners here. Only items added later do.
+        /// A collection gets only CollectionChanged, and its items their own listeners, and returns
+        /// early, so its own PropertyChanged and ErrorsChanged are not hooked.
         /// </summary>
         private void AddNestedPropertyListener(object value)
         {
             if (value is INotifyCollectionChanged observableCollection)
             {
                 observableCollection.CollectionChanged += NestedCollectionChanged;
+                foreach (var item in (IEnumerable)value)
+                    AddNestedPropertyListener(item);
                 return;
             }
 
@@ -55,7 +57,11 @@ namespace Syvilin.Wpf.Mvvm.Observable
         private void RemoveNestedPropertyListener(object value)
         {
             if (value is INotifyCollectionChanged observableCollection)
+            {
                 observableCollection.CollectionChanged -= NestedCollectionChanged;
+                foreach (var item in (IEnumerable)value)
+                    RemoveNestedPropertyListener(item);
+            }
             else
             {
                 if (value is INotifyPropertyChanged notifyPropertyChanged)
@@ -68,13 +74,15 @@ namespace Syvilin.Wpf.Mvvm.Observable
 
         protected override bool SetProperty<T>(ref T field, T value, [CallerMemberName] string propertyName = null)
         {
-            // The old value is unhooked before the base setter runs. The new value is hooked only
-            // after the base setter reports a change.
-            RemoveNestedPropertyListener(field);
+            // The old value is unhooked, the errors its object reported dropped, and the new value
+            // hooked only after the base setter reports a change.
+            var oldValue = field;
 
             if (!base.SetProperty(ref field, value, propertyName))
                 return false;
 
+            RemoveNestedPropertyListener(oldValue);
+            childErrors.Remove(propertyName);
              AddNestedPropertyListener(value);
 
             return true;
@@ -82,11 +90,12 @@ namespace Syvilin.Wpf.Mvvm.Observable
 
         protected override bool SetPropertyAndValidate<T>(ref T field, T value, [CallerMemberName] string propertyName = null)
         {
-            RemoveNestedPropertyListener(field);
+            var oldValue = field;
 
             if (!base.SetPropertyAndValidate(ref field, value, propertyName))
                 return false;
 
+            RemoveNestedPropertyListener(oldValue);
             AddNestedPropertyListener(value);
 
             return true;
@@ -137,7 +146,7 @@ namespace Syvilin.Wpf.Mvvm.Observable
         }
 
         /// <summary>
-        /// Only Add, Remove and Reset change listeners. Replace and Move change none.
+        /// Add, Remove, Replace and Reset change listeners. Move changes none.
         /// </summary>
         private void NestedCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
@@ -152,6 +161,14 @@ namespace Syvilin.Wpf.Mvvm.Observable
                 case NotifyCollectionChangedAction.Remove:
                     foreach (var item in e.OldItems) 
                         RemoveNestedPropertyListener(item);
+
+                    break;
+
+                case NotifyCollectionChangedAction.Replace:
+                    foreach (var item in e.OldItems)
+                        RemoveNestedPropertyListener(item);
+                    foreach (var item in e.NewItems)
+                        AddNestedPropertyListener(item);
 
                     break;
 
@@ -179,9 +196,9 @@ namespace Syvilin.Wpf.Mvvm.Observable
             if (pi == null)
                 return;
 
-            // Only ValidationResult entries are kept. Other error objects from the child are
-            // dropped.
-            var errs = ((INotifyDataErrorInfo)sender).GetErrors(e.PropertyName).OfType<ValidationResult>();
+            // All the child's errors are kept, not only those of the property that changed. Only
+            // ValidationResult entries are kept. Other error objects from the child are dropped.
+            var errs = ((INotifyDataErrorInfo)sender).GetErrors(null).OfType<ValidationResult>();
 
             var validationResults = errs as IList<ValidationResult> ?? errs.ToList();
 
