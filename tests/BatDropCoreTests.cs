@@ -12,6 +12,7 @@ using Syvilin.Bat.Drop.Core.Heartbeat;
 using Syvilin.Bat.Drop.Repository;
 using Syvilin.Bat.Drop.Repository.Models.Bat2;
 using Syvilin.Bat.Drop.Repository.Models.Enums;
+using Syvilin.Bat.Repository.Json;
 using Syvilin.Logging;
 using Xunit;
 
@@ -112,6 +113,20 @@ namespace Syvilin.Tests
             }
 
             Assert.Equal("2.1.0", (string)JArray.Parse(File.ReadAllText(Path.Combine(repository, "Info.json")))[0]["RepositoryVersion"]);
+        }
+
+        [Fact]
+        public void TemplatesMigratedFrom200To220AreKept()
+        {
+            var repository = Path.Combine(DataFolder, "Repository");
+            Directory.CreateDirectory(repository);
+            var templates = Path.Combine(repository, "Templates.json");
+            new JsonRepository<Template>(templates).Save(new[] { new Template { SelectedType = "Gsm", SelectedFirmware = ConfigVersion.v15x } });
+            var migration = typeof(DataContext).Assembly.GetType("Syvilin.Bat.Drop.Repository.Migration.Migration200To220");
+
+            Assert.True((bool)migration.GetMethod("Migrate").Invoke(null, new object[] { templates }));
+
+            Assert.Equal("Gsm", new JsonRepository<Template>(templates).Load().Single().SelectedType);
         }
 
         [Fact]

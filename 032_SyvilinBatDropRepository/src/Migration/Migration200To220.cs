@@ -20,7 +20,7 @@ namespace Syvilin.Bat.Drop.Repository.Migration {
         private static void MigrateTemplates(string templatesFullPath) {
             var templatesRepository = new JsonRepository<Template>(templatesFullPath);
             var templates = new List<Template>();
-            foreach (var template in templates) {
+            foreach (var template in templatesRepository.Load()) {
                 templates.Add(template);
             }
             templatesRepository.Save(templates);
