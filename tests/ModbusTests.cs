@@ -120,16 +120,24 @@ namespace Syvilin.Tests
             using (var source = Source(gateway))
             {
                 var rw = Connected(Master(source, PacketMode.ASCII), 1);
-                Assert.True(rw.WriteDateTime(15, 6, 2024, 10, 30));
+                // A day that the month or year held before lacks.
+                Assert.True(rw.WriteDateTime(29, 2, 2024, 10, 30));
                 Assert.True(rw.ReadDateTime());
-                Assert.Equal(new DateTime(2024, 6, 15, 10, 30, 0), rw.CurrentDateTime);
+                Assert.Equal(new DateTime(2024, 2, 29, 10, 30, 0), rw.CurrentDateTime);
+                Assert.True(rw.WriteDateTime(31, 3, 2024, 10, 30));
+                Assert.True(rw.ReadDateTime());
+                Assert.Equal(new DateTime(2024, 3, 31, 10, 30, 0), rw.CurrentDateTime);
+                Assert.True(rw.WriteDateTime(2, 6, 2024, 10, 30));
+                Assert.True(rw.ReadDateTime());
+                Assert.Equal(new DateTime(2024, 6, 2, 10, 30, 0), rw.CurrentDateTime);
 
                 var flock = Broilers();
                 Assert.True(rw.WriteFlock(flock));
                 Assert.True(rw.WriteWeighingParams(flock, new WeighingParameters { InitialDayNumber = 5 }));
                 Assert.True(rw.Start());
                 var scale = gateway[1];
-                var today = new DateTime(2024, 6, 15, 9, 0, 0);
+                // The first day, the 31st, is read after today's statistics, in June.
+                var today = new DateTime(2024, 6, 2, 9, 0, 0);
                 scale.Weigh(1500, false, today.AddDays(-2));
                 scale.Weigh(1700, true, today.AddDays(-2));
                 foreach (var grams in new[] { 1700, 2000, 2300 })
@@ -154,7 +162,7 @@ namespace Syvilin.Tests
 
                 var all = rw.ReadAllStatistics().ToList();
                 Assert.Equal(new[] { 5, 6, 7 }, all.Select(s => s.DayNumber));
-                Assert.Equal(new[] { 13, 14, 15 }, all.Select(s => s.TimeStamp.Day));
+                Assert.Equal(new[] { 31, 1, 2 }, all.Select(s => s.TimeStamp.Day));
                 Assert.Equal(new[] { 1, 0, 3 }, all.Select(s => s.FemaleData.Count));
                 Assert.Equal(new[] { 1, 0, 2 }, all.Select(s => s.MaleData.Count));
             }

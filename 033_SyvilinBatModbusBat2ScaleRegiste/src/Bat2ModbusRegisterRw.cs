@@ -1314,10 +1314,10 @@ namespace Syvilin.Bat.Modbus.Bat2Scale.Registers {
                         return false;
                     }
 
-                    // The DateTime is rebuilt one field at a time from the previous value. A day
-                    // that does not exist in the currently held month or year makes the
-                    // constructor throw instead of returning false.
-                    this.CurrentDateTime = new DateTime(this.CurrentDateTime.Year, this.CurrentDateTime.Month, value, this.CurrentDateTime.Hour, this.CurrentDateTime.Minute, 0);
+                    // The DateTime is rebuilt one field at a time. The day, read first, starts it in
+                    // January of a leap year, which holds every day number, so that the month and
+                    // year read after it can make any valid date.
+                    this.CurrentDateTime = new DateTime(2000, 1, value, this.CurrentDateTime.Hour, this.CurrentDateTime.Minute, 0);
                     return true;
                 case RegistersV150.MBREG_DATETIME_MONTH:
                     if ( !CheckRange(value, 1, 12) ) {
@@ -1371,11 +1371,12 @@ namespace Syvilin.Bat.Modbus.Bat2Scale.Registers {
 
                     // DateOfTheDay starts at a default year below MINIMUM_YEAR, so the year is
                     // lifted while the other fields are filled in before the year register is
-                    // decoded.
+                    // decoded. The day, read first, starts the date in January of a leap year,
+                    // which holds every day number, as in the clock's decoding.
                     date = this.statisticsBuilderM.Statistics.DateOfTheDay;
-                    this.statisticsBuilderM.Statistics.DateOfTheDay = new DateTime(GetYearOrDefault(date.Year), date.Month, value, date.Hour, date.Minute, 0);
+                    this.statisticsBuilderM.Statistics.DateOfTheDay = new DateTime(2000, 1, value, date.Hour, date.Minute, 0);
                     date = this.statisticsBuilderF.Statistics.DateOfTheDay;
-                    this.statisticsBuilderF.Statistics.DateOfTheDay = new DateTime(GetYearOrDefault(date.Year), date.Month, value, date.Hour, date.Minute, 0);
+                    this.statisticsBuilderF.Statistics.DateOfTheDay = new DateTime(2000, 1, value, date.Hour, date.Minute, 0);
                     return true;
                 case RegistersV150.MBREG_RESULTS_DATETIME_MONTH:
                     if ( !CheckRange(value, 1, 12) ) {
