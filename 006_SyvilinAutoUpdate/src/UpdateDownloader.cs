@@ -36,9 +36,11 @@ namespace Syvilin.AutoUpdate
                         var uri = new Uri(address);
 
                         client.Headers.Add(HttpRequestHeader.IfNoneMatch, etag);
+                        Exception error = null;
                         client.DownloadFileCompleted += new AsyncCompletedEventHandler((object sender, AsyncCompletedEventArgs args) =>
                         {
-                            logger.Debug("Downloader - file: '" + filePath + "' was downloaded.");
+                            error = args.Error;
+                            logger.Debug("Downloader - file: '" + filePath + "' was " + (error == null ? "downloaded." : "not downloaded: " + error.Message));
                             semaphore.Release();
                         });
 
@@ -55,7 +57,8 @@ namespace Syvilin.AutoUpdate
                           + statusCode.ToString("D") + " - "
                           + statusCode.ToString("F"));
 
-                        return client.ResponseHeaders?.Get("ETag");
+                        // A failed download (also 304, not modified) gives no ETag, as an answer without one.
+                        return error == null ? client.ResponseHeaders?.Get("ETag") : null;
                     }
                 }
             }
