@@ -145,7 +145,15 @@ public partial class App : IDisposable, IEnableLogger
                 // prompt texts from Resources use the selected language.
                 Thread.CurrentThread.CurrentCulture = TranslationSource.Instance.CurrentCulture;
                 Thread.CurrentThread.CurrentUICulture = TranslationSource.Instance.CurrentCulture;
-                await this.CheckDrivers().ConfigureAwait(false);
+                try
+                {
+                    await this.CheckDrivers().ConfigureAwait(false);
+                }
+                catch (Exception ex)
+                {
+                    // Escaping this async void work item would end the program; the check is only logged as failed.
+                    this.Log().Error(ex, "Drivers check failed!");
+                }
             });
     }
 
