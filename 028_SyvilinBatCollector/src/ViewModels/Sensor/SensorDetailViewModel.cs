@@ -78,18 +78,24 @@ namespace Syvilin.Bat.Collector.ViewModels.Sensor
                 return;
             }
 
+            // The samples are copied here, on the thread that adds them, as the pass must not
+            // enumerate the live collection.
+            var period = filterVm.Period;
+            var selectedPeriodSamples = this.GetSelectedPeriodSamples().ToList();
+
             // Filtering runs on the thread pool and swaps in a new collection instead of changing
             // the bound one.
             ThreadPool.QueueUserWorkItem((o) =>
             {
                 // A pass reads the filter and swaps in its list under one lock, so the last pass to run shows the
-                // latest filter.
+                // latest filter. A pass whose period has changed since leaves it to the pass that change queued.
                 lock (filterVm)
                 {
+                    if (period != filterVm.Period)
+                        return;
+
                     DateTime from = filterVm.FilterFrom.Value.Date;
                     DateTime to = filterVm.FilterTo.Value.Date;
-
-                    var selectedPeriodSamples = this.GetSelectedPeriodSamples();
 
                     List<SensorDataViewModel> filteredData = new List<SensorDataViewModel>();
 
