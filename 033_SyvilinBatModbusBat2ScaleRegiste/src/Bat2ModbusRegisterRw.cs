@@ -36,6 +36,8 @@ namespace Syvilin.Bat.Modbus.Bat2Scale.Registers {
         private const ushort LG_SAMPLE_MASK_MINUTES_BETWEEN_SAVED_AND_NOW_SHIFT = 2;
         private const byte ASCII_SPACE = 32;
         private const int MINIMUM_YEAR = 1000;
+        // A leap year: its January holds every day number, so a decoded day starts a date there.
+        private const int LEAP_YEAR = 2000;
         private byte[] identificationNumber;
 
         public Bat2ModbusRegisterRw(Func<ushort, ushort, IEnumerable<ushort>> readRegsFunc, Func<ushort, IEnumerable<ushort>, bool> writeRegsFunc) : this() {
@@ -1317,7 +1319,7 @@ namespace Syvilin.Bat.Modbus.Bat2Scale.Registers {
                     // The DateTime is rebuilt one field at a time. The day, read first, starts it in
                     // January of a leap year, which holds every day number, so that the month and
                     // year read after it can make any valid date.
-                    this.CurrentDateTime = new DateTime(2000, 1, value, this.CurrentDateTime.Hour, this.CurrentDateTime.Minute, 0);
+                    this.CurrentDateTime = new DateTime(LEAP_YEAR, 1, value, this.CurrentDateTime.Hour, this.CurrentDateTime.Minute, 0);
                     return true;
                 case RegistersV150.MBREG_DATETIME_MONTH:
                     if ( !CheckRange(value, 1, 12) ) {
@@ -1374,9 +1376,9 @@ namespace Syvilin.Bat.Modbus.Bat2Scale.Registers {
                     // decoded. The day, read first, starts the date in January of a leap year,
                     // which holds every day number, as in the clock's decoding.
                     date = this.statisticsBuilderM.Statistics.DateOfTheDay;
-                    this.statisticsBuilderM.Statistics.DateOfTheDay = new DateTime(2000, 1, value, date.Hour, date.Minute, 0);
+                    this.statisticsBuilderM.Statistics.DateOfTheDay = new DateTime(LEAP_YEAR, 1, value, date.Hour, date.Minute, 0);
                     date = this.statisticsBuilderF.Statistics.DateOfTheDay;
-                    this.statisticsBuilderF.Statistics.DateOfTheDay = new DateTime(2000, 1, value, date.Hour, date.Minute, 0);
+                    this.statisticsBuilderF.Statistics.DateOfTheDay = new DateTime(LEAP_YEAR, 1, value, date.Hour, date.Minute, 0);
                     return true;
                 case RegistersV150.MBREG_RESULTS_DATETIME_MONTH:
                     if ( !CheckRange(value, 1, 12) ) {
