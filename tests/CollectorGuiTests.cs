@@ -405,13 +405,15 @@ namespace Syvilin.Tests
                 var web = ContainerLocator.Resolve<WebApiCommands>();
                 Assert.True(modbus.Connect(modbus.Address) && web.Connect(web.Address));
                 var api = new System.Security.Policy.Url(batApi.BaseAddress.TrimEnd('/'));
+                var logged = new ManualResetEventSlim();
+                Service.WebApi.ConnectivityStatusChanged += (sender, e) => { if (e.Logged.IsLogged()) logged.Set(); };
                 web.ChangeServerConnection(new WebApiConnectionInfo
                 {
                     Login = new Login { AccessToken = "token", RefreshToken = "refresh", UserName = "user" },
                     BatApi = api,
                     SensorsApi = api
                 });
-                CollectorServiceTests.Until(() => Service.WebApi.ConnectionInfo.Logged.IsLogged(), "logged in");
+                Assert.True(logged.Wait(TimeSpan.FromSeconds(30)), "timed out waiting for the login's status");
                 CollectorServiceTests.Until(() => Exists(batApi, Syvilin.HardwareId.HwId.SystemId), "this PC in the cloud");
                 return batApi;
             }

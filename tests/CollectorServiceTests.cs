@@ -119,8 +119,10 @@ namespace Syvilin.Tests
                     BatApi = new System.Security.Policy.Url(batApi.BaseAddress.TrimEnd('/')),
                     SensorsApi = new System.Security.Policy.Url(sensorsApi.BaseAddress.TrimEnd('/'))
                 };
+                var logged = new ManualResetEventSlim();
+                collector.Service.WebApi.ConnectivityStatusChanged += (sender, e) => { if (e.Logged.IsLogged()) logged.Set(); };
                 collector.Service.WebLoginService.ChangeServerConnection(login);
-                Until(() => collector.Service.WebApi.ConnectionInfo.Logged.IsLogged(), "logged in");
+                Assert.True(logged.Wait(TimeSpan.FromSeconds(30)), "timed out waiting for the login's status");
                 var devices = new DeviceApi(new Api.Common.Configuration { BasePath = batApi.BaseAddress.TrimEnd('/'), AccessToken = "token" });
                 Until(() => Exists(devices, HwId.SystemId), "this PC in the cloud");
                 Assert.Equal(global::Bat.Api.Models.Enums.DeviceType.Terminal, devices.DeviceGet(HwId.SystemId).Type);
